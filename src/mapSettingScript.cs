@@ -176,7 +176,7 @@ public class mapSettingScript : MonoBehaviour
                 // host in a random horizontal direction so they do not overlap.
                 if (!syncScript.IsHostOrSingle())
                 {
-                    if (syncScript.GetSpawnType() == SpawnType.Host)
+                    if (syncScript.GetSpawnType() == SteamP2PMenuHandlerScript.startSpawnType.Host)
                     {
                         Vector2 randomCirclePos = UnityEngine.Random.insideUnitCircle.normalized;
                         Vector3 randomSpawnDiff = new Vector3(randomCirclePos.x, 0, randomCirclePos.y) * 0.5f;

@@ -281,7 +281,7 @@ public class sandstormscript : MonoBehaviour
     void Move()
     {
         // Height follows mainscript.s.visszarakva.y every frame, so only x and z drift.
-        yheight = mainscript.s.visszarakva.y;
+        yheight = (float)mainscript.s.visszarakva.y;
 
         transform.position = new Vector3(transform.position.x + xdir * speed * Time.deltaTime, yheight, transform.position.z + ydir * speed * Time.deltaTime);
 

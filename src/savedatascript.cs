@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Xml.Serialization;
 using System;
-using Steamworks;
 using UnityEngine.UI;
 using System.Linq;
 

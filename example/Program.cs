@@ -1,0 +1,62 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>The host: builds the game scene for a seed, runs the engine loop, prints what the world holds.</summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        int seed = args.Length > 0 ? int.Parse(args[0]) : 1;
+        int frames = args.Length > 1 ? int.Parse(args[1]) : 300;
+        // A user's home has a documents folder; the game's user folder (pathscript.path) lies in it.
+        System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Documents");
+        Console.WriteLine($"seed {seed}, {frames} frames, user folder {pathscript.path()}");
+        var map = sceneBuilder.Build(seed, true);
+        EngineLoop.Frames(frames);
+        Report(map);
+        Console.WriteLine($"script errors: {EngineLoop.errors.Count}");
+        return EngineLoop.errors.Count == 0 ? 0 : 1;
+    }
+
+    static string P(Vector3 v) => $"({v.x:0.0}, {v.y:0.0}, {v.z:0.0})";
+
+    static void Report(mapSettingScript map)
+    {
+        double digest = 0;
+        var tiles = map.terrainGen[0].terrains.Values.Where(t => t != null).ToList();
+        foreach (var t in tiles) { digest += t.t.position.x * 1e-3 + t.t.position.z * 1e-3; foreach (var v in t.mf.sharedMesh.vertices) digest += v.y; }
+        Console.WriteLine($"terrain tiles: {tiles.Count} (size {map.terrainGen[0].tileSize} m, {map.terrainGen[0].resolution}x{map.terrainGen[0].resolution} vertices)");
+        foreach (var t in tiles.Take(3))
+        {
+            var vs = t.mf.sharedMesh.vertices;
+            Console.WriteLine($"  tile at {P(t.t.position)} height {vs.Min(v => v.y):0.0}..{vs.Max(v => v.y):0.0}");
+        }
+        var roads = UnityEngine.Object.FindObjectsOfType<roadscript>();
+        foreach (var r in roads) digest += r.transform.position.y;
+        Console.WriteLine($"road pieces: {roads.Length}, main-road chunks: {map.roadGens[0].chunks.Count}");
+        foreach (var r in roads.Take(3)) Console.WriteLine($"  road piece at {P(r.transform.position)}");
+        foreach (var r in roads.Take(3)) { var b = r.meshCollider.sharedMesh.bounds; Console.WriteLine($"  DEBUG baked {b.size} verts {r.meshCollider.sharedMesh.vertexCount} last {r.meshCollider.sharedMesh.vertices[21]} bone9 {r.bones[9].position}"); }
+        var ropes = UnityEngine.Object.FindObjectsOfType<ropeScript>();
+        var poles = ropes.Count(r => r.GetComponentInParent<roadscript>() != null);
+        Console.WriteLine($"power poles: {poles}, wires connected: {ropes.Count(r => r.connected != null)} of {ropes.Length}");
+        var pois = UnityEngine.Object.FindObjectsOfType<poiScript>();
+        int known = map.poiGens[0].chunks.Values.Sum(c => c.pois.Count);
+        Console.WriteLine($"buildings: {pois.Length} spawned of {known} generated");
+        foreach (var p in pois) { digest += p.transform.position.x + p.transform.position.z; Console.WriteLine($"  {p.name} at {P(p.transform.position)}"); }
+        foreach (var c in map.objGens[0].categories)
+        {
+            var placed = c.generatedChunks.Values.SelectMany(ch => ch.objs.Values).Where(o => o.obj != null).ToList();
+            foreach (var o in placed) digest += o.gpos.x * 1e-3 + o.gpos.y;
+            Console.WriteLine($"scenery '{c.name}': {placed.Count}" + (placed.Count > 0 ? $", first at {P(placed[0].obj.transform.position)}" : ""));
+        }
+        var storms = UnityEngine.Object.FindObjectsOfType<sandstormscript>();
+        Console.WriteLine($"sandstorms: {storms.Length}" + string.Concat(storms.Select(s => $" {P(s.transform.position)} size {s.size:0.00} life {s.life:0.00}")));
+        var pl = mainscript.s.player;
+        Console.WriteLine(pl != null ? $"player at {P(pl.transform.position)}" : "player: none");
+        if (pl != null) digest += pl.transform.position.x + pl.transform.position.y + pl.transform.position.z;
+        Console.WriteLine($"digest: {digest:0.000}");
+    }
+}

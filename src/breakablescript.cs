@@ -1,0 +1,75 @@
+using UnityEngine;
+
+/// <summary>
+/// Something that breaks when its health runs out: melee damage lowers health, shots shootHealth,
+/// explosions explosionHealth. A creature dies when broken; anything else is replaced by its
+/// broken prefab (if set) and destroyed.
+/// </summary>
+public class breakablescript : MonoBehaviour
+{
+    public float health = 10f, shootHealth = 10f, explosionHealth = 10f;
+    /// <summary>Melee damage counts per second while the weapon overlaps, not per frame.</summary>
+    public bool decreaseAfterAttack;
+    public GameObject brokenPrefab;
+    public bool broken;
+
+    /// <summary>Applies melee damage; breaks at zero health.</summary>
+    public void TryBreak(float damage)
+    {
+        if (broken)
+        {
+            return;
+        }
+        health -= damage;
+        if (health <= 0f)
+        {
+            Break();
+        }
+    }
+
+    /// <summary>Applies explosion damage; breaks at zero explosionHealth.</summary>
+    public void TryBreakExplosion(float damage)
+    {
+        if (broken)
+        {
+            return;
+        }
+        explosionHealth -= damage;
+        if (explosionHealth <= 0f)
+        {
+            Break();
+        }
+    }
+
+    public void Break()
+    {
+        if (broken)
+        {
+            return;
+        }
+        broken = true;
+        newAiScript ai = GetComponentInParent<newAiScript>();
+        if (ai != null)
+        {
+            if (!ai.died)
+            {
+                ai.Die(true);
+            }
+            return;
+        }
+        nyulscript nyul = GetComponentInParent<nyulscript>();
+        if (nyul != null)
+        {
+            if (nyul.senses.alive)
+            {
+                nyul.AI.StartDie();
+            }
+            return;
+        }
+        if (brokenPrefab != null)
+        {
+            Instantiate(brokenPrefab, transform.position, transform.rotation);
+        }
+        Destroy(gameObject);
+    }
+}

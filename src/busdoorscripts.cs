@@ -1,0 +1,48 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Bus doors: each door is open or closed and may carry a sign. changed marks an open/close
+/// change, changed2 a sign change; Update re-applies all doors while either is set.
+/// </summary>
+public class busdoorscripts : MonoBehaviour
+{
+    [Serializable]
+    public class door
+    {
+        public bool Bopened, Bsigned;
+        /// <summary>Door pivot and its local euler angles when closed and when open.</summary>
+        public Transform T;
+        public Vector3 closedRot, openedRot;
+        public GameObject sign;
+    }
+
+    public door[] doors;
+    public bool changed, changed2;
+
+    void Update()
+    {
+        if (changed || changed2)
+        {
+            foreach (door d in doors)
+            {
+                Refresh(d);
+            }
+            changed = false;
+            changed2 = false;
+        }
+    }
+
+    /// <summary>Applies a door's open state and sign.</summary>
+    public void Refresh(door d)
+    {
+        if (d.T != null)
+        {
+            d.T.localRotation = Quaternion.Euler(d.Bopened ? d.openedRot : d.closedRot);
+        }
+        if (d.sign != null)
+        {
+            d.sign.SetActive(d.Bsigned);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Fixed content of a building: FStart spawns each listed item prefab (itemdatabase id) once, at its
+/// point (or at this transform), and registers it for saving. Host or single player only.
+/// </summary>
+public class fixedSpawnScript : MonoBehaviour
+{
+    [Serializable]
+    public class fixedItem
+    {
+        public int id;
+        public Transform point;
+    }
+
+    public List<fixedItem> items;
+    public bool spawned;
+
+    public void FStart()
+    {
+        if (spawned || !syncScript.IsHostOrSingle())
+        {
+            return;
+        }
+        spawned = true;
+        foreach (fixedItem it in items)
+        {
+            Transform t = it.point != null ? it.point : transform;
+            SpawnItem(it.id, t.position, t.rotation);
+        }
+    }
+
+    /// <summary>Instantiates an item prefab and registers its save component under a new id.</summary>
+    public static GameObject SpawnItem(int id, Vector3 pos, Quaternion rot)
+    {
+        GameObject prefab = itemdatabase.s.Item(id);
+        if (prefab == null)
+        {
+            return null;
+        }
+        GameObject g = Instantiate(prefab, pos, rot);
+        tosaveitemscript ts = g.GetComponent<tosaveitemscript>();
+        childunparent cu = g.GetComponent<childunparent>();
+        if (ts == null && cu != null && cu.g != null)
+        {
+            ts = cu.g.GetComponent<tosaveitemscript>();
+        }
+        if (ts != null)
+        {
+            ts.FStart();
+        }
+        return g;
+    }
+}

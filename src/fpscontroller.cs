@@ -1,0 +1,213 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The local player: look and walk from the input, inventory slots, the held item (pickedUp),
+/// the right-hand item, worn items, seats, teleport, bladder and vitals.
+/// </summary>
+public class fpscontroller : MonoBehaviour
+{
+    /// <summary>Ground sensor: sensed while something that is not the player is just below the feet.</summary>
+    [Serializable]
+    public class groundsensor
+    {
+        public bool sensed;
+        public float distance = 0.3f;
+    }
+
+    public inputscript input;
+    public Transform BodyRot, Th, RightHand;
+    public Camera Cam;
+    public float FxRot, FyRot, duckValue, hearing = 1f, earRinging, earRingingTarget, earRingDir;
+    public float lookSpeed = 2f, walkSpeed = 4f;
+    public int selectedInv;
+    public pickupable[] inventory;
+    public int invSize = 10;
+    public Component inHandP;
+    public pickupable pickedUp;
+    /// <summary>Where the held item sits, local to the head.</summary>
+    public Vector3 holdOffset = new Vector3(0f, -0.2f, 0.6f);
+    public tankscript bladder;
+    public survivalscript survival;
+    public bool Bsitting;
+    public seatscript seat;
+    public groundsensor grounded = new groundsensor();
+    public bool started;
+    int placedFrame = -1;
+
+    /// <summary>Set up after spawn: finds or adds the body parts, camera, bladder and vitals.</summary>
+    public void FStart()
+    {
+        started = true;
+        if (BodyRot == null) BodyRot = transform;
+        if (Cam == null) Cam = GetComponentInChildren<Camera>(true);
+        if (Th == null) Th = Cam != null ? Cam.transform : BodyRot;
+        if (RightHand == null) RightHand = Th;
+        if (inventory == null || inventory.Length == 0) inventory = new pickupable[invSize];
+        if (grounded == null) grounded = new groundsensor();
+        if (bladder == null) bladder = GetComponentInChildren<tankscript>();
+        if (bladder == null) bladder = gameObject.AddComponent<tankscript>();
+        bladder.FStart();
+        if (survival == null) survival = GetComponent<survivalscript>();
+        if (survival == null) survival = gameObject.AddComponent<survivalscript>();
+    }
+
+    void Awake()
+    {
+        FStart();
+    }
+
+    void Update()
+    {
+        if (!Bsitting)
+        {
+            BodyRot.Rotate(0f, Input.GetAxis("Mouse X") * lookSpeed, 0f);
+            Vector3 move = BodyRot.forward * Input.GetAxis("Vertical") + BodyRot.right * Input.GetAxis("Horizontal");
+            transform.position += move * walkSpeed * (1f - duckValue * 0.5f) * Time.deltaTime;
+        }
+        FxRot = Mathf.Clamp(FxRot - Input.GetAxis("Mouse Y") * lookSpeed, -89f, 89f);
+        if (Th != BodyRot && Th != transform) Th.localEulerAngles = new Vector3(FxRot, FyRot, 0f);
+        earRinging = Mathf.MoveTowards(earRinging, earRingingTarget, Mathf.Abs(earRingDir) * Time.deltaTime);
+        hearing = Mathf.Clamp01(1f - earRinging);
+    }
+
+    void FixedUpdate()
+    {
+        grounded.sensed = false;
+        foreach (RaycastHit h in Physics.RaycastAll(transform.position + Vector3.up * 0.1f, Vector3.down, 0.1f + grounded.distance))
+        {
+            if (h.collider.transform.root != transform.root) { grounded.sensed = true; break; }
+        }
+    }
+
+    void LateUpdate()
+    {
+        if (pickedUp != null && placedFrame != Time.frameCount)
+        {
+            pickedUp.transform.SetPositionAndRotation(Th.TransformPoint(holdOffset), Th.rotation);
+        }
+        if (inHandP != null)
+        {
+            inHandP.transform.SetPositionAndRotation(RightHand.position, RightHand.rotation);
+        }
+    }
+
+    /// <summary>Moves the held item (this frame) to pos, rot.</summary>
+    public void UpdPPos(Vector3 pos, Quaternion rot)
+    {
+        if (pickedUp == null) return;
+        pickedUp.transform.SetPositionAndRotation(pos, rot);
+        placedFrame = Time.frameCount;
+    }
+
+    void Hold(pickupable p, Transform parent)
+    {
+        p.gameObject.SetActive(true);
+        p.transform.SetParent(parent, true);
+        p.inIninventory = 0;
+        p.dontMountTillPickup = false;
+        for (int i = 0; i < inventory.Length; i++) if (inventory[i] == p) inventory[i] = null;
+    }
+
+    /// <summary>Selects an inventory slot: the held item goes into the old slot, the new slot's item comes into the hand.</summary>
+    public void InvSwitchTo(int slot, bool _instant = false)
+    {
+        if (inventory == null || inventory.Length == 0) FStart();
+        slot = Mathf.Clamp(slot, 0, inventory.Length - 1);
+        if (slot == selectedInv && !_instant) return;
+        if (pickedUp != null)
+        {
+            pickupable p = pickedUp;
+            pickedUp = null;
+            p.pickedUp = false;
+            if (inventory[selectedInv] == null)
+            {
+                inventory[selectedInv] = p;
+                p.inIninventory = selectedInv + 1;
+                p.transform.SetParent(BodyRot, true);
+                p.transform.localPosition = Vector3.zero;
+                if (p.dontDisableWhenStored == null) p.gameObject.SetActive(false);
+            }
+            else
+            {
+                p.transform.SetParent(null, true);
+            }
+        }
+        selectedInv = slot;
+        if (inventory[slot] != null) Pickup(inventory[slot]);
+    }
+
+    /// <summary>Takes p into the hand (off its mount), dropping what was held.</summary>
+    public void Pickup(pickupable p)
+    {
+        if (p == null) return;
+        if (p.crafted && p.part != null && p.part.slot != null && !p.part.slot.UnCraft(false)) return;
+        if (pickedUp != null && pickedUp != p)
+        {
+            pickedUp.pickedUp = false;
+            pickedUp.transform.SetParent(null, true);
+        }
+        if (inHandP == p) { inHandP = null; p.inRightHand = false; }
+        p.weared = false;
+        Hold(p, Th);
+        p.pickedUp = true;
+        pickedUp = p;
+        UpdPPos(Th.TransformPoint(holdOffset), Th.rotation);
+    }
+
+    /// <summary>Moves the held item into the right hand.</summary>
+    public void RightHandGrip()
+    {
+        if (pickedUp == null) return;
+        pickupable p = pickedUp;
+        pickedUp = null;
+        p.pickedUp = false;
+        p.inRightHand = true;
+        p.transform.SetParent(RightHand, true);
+        inHandP = p;
+    }
+
+    /// <summary>Puts p on the body.</summary>
+    public void Wear(pickupable p)
+    {
+        if (p == null) return;
+        if (pickedUp == p) { pickedUp = null; p.pickedUp = false; }
+        if (inHandP == p) { inHandP = null; p.inRightHand = false; }
+        Hold(p, BodyRot);
+        p.transform.localPosition = Vector3.zero;
+        p.weared = true;
+        if (p.tosave != null && p.tosave.wear != null && p.tosave.wear.player <= 0) p.tosave.wear.player = 1;
+    }
+
+    /// <summary>Sits down on s and rides along with it.</summary>
+    public void GetIn(seatscript s)
+    {
+        if (s == null) return;
+        seat = s;
+        Bsitting = true;
+        transform.SetParent(s.transform, false);
+        transform.localPosition = Vector3.zero;
+        transform.localRotation = Quaternion.identity;
+    }
+
+    void GetOut()
+    {
+        if (!Bsitting) return;
+        transform.SetParent(null, true);
+        Bsitting = false;
+        seat = null;
+    }
+
+    public void Teleport(Vector3 pos)
+    {
+        GetOut();
+        transform.position = pos;
+    }
+
+    /// <summary>Teleports and turns the body to the yaw of euler.</summary>
+    public void Teleport(Vector3 pos, Vector3 euler)
+    {
+        Teleport(pos);
+        BodyRot.eulerAngles = new Vector3(0f, euler.y, 0f);
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>Key bindings: game actions read through a binding table.</summary>
+public class inputscript : MonoBehaviour
+{
+    public static inputscript i;
+    public enum IN { screenshot3D }
+    /// <summary>Key bound to each IN, by (int)IN.</summary>
+    public KeyCode[] keys = { KeyCode.F11 };
+
+    void Awake() { i = this; }
+
+    /// <summary>True the frame the key bound to k goes down.</summary>
+    public bool GetKeyDown(IN k) => (int)k < keys.Length && Input.GetKeyDown(keys[(int)k]);
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>Developer settings and the registry of developer markers.</summary>
+public class kaposztaleves : MonoBehaviour
+{
+    public static kaposztaleves s;
+    public devSettings settings = new devSettings();
+    public List<developerBaconScript> devBacons = new List<developerBaconScript>();
+
+    [Serializable]
+    public class devSettings
+    {
+        /// <summary>Developer overlay and markers on.</summary>
+        public bool bacon;
+    }
+
+    void Awake() { s = this; }
+}

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Scene hub: the player, the global origin (visszarakva), shared settings and registries, static
+/// coordinate and geometry helpers, and the scene start (save read, map start, save applied).
+/// </summary>
+public class mainscript : MonoBehaviour
+{
+    public static mainscript s;
+    public fpscontroller player;
+    /// <summary>Scene position of the global origin; global = scene - visszarakva.</summary>
+    public Vector3d visszarakva;
+    public bool sleeping, died, crsrLocked;
+    /// <summary>Time.time at the end of the last sleep.</summary>
+    public float sleepEndTime;
+    /// <summary>Current save thumbnail.</summary>
+    public Texture2D menuBackGroundSaveSprite;
+    public int StartCar, currentCar;
+    public sandStormSpawnScript sandStormSpawn;
+    /// <summary>Interior trigger volumes (trigger colliders tagged interiorTag); wind skips bodies inside.</summary>
+    public List<Collider> interiorCols = new List<Collider>();
+    public string interiorTag = "Interior";
+    /// <summary>Particle simulation space kept at the global origin.</summary>
+    public Transform TCustomSpaceMain;
+    public float craftSmoothMaxTime = 0.5f, unCraftSmoothMaxTime = 0.5f, craftSmoothPosSpeed = 10, craftSmoothRotSpeed = 10;
+    public float repairValueIncrease = 1;
+    public Color bgcolor = new Color(0.75f, 0.65f, 0.5f, 1);
+    public List<camscript> Cams = new List<camscript>();
+    /// <summary>Label colour per developerBaconScript.baconType (building, tower).</summary>
+    public Color[] devBaconTextColors = { new Color(1, 0.8f, 0.2f, 1), new Color(0.3f, 0.8f, 1, 1) };
+    /// <summary>Hit particle systems by (int)particle.</summary>
+    public ParticleSystem[] particles = new ParticleSystem[0];
+    /// <summary>Melee hit clips by (int)soundHitType.</summary>
+    public soundMainScript.audioClipClass[] meleeHitSounds = new soundMainScript.audioClipClass[0];
+    public menuhandler menu;
+    public bool vr;
+    public static float[] hitVolume = { 1, 0.8f, 1, 0.7f, 0.9f, 1 };
+    public static int[] AudioPriorities = { 0, 32, 64, 96, 128, 160, 192, 128 };
+
+    public enum holiday { none, christmas, halloween, newyear }
+    public enum soundHitType { sand, glass, blood, plant, wood, metal }
+    public enum particle { sand, blood, plant, wood, spark }
+    public enum fluidenum { water, gasoline, diesel, oil, urine }
+    public enum ammoType { bb, bullet, shell }
+
+    /// <summary>An amount of one fluid.</summary>
+    [Serializable]
+    public class fluid
+    {
+        public fluidenum type;
+        public float amount;
+        public fluid(fluidenum _type, float _amount) { type = _type; amount = _amount; }
+    }
+
+    [Serializable]
+    public class partstuff { }
+
+    /// <summary>Snapshot of a body's settings, to re-create it after the part is unmounted.</summary>
+    public class RBStore
+    {
+        public float mass, drag, angularDrag;
+        public bool useGravity, isKinematic;
+        public RigidbodyInterpolation interpolation;
+        public CollisionDetectionMode collisionDetectionMode;
+        public RigidbodyConstraints constraints;
+        public RBStore(Rigidbody rb)
+        {
+            mass = rb.mass; drag = rb.drag; angularDrag = rb.angularDrag; useGravity = rb.useGravity;
+            isKinematic = rb.isKinematic; interpolation = rb.interpolation; collisionDetectionMode = rb.collisionDetectionMode; constraints = rb.constraints;
+        }
+        public Rigidbody AddRB(GameObject g)
+        {
+            Rigidbody rb = g.GetComponent<Rigidbody>();
+            if (rb == null) rb = g.AddComponent<Rigidbody>();
+            rb.mass = mass; rb.drag = drag; rb.angularDrag = angularDrag; rb.useGravity = useGravity;
+            rb.isKinematic = isKinematic; rb.interpolation = interpolation; rb.collisionDetectionMode = collisionDetectionMode; rb.constraints = constraints;
+            return rb;
+        }
+    }
+
+    void Awake()
+    {
+        s = this;
+        if (TCustomSpaceMain == null) TCustomSpaceMain = new GameObject("TCustomSpaceMain").transform;
+        if (menuBackGroundSaveSprite == null) menuBackGroundSaveSprite = new Texture2D(256, 144);
+    }
+
+    /// <summary>Scene start: reset item registry, read a requested save, start the map, apply the save.</summary>
+    void Start()
+    {
+        if (menu == null) menu = menuhandler.s;
+        var d = DataFromMenuScript.s;
+        var sd = savedatascript.s;
+        sd.FStart();
+        bool load = d.load && !string.IsNullOrEmpty(d.savefilename);
+        if (load)
+        {
+            if (sd.saveScreen != null) sd.saveScreen.ReadSave(d.savefilename);
+            else { sd.data = pathscript.LoadFile(d.savefilename) as savedata; if (sd.data != null) sd.FixLoadStuff(); }
+            load = sd.data != null;
+            if (!load) sd.data = new savedata();
+            else
+            {
+                d.seed = sd.data.properties.seed;
+                d.newgame = false;
+            }
+            d.load = false;
+        }
+        var map = menuhandler.s.currentMainMap;
+        if (map != null)
+        {
+            if (load && sd.data.properties.map != null) map.mapClass = sd.data.properties.map;
+            if (!map.started) map.FStart(d.seed, d.newgame);
+        }
+        if (load) sd.SetDataFromSave();
+    }
+
+    void Update()
+    {
+        TCustomSpaceMain.position = (Vector3)visszarakva;
+        crsrLocked = player != null && !(menu != null && menu.Menu != null && menu.Menu.activeSelf);
+    }
+
+    /// <summary>Current day time (hours).</summary>
+    public float GetCurrentT() => napszakvaltakozas.s != null ? napszakvaltakozas.s.t : 0;
+
+    /// <summary>Re-collects the interior trigger volumes.</summary>
+    public void UpdInteriorTriggers()
+    {
+        interiorCols = FindObjectsOfType<Collider>().Where(c => c.isTrigger && c.CompareTag(interiorTag)).ToList();
+    }
+
+    /// <summary>Re-applies the settings to the cameras and displays.</summary>
+    public void SettingsRefreshed()
+    {
+        foreach (var c in FindObjectsOfType<camscript>()) if (!Cams.Contains(c)) Cams.Add(c);
+        foreach (var c in Cams) if (c != null) c.FUpd();
+        if (settingsscript.s == null) return;
+        RenderSettings.fog = settingsscript.s.S.BFog;
+        if (displaySelectMain.s != null) displaySelectMain.s.UpdDisplays(settingsscript.s.S);
+    }
+
+    /// <summary>Renders the mirror cameras (camscript.mirror) as seen from the eye: each camera goes to the eye's reflection in its mirror plane (the parent's forward is the normal).</summary>
+    public void MirrorsUpdate(Vector3 eyePos, Camera cam)
+    {
+        foreach (var m in Cams)
+        {
+            if (m == null || !m.mirror || m.cam == null) continue;
+            Transform plane = m.transform.parent != null ? m.transform.parent : m.transform;
+            Vector3 n = plane.forward;
+            m.transform.position = eyePos - 2 * Vector3.Dot(eyePos - plane.position, n) * n;
+            m.transform.rotation = Quaternion.LookRotation(plane.position - m.transform.position, plane.up);
+            m.cam.fieldOfView = cam.fieldOfView;
+            m.cam.Render();
+        }
+    }
+
+    /// <summary>Emits count particles of that kind at pos towards dir.</summary>
+    public void Particle(particle type, Vector3 pos, Vector3 dir, int count)
+    {
+        if ((int)type >= particles.Length || particles[(int)type] == null || count <= 0) return;
+        var p = particles[(int)type];
+        p.transform.position = pos;
+        if (dir.sqrMagnitude > 0) p.transform.rotation = Quaternion.LookRotation(dir);
+        p.Emit(count);
+    }
+
+    public static Vector3 UnityPosFromGlobal(Vector3d g) => (Vector3)(g + s.visszarakva);
+    public static Vector3d GlobalFromUnityPos(Vector3 u) => (Vector3d)u - s.visszarakva;
+
+    /// <summary>Centre of the size x size chunk holding pos (y = 0).</summary>
+    public static Vector3d GetChunkPos(Vector3d pos, float size) => new Vector3d(Math.Floor(pos.x / size + 0.5) * size, 0, Math.Floor(pos.z / size + 0.5) * size);
+    /// <summary>That chunk moved dx chunks in x and dz in z.</summary>
+    public static Vector3d GetChunkPos(Vector3d pos, int dx, int dz, float size) => GetChunkPos(pos, size) + new Vector3d(dx * (double)size, 0, dz * (double)size);
+    /// <summary>As above for a scene position.</summary>
+    public static Vector3d GetChunkPos(Vector3 upos, int dx, int dz, float size) => GetChunkPos(GlobalFromUnityPos(upos), dx, dz, size);
+
+    /// <summary>Each component rounded to the nearest multiple of size.</summary>
+    public static Vector3d Snap(Vector3d v, float size) => new Vector3d(Math.Floor(v.x / size + 0.5) * size, Math.Floor(v.y / size + 0.5) * size, Math.Floor(v.z / size + 0.5) * size);
+
+    /// <summary>Sine ease 0..1 -> 0..1.</summary>
+    public static double Sine01FromLinear01(double t) => Mathd.InverseLerp(-1, 1, Math.Sin(Mathd.Lerp(-Math.PI / 2, Math.PI / 2, t)));
+
+    public static Vector3d Center(Vector3d[] corners)
+    {
+        Vector3d c = Vector3d.zero;
+        foreach (var v in corners) c += v;
+        return corners.Length > 0 ? c * (1.0 / corners.Length) : c;
+    }
+
+    /// <summary>Corners sorted around their centre in XZ, so a quad in any vertex order gives its outline.</summary>
+    static Vector3d[] Outline(Vector3d[] corners)
+    {
+        Vector3d c = Center(corners);
+        return corners.OrderBy(v => Math.Atan2(v.z - c.z, v.x - c.x)).ToArray();
+    }
+
+    /// <summary>p inside the quad, in XZ.</summary>
+    public static bool IsPointInRectangle(Vector3d p, Vector3d[] corners)
+    {
+        var o = Outline(corners);
+        bool inside = false;
+        for (int i = 0, j = o.Length - 1; i < o.Length; j = i++)
+            if ((o[i].z > p.z) != (o[j].z > p.z) && p.x < (o[j].x - o[i].x) * (p.z - o[i].z) / (o[j].z - o[i].z) + o[i].x) inside = !inside;
+        return inside;
+    }
+
+    /// <summary>Nearest point on the quad outline in XZ; y interpolated along that edge.</summary>
+    public static Vector3d ClosestNoY(Vector3d p, Vector3d[] corners)
+    {
+        var o = Outline(corners);
+        Vector3d best = p;
+        double bd = double.MaxValue;
+        for (int i = 0; i < o.Length; i++)
+        {
+            Vector3d a = o[i], e = o[(i + 1) % o.Length] - a;
+            double l = e.x * e.x + e.z * e.z;
+            double t = l > 0 ? Math.Clamp(((p.x - a.x) * e.x + (p.z - a.z) * e.z) / l, 0, 1) : 0;
+            Vector3d q = a + e * t;
+            double d = (q.x - p.x) * (q.x - p.x) + (q.z - p.z) * (q.z - p.z);
+            if (d < bd) { bd = d; best = q; }
+        }
+        return best;
+    }
+
+    /// <summary>Vertices sharing a triangle with v.</summary>
+    public static List<int> GetConnectedVertices(int[] tris, int v)
+    {
+        var r = new List<int>();
+        for (int i = 0; i + 2 < tris.Length; i += 3)
+            if (tris[i] == v || tris[i + 1] == v || tris[i + 2] == v)
+                for (int k = 0; k < 3; k++)
+                    if (tris[i + k] != v && !r.Contains(tris[i + k])) r.Add(tris[i + k]);
+        return r;
+    }
+
+    /// <summary>Today falls in the holiday's date range.</summary>
+    public static bool CheckHoliday(holiday h)
+    {
+        DateTime n = DateTime.Now;
+        switch (h)
+        {
+            case holiday.christmas: return n.Month == 12 && n.Day >= 20 && n.Day <= 26;
+            case holiday.halloween: return (n.Month == 10 && n.Day >= 25) || (n.Month == 11 && n.Day == 1);
+            case holiday.newyear: return (n.Month == 12 && n.Day == 31) || (n.Month == 1 && n.Day == 1);
+        }
+        return false;
+    }
+
+    public static bool IsVR() => s != null && s.vr;
+
+    /// <summary>Adds a body with the user's interpolation setting.</summary>
+    public static Rigidbody AddRB(GameObject g)
+    {
+        Rigidbody rb = g.AddComponent<Rigidbody>();
+        rb.interpolation = RBI();
+        return rb;
+    }
+
+    public static void RemoveRB(Rigidbody rb) { if (rb != null) Destroy(rb); }
+
+    public static RigidbodyInterpolation RBI() => settingsscript.s == null || settingsscript.s.S.BInterpolation ? RigidbodyInterpolation.Interpolate : RigidbodyInterpolation.None;
+
+    /// <summary>One-shot positional sound: a temporary AudioSource removed after the clip.</summary>
+    public static void PlayClipAtPoint(AudioClip clip, Vector3 pos, float volume, int priority)
+    {
+        if (clip == null) return;
+        var g = new GameObject("One shot audio");
+        g.transform.position = pos;
+        var a = g.AddComponent<AudioSource>();
+        a.clip = clip; a.volume = volume; a.priority = priority; a.spatialBlend = 1;
+        a.Play();
+        Destroy(g, clip.length);
+    }
+
+    const string kName = "lastSaveName", kPath = "lastSavePath", kVersion = "lastSaveVersion";
+    public static string GetLastSaveName() => PlayerPrefs.GetString(kName, "");
+    public static void SetLastSaveName(string n) { PlayerPrefs.SetString(kName, n); PlayerPrefs.Save(); }
+    public static string GetLastSavePath() => PlayerPrefs.GetString(kPath, "");
+    public static string GetLastSaveVersion() => PlayerPrefs.GetString(kVersion, "");
+    public static void SetLastSavePath(string path, string version)
+    {
+        PlayerPrefs.SetString(kPath, path); PlayerPrefs.SetString(kVersion, version); PlayerPrefs.Save();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>Marks a remote (network) player; melee hits on it go through syncScript.SendDmgPlayer.</summary>
+public class mpplayerscript : MonoBehaviour
+{
+}

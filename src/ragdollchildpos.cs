@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Ragdoll pose: the local position and euler rotation of every child bone (all descendants in
+/// hierarchy order unless childs is set), saved and restored.
+/// </summary>
+public class ragdollchildpos : MonoBehaviour
+{
+    public Transform[] childs;
+    public Vector3[] poss, rots;
+
+    void Collect()
+    {
+        if (childs != null && childs.Length > 0)
+        {
+            return;
+        }
+        List<Transform> l = new List<Transform>();
+        AddChildren(transform, l);
+        childs = l.ToArray();
+    }
+
+    static void AddChildren(Transform t, List<Transform> l)
+    {
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform c = t.GetChild(i);
+            l.Add(c);
+            AddChildren(c, l);
+        }
+    }
+
+    /// <summary>Fills poss and rots from the bones.</summary>
+    public void SaveData()
+    {
+        Collect();
+        poss = new Vector3[childs.Length];
+        rots = new Vector3[childs.Length];
+        for (int i = 0; i < childs.Length; i++)
+        {
+            poss[i] = childs[i].localPosition;
+            rots[i] = childs[i].localEulerAngles;
+        }
+    }
+
+    /// <summary>Takes a saved pose (null leaves the current one).</summary>
+    public void LoadData(posRotd[] data)
+    {
+        if (data == null)
+        {
+            return;
+        }
+        poss = new Vector3[data.Length];
+        rots = new Vector3[data.Length];
+        for (int i = 0; i < data.Length; i++)
+        {
+            poss[i] = (Vector3)data[i].pos;
+            rots[i] = data[i].rot.Load();
+        }
+    }
+
+    /// <summary>Puts the bones into the pose held in poss/rots.</summary>
+    public void UpdPos()
+    {
+        Collect();
+        for (int i = 0; i < childs.Length && i < poss.Length && i < rots.Length; i++)
+        {
+            childs[i].localPosition = poss[i];
+            childs[i].localRotation = Quaternion.Euler(rots[i]);
+        }
+    }
+}

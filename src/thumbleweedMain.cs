@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>Tumbleweeds rolling downwind around the player; ones that leave the radius respawn upwind.</summary>
+public class thumbleweedMain : MonoBehaviour
+{
+    public int index;
+    public GameObject prefab;
+    public int count = 5;
+    public float radius = 60, speed = 4;
+    public Vector3 windDir = Vector3.right;
+    public List<Transform> weeds = new List<Transform>();
+
+    /// <summary>Per-frame tick (called by the map).</summary>
+    public void Upd()
+    {
+        if (prefab == null || mainscript.s.player == null) return;
+        Vector3 p = mainscript.s.player.transform.position, w = windDir.normalized;
+        weeds.RemoveAll(t => t == null);
+        while (weeds.Count < count) weeds.Add(Instantiate(prefab, Spawn(p, w), Quaternion.identity).transform);
+        foreach (var t in weeds)
+        {
+            t.position += w * speed * Time.deltaTime;
+            t.Rotate(Vector3.Cross(Vector3.up, w), speed * 60 * Time.deltaTime, Space.World);
+            Vector3 d = t.position - p;
+            d.y = 0;
+            if (d.magnitude > radius) t.position = Spawn(p, w);
+        }
+    }
+
+    Vector3 Spawn(Vector3 p, Vector3 w)
+    {
+        Vector3 side = Vector3.Cross(Vector3.up, w) * Random.Range(-radius, radius) * 0.7f;
+        Vector3 q = p - w * radius * 0.9f + side;
+        q.y = (float)(terrainGenSettings.GetFirstHeight(mainscript.GlobalFromUnityPos(q)) + mainscript.s.visszarakva.y) + 0.5f;
+        return q;
+    }
+}

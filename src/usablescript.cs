@@ -1,0 +1,79 @@
+using UnityEngine;
+
+/// <summary>
+/// A knob, lever or slider: rotation (xRot, yRot), slide value and, when turnable, a
+/// discrete turn state; the state is applied to the transform from its start pose.
+/// </summary>
+public class usablescript : MonoBehaviour
+{
+    public float xRot, yRot, slideValue, tunedFloat, tempTunedFloat;
+    public int currentTurnState;
+    public bool turnable;
+    /// <summary>yRot of each turn state.</summary>
+    public float[] turnStateAngles;
+    /// <summary>Local direction and length of a full slide.</summary>
+    public Vector3 slideAxis = Vector3.forward;
+    public int poigenid, id;
+    public Vector3d posID;
+    public bool setidpoi;
+    public float lastSync;
+    Vector3 startPos, startEuler;
+    bool hasStart;
+
+    void Awake()
+    {
+        Init();
+    }
+
+    void Init()
+    {
+        if (hasStart) return;
+        hasStart = true;
+        startPos = transform.localPosition;
+        startEuler = transform.localEulerAngles;
+    }
+
+    /// <summary>Applies a loaded state.</summary>
+    public void Refresh(float slide, float xRot, float yRot, int turnState)
+    {
+        slideValue = slide;
+        this.xRot = xRot;
+        this.yRot = yRot;
+        currentTurnState = turnState;
+        if (turnable) UpdTurnState(false);
+        else Apply();
+    }
+
+    /// <summary>Turns to the current turn state.</summary>
+    public void UpdTurnState(bool _sync)
+    {
+        if (turnStateAngles != null && turnStateAngles.Length > 0)
+        {
+            currentTurnState = Mathf.Clamp(currentTurnState, 0, turnStateAngles.Length - 1);
+            yRot = turnStateAngles[currentTurnState];
+        }
+        Apply();
+        if (_sync) SyncMulti(false);
+    }
+
+    void Apply()
+    {
+        Init();
+        transform.localEulerAngles = startEuler + new Vector3(xRot, yRot, 0f);
+        transform.localPosition = startPos + slideAxis * slideValue;
+    }
+
+    public void SetID(int _poigenid, Vector3d _posID, int _index)
+    {
+        poigenid = _poigenid;
+        posID = _posID;
+        id = _index;
+        setidpoi = true;
+    }
+
+    /// <summary>Marks the state as sent to the other players (single player: only the time).</summary>
+    public void SyncMulti(bool _all)
+    {
+        lastSync = Time.time;
+    }
+}

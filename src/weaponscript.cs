@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// Firearm: FRValue is how far the barrel is broken open (0 closed .. 1 open), hasMag whether a
+/// magazine is in; bbgun and revolver are its optional parts.
+/// </summary>
+public class weaponscript : MonoBehaviour
+{
+    public bbgunscript bbgun;
+    public revolverScript revolver;
+    public float FRValue;
+    public bool hasMag;
+    public Transform barrel;
+    public Vector3 closedRot, openRot;
+    public GameObject mag;
+
+    void Awake()
+    {
+        if (bbgun == null)
+        {
+            bbgun = GetComponentInChildren<bbgunscript>();
+        }
+        if (revolver == null)
+        {
+            revolver = GetComponentInChildren<revolverScript>();
+        }
+    }
+
+    /// <summary>Barrel break: sets FRValue to value and poses the barrel at shown (both 0..1).</summary>
+    public void Csoletores(float value, float shown)
+    {
+        FRValue = Mathf.Clamp01(value);
+        if (barrel != null)
+        {
+            barrel.localRotation = Quaternion.Lerp(Quaternion.Euler(closedRot), Quaternion.Euler(openRot), Mathf.Clamp01(shown));
+        }
+    }
+
+    /// <summary>Shows the magazine per hasMag; with _all also re-poses the barrel.</summary>
+    public void Refresh(bool _all)
+    {
+        if (mag != null)
+        {
+            mag.SetActive(hasMag);
+        }
+        if (_all)
+        {
+            Csoletores(FRValue, FRValue);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for the Unity engine: UnityEvent and UnityAction (UnityEngine.Events).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    /// <summary>Listener list called in order by Invoke.</summary>
+    [Serializable]
+    public class UnityEvent
+    {
+        [NonSerialized] List<UnityAction> m_calls = new List<UnityAction>();
+        List<UnityAction> Calls => m_calls ??= new List<UnityAction>();
+        public void AddListener(UnityAction call) => Calls.Add(call);
+        public void RemoveListener(UnityAction call) => Calls.Remove(call);
+        public void RemoveAllListeners() => Calls.Clear();
+        public void Invoke() { foreach (var c in Calls.ToArray()) c(); }
+    }
+
+    /// <summary>Listener list taking one argument.</summary>
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        [NonSerialized] List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
+        List<UnityAction<T0>> Calls => m_calls ??= new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => Calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
+        public void RemoveAllListeners() => Calls.Clear();
+        public void Invoke(T0 arg0) { foreach (var c in Calls.ToArray()) c(arg0); }
+    }
+}

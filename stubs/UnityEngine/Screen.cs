@@ -1,0 +1,62 @@
+// Stand-in for the Unity engine: one 1920x1080 60 Hz monitor (Screen, Display, Resolution, Cursor).
+using System;
+
+namespace UnityEngine
+{
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public enum CursorLockMode { None, Locked, Confined }
+
+    /// <summary>Width, height and refresh rate of a screen mode.</summary>
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+        public RefreshRate refreshRateRatio { get => new RefreshRate { numerator = (uint)refreshRate, denominator = 1 }; set => refreshRate = (int)Math.Round(value.value); }
+        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+    }
+    public struct RefreshRate
+    {
+        public uint numerator, denominator;
+        public double value => denominator == 0 ? 0 : (double)numerator / denominator;
+    }
+
+    /// <summary>The game window; SetResolution changes width/height/mode.</summary>
+    public static class Screen
+    {
+        static readonly Resolution s_monitor = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static Resolution currentResolution => s_monitor;
+        public static Resolution[] resolutions => new[]
+        {
+            new Resolution { width = 1280, height = 720, refreshRate = 60 },
+            new Resolution { width = 1600, height = 900, refreshRate = 60 },
+            s_monitor,
+        };
+        public static void SetResolution(int width, int height, FullScreenMode mode, int preferredRefreshRate = 0) { Screen.width = width; Screen.height = height; fullScreenMode = mode; }
+        internal static void Reset() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.FullScreenWindow; }
+    }
+
+    /// <summary>A monitor; there is exactly one.</summary>
+    public class Display
+    {
+        public static Display[] displays { get; } = { new Display() };
+        public bool active { get; private set; } = true;
+        public int systemWidth => 1920;
+        public int systemHeight => 1080;
+        public int renderingWidth => Screen.width;
+        public int renderingHeight => Screen.height;
+        public void Activate() => active = true;
+        public void Activate(int width, int height, int refreshRate) => active = true;
+    }
+
+    /// <summary>Cursor lock and visibility (held only).</summary>
+    public static class Cursor
+    {
+        public static CursorLockMode lockState { get; set; }
+        public static bool visible { get; set; } = true;
+        internal static void Reset() { lockState = CursorLockMode.None; visible = true; }
+    }
+}

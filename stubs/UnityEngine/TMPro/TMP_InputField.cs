@@ -1,0 +1,32 @@
+// Stand-in for the Unity engine: TextMeshPro's input field.
+using System;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    /// <summary>Editable text; setting text notifies onValueChanged, ending the edit notifies onEndEdit.</summary>
+    public class TMP_InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public int characterLimit { get; set; }
+        public bool isFocused { get; private set; }
+        string m_text = "";
+
+        public string text
+        {
+            get => m_text;
+            set { string v = Limit(value); if (v == m_text) return; m_text = v; onValueChanged.Invoke(v); }
+        }
+        public void SetTextWithoutNotify(string value) => m_text = Limit(value);
+        string Limit(string v) { v ??= ""; return characterLimit > 0 && v.Length > characterLimit ? v.Substring(0, characterLimit) : v; }
+
+        /// <summary>Focus the field (the player starts typing).</summary>
+        public void ActivateInputField() => isFocused = true;
+        /// <summary>Leave the field: ends the edit.</summary>
+        public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(m_text); }
+    }
+}
