@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>The host: builds the game scene for a seed, runs the engine loop, prints what the world holds.</summary>
-public static class Program
+public static partial class Program
 {
     public static int Main(string[] args)
     {
@@ -36,9 +36,8 @@ public static class Program
         }
         var roads = UnityEngine.Object.FindObjectsOfType<roadscript>();
         foreach (var r in roads) digest += r.transform.position.y;
-        Console.WriteLine($"road pieces: {roads.Length}, main-road chunks: {map.roadGens[0].chunks.Count}");
+        Console.WriteLine($"road pieces: {roads.Length}, road chunks with dots: {map.roadGens[0].chunks.Count}");
         foreach (var r in roads.Take(3)) Console.WriteLine($"  road piece at {P(r.transform.position)}");
-        foreach (var r in roads.Take(3)) { var b = r.meshCollider.sharedMesh.bounds; Console.WriteLine($"  DEBUG baked {b.size} verts {r.meshCollider.sharedMesh.vertexCount} last {r.meshCollider.sharedMesh.vertices[21]} bone9 {r.bones[9].position}"); }
         var ropes = UnityEngine.Object.FindObjectsOfType<ropeScript>();
         var poles = ropes.Count(r => r.GetComponentInParent<roadscript>() != null);
         Console.WriteLine($"power poles: {poles}, wires connected: {ropes.Count(r => r.connected != null)} of {ropes.Length}");

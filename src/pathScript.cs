@@ -10,7 +10,7 @@ public class pathscript : MonoBehaviour
     // Token: 0x06000C2C RID: 3116 Offset: 0x000828D0 VA: 0x000828D0
     public static string path()
     {
-        return Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/TheLongDrive";
+        return Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create) + "/TheLongDrive";
     }
 
     // Token: 0x06000C2D RID: 3117 Offset: 0x000828E8 VA: 0x000828E8
