@@ -233,7 +233,7 @@ public class tapeMeasureScript : MonoBehaviour
                         // away from Target.
                         rb.MovePosition(rb.position+((Target.position+(start.position-Target.position).normalized*length)-objTransform.position));
                         // Only outward velocity is cut; velocity toward the target stays.
-                        if (Vector3.Dot(rb.velocity, (Target.position-start.position).normalized)>0)
+                        if (Vector3.Dot(rb.velocity, (Target.position-start.position).normalized)<0)
                         {
                             rb.velocity=Vector3.ProjectOnPlane(rb.velocity, Target.position-start.position);
                         }
@@ -749,8 +749,9 @@ public class tapeMeasureScript : MonoBehaviour
 
         lmb=false;
         reload=false;
-        // Default aim 10000 units ahead, used as the free target next frame.
-        target=mainscript.GlobalFromUnityPos(start.position+start.forward*10000f);
+        // Default aim 10000 units ahead, used as the free target next frame; while stuck target
+        // keeps the hook point, where CheckTarget rebuilds Target.
+        if (!stick) target=mainscript.GlobalFromUnityPos(start.position+start.forward*10000f);
 
         if (tapeMoveSource!=null)
         {

@@ -245,8 +245,8 @@ public class objSlideOnColliderScript : MonoBehaviour
                 {
                     rot = modelDefPos.rotation;
                 }
-                // Position always returns to the equip point; only rotation depends on equipped.
-                model.position = Vector3.Lerp(model.position, modelEquipPos.position, posLerp * Time.deltaTime);
+                // Held: back to the equip point; otherwise to the default (rest) point.
+                model.position = Vector3.Lerp(model.position, (equipped ? modelEquipPos : modelDefPos).position, posLerp * Time.deltaTime);
                 model.rotation = Quaternion.Slerp(model.rotation, rot, rotLerp * Time.deltaTime);
             }
         }
