@@ -22,7 +22,7 @@ public class door_move : MonoBehaviour
 	private void FixedUpdate()
 	{
 		isMoving = false;
-		if (input != state)
+		if (Mathf.InverseLerp(-1f, 1f, input) != state)
 		{
 			Move(Time.fixedDeltaTime);
 		}

@@ -382,6 +382,9 @@ public class partslotscript : MonoBehaviour
             if (fixDt)
             {
                 _part.T.position = T.position + VfixDt;
+            }
+            if (fixDtR)
+            {
                 _part.T.eulerAngles = VfixDtR;
             }
             if (_part.T != _part.transform)

@@ -1138,14 +1138,13 @@ public class scaleDestroyScript : MonoBehaviour
         }
         if (Time.time > startTime + delayLength)
         {
-            // Scale is kept at or above 0.001 rather than reaching zero. MoveTowards shrinks it by
-            // 1 per second, so it bottoms out after about 1 s, often before the destroy time.
+            // Scale is kept at or above 0.001 rather than reaching zero; it shrinks from 1 over scaleLength.
             if (scale < 0.001f)
             {
                 scale = 0.001f;
             }
             base.transform.localScale = Vector3.one * scale;
-            scale = Mathf.MoveTowards(scale, 0f, Time.deltaTime);
+            scale = Mathf.MoveTowards(scale, 0f, Time.deltaTime / scaleLength);
         }
     }
 
