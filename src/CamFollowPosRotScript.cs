@@ -26,8 +26,8 @@ public class CamFollowPosRotScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Copies position and/or rotation from pos, falling back to posrot when pos is unset; rotation
-    /// also comes from pos, not rot. With neither source set, nothing moves.
+    /// Copies position from pos and rotation from rot, each falling back to posrot when unset.
+    /// With neither source set, nothing moves.
     /// </summary>
     public void Upd()
     {
@@ -40,8 +40,8 @@ public class CamFollowPosRotScript : MonoBehaviour
         }
         if (brot)
         {
-            if (pos != null)
-                transform.rotation = pos.rotation;
+            if (rot != null)
+                transform.rotation = rot.rotation;
             else if (posrot != null)
                 transform.rotation = posrot.rotation;
         }

@@ -22,12 +22,12 @@ namespace ls
         /// <summary>The word in the current language; the member name when the file lacks it.</summary>
         public static string g(w word)
         {
-            if (words == null) Load(language);
+            if (words == null) Load(language, false);
             return words.TryGetValue(word.ToString(), out string t) ? t : word.ToString();
         }
 
-        /// <summary>Reads a language file and relabels the registered dropdowns.</summary>
-        public static void Load(string _language)
+        /// <summary>Reads a language file and relabels the registered dropdowns (not on the first lookup, which may come from a dropdown's own relabel).</summary>
+        public static void Load(string _language, bool relabel = true)
         {
             language = _language;
             words = new Dictionary<string, string>();
@@ -38,7 +38,7 @@ namespace ls
                     int i = line.IndexOf('=');
                     if (i > 0) words[line.Substring(0, i).Trim()] = line.Substring(i + 1).Replace("\\n", "\n");
                 }
-            foreach (var d in dropdowns.ToArray()) if (d != null) d.Upd();
+            if (relabel) foreach (var d in dropdowns.ToArray()) if (d != null) d.Upd();
         }
     }
 }

@@ -36,14 +36,16 @@ namespace UnityEngine
             s_monitor,
         };
         public static void SetResolution(int width, int height, FullScreenMode mode, int preferredRefreshRate = 0) { Screen.width = width; Screen.height = height; fullScreenMode = mode; }
-        internal static void Reset() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.FullScreenWindow; }
+        internal static void Reset() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.FullScreenWindow; Display.Reset(); }
     }
 
-    /// <summary>A monitor; there is exactly one.</summary>
+    /// <summary>A monitor; there is one unless the host plugs in more (extra ones start inactive, as the engine's do).</summary>
     public class Display
     {
-        public static Display[] displays { get; } = { new Display() };
-        public bool active { get; private set; } = true;
+        public static Display[] displays = { new Display(true) };
+        public Display(bool main = false) { active = main; }
+        internal static void Reset() => displays = new[] { new Display(true) };
+        public bool active { get; private set; }
         public int systemWidth => 1920;
         public int systemHeight => 1080;
         public int renderingWidth => Screen.width;
