@@ -16,5 +16,15 @@ public class kaposztaleves : MonoBehaviour
         public bool bacon;
     }
 
+    bool shownBacon;
+
     void Awake() { s = this; }
+
+    /// <summary>Shows or hides the registered markers when the bacon setting changes.</summary>
+    void Update()
+    {
+        if (settings.bacon == shownBacon) return;
+        shownBacon = settings.bacon;
+        foreach (var b in devBacons) if (b != null) b.Show(shownBacon);
+    }
 }

@@ -19,12 +19,13 @@ public class newNewRandomMapGenRegi : MonoBehaviour {
     public float controlDist;
     public int genDist2;
     void InitNewThreads () {
-        TH1 = new Thread (MasikMag);
+        TH1 = new Thread (MasikMag) { IsBackground = true };
         TH1.Start ();
     }
     void Start () {
         InitNewThreads ();
     }
+    void OnDestroy () { TH1 = null; }
     void Update () {
         if (mag2disable) {
             int debugi = 0;
@@ -89,9 +90,9 @@ public class newNewRandomMapGenRegi : MonoBehaviour {
        return van;
     }
     public void MasikMag() {
-        // The worker thread spins without sleeping and shares the lists with Update with no
-        // locking. The mag2disable flag is the only handoff between them.
-        while (true) {
+        // The worker thread spins without sleeping until the component is destroyed, and shares
+        // the lists with Update with no locking. The mag2disable flag is the only handoff between them.
+        while (TH1 != null) {
         
         if (!mag2disable) {
             // Snaps the player to the grid. With gridSize 100 and x 149, this gives 100.

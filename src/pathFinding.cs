@@ -122,7 +122,7 @@ public class pathFinding : MonoBehaviour
         nodes[startNode].tip = nodeType.start;
         nodes[startNode].endDist = 3.4028234663852886E+38;
         nodes[startNode].startDist = 0.0;
-        nodes[endNode].tip = nodeType.start;
+        nodes[endNode].tip = nodeType.end;
         nodes[endNode].endDist = 0.0;
         nodes[endNode].startDist = 3.4028234663852886E+38;
         UpdNode(startNode);

@@ -8,7 +8,7 @@ namespace UnityEngine
     /// <summary>A polyline: points, widths and colours read back as set.</summary>
     public class LineRenderer : Renderer
     {
-        Vector3[] m_positions = new Vector3[0];
+        Vector3[] m_positions = { Vector3.zero, new Vector3(0, 0, 1) };
         Gradient m_gradient = new Gradient();
         public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
