@@ -168,6 +168,7 @@ public class sandstormscript : MonoBehaviour
 
 
         particleSpace.position = this.transform.position;
+        lastPos = mainscript.s.player.transform.position;
 
 
         bmm.customSimulationSpace = particleSpace;

@@ -126,7 +126,11 @@ namespace UnityEngine
             if (sharedMesh == null) return false;
             var ab = Geo.Aabb(WorldBox());
             if ((ab.Closest(p) - p).sqrMagnitude > r * r) return false;
-            return base.OverlapsSphere(p, r);
+            if (convex) return base.OverlapsSphere(p, r);
+            var f = new Affine(transform); var v = sharedMesh.m_vertices; var tr = sharedMesh.m_triangles;
+            for (int i = 0; i + 2 < tr.Length; i += 3)
+                if ((Geo.ClosestOnTriangle(p, f.Point(v[tr[i]]), f.Point(v[tr[i + 1]]), f.Point(v[tr[i + 2]])) - p).sqrMagnitude <= r * r) return true;
+            return false;
         }
         internal override bool OverlapsBox(Box b)
         {
