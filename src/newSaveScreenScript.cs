@@ -745,7 +745,7 @@ public class newSaveScreenScript : MonoBehaviour
             this.LSaveReferences.RemoveAt(0);
         }
 
-        if (this.AutoSaveReference != null && this.AutoSaveReference.sprite != null)
+        if (this.AutoSaveReference != null && this.AutoSaveReference.sprite != null && this.AutoSaveReference.sprite != this.spriteNoImage)
         {
             Destroy(this.AutoSaveReference.sprite);
         }

@@ -961,23 +961,13 @@ public class savedatascript : MonoBehaviour {
                 for (int i = 0; i < menuhandler.s.currentMainMap.objGens.Count; i++)
                 {
                     data.obj_destroyed.Add(i, new Dictionary<int, Vector3d[]>());
-                    // x first counts the destroyed entries of all categories in the generator, and
-                    // every category's array gets that size. After that, x is reset for each
-                    // category and used as its write index, so a category uses only its first
-                    // entries and the rest keep default values.
+                    // Each category's array holds exactly its own destroyed entries; x is the write index.
                     int x = 0;
-                    for (int categoryIndex = 0; categoryIndex < menuhandler.s.currentMainMap.objGens[i].categories.Count; categoryIndex++)
-                    {
-                        foreach (KeyValuePair<Vector3d, List<Vector3d>> kvp in menuhandler.s.currentMainMap.objGens[i].categories[categoryIndex].destroyed)
-                        {
-                            x += kvp.Value.Count;
-                        }
-                    }
                     for (int categoryIndex = 0; categoryIndex < menuhandler.s.currentMainMap.objGens[i].categories.Count; categoryIndex++)
                     {
                         // Entries are keyed by rndCategoryOffset, so two categories with the same
                         // offset make Add throw.
-                        data.obj_destroyed[i].Add(menuhandler.s.currentMainMap.objGens[i].categories[categoryIndex].rndCategoryOffset, new Vector3d[x]);
+                        data.obj_destroyed[i].Add(menuhandler.s.currentMainMap.objGens[i].categories[categoryIndex].rndCategoryOffset, new Vector3d[menuhandler.s.currentMainMap.objGens[i].categories[categoryIndex].destroyed.Values.Sum(l => l.Count)]);
                         x = 0;
                         foreach (KeyValuePair<Vector3d, List<Vector3d>> kvp in menuhandler.s.currentMainMap.objGens[i].categories[categoryIndex].destroyed)
                         {

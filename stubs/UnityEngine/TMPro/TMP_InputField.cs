@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    /// <summary>Editable text; setting text notifies onValueChanged, ending the edit notifies onEndEdit.</summary>
+    /// <summary>Editable text shown in textComponent; setting text notifies onValueChanged, ending the edit notifies onEndEdit.</summary>
     public class TMP_InputField : Selectable
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
@@ -14,14 +14,15 @@ namespace TMPro
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public int characterLimit { get; set; }
         public bool isFocused { get; private set; }
+        public TMP_Text textComponent { get; set; }
         string m_text = "";
 
         public string text
         {
             get => m_text;
-            set { string v = Limit(value); if (v == m_text) return; m_text = v; onValueChanged.Invoke(v); }
+            set { string v = Limit(value); if (v == m_text) return; SetTextWithoutNotify(v); onValueChanged.Invoke(v); }
         }
-        public void SetTextWithoutNotify(string value) => m_text = Limit(value);
+        public void SetTextWithoutNotify(string value) { m_text = Limit(value); if (textComponent != null) textComponent.text = m_text; }
         string Limit(string v) { v ??= ""; return characterLimit > 0 && v.Length > characterLimit ? v.Substring(0, characterLimit) : v; }
 
         /// <summary>Focus the field (the player starts typing).</summary>
