@@ -897,7 +897,8 @@ public class roadGenScript : MonoBehaviour
     {
         for (int i = 0; i < _dots.Count; i++)
         {
-            if ((_dots[i].pos - _point).magnitude < _range)
+            // Horizontal distance: stored dots carry their terrain height, the candidate is at y 0.
+            if (new Vector3d(_dots[i].pos.x - _point.x, 0, _dots[i].pos.z - _point.z).magnitude < _range)
                 return true;
         }
         return false;
@@ -1016,6 +1017,8 @@ public class roadGenScript : MonoBehaviour
 
                 // Marks each consecutive path pair's road as main, swapping it where needed so it
                 // runs along the walk direction.
+                // Inserted at the walk position: the road into the next chunk, which this chunk owns,
+                // may already be listed and must stay last for roadscript.GetNextRoad.
                 for (int i = 0; i < current.Count - 1; i++)
                 {
                     for (int j = 0; j < chunks[_roadSelfChunk].roads.Count; j++)
@@ -1026,14 +1029,14 @@ public class roadGenScript : MonoBehaviour
                             if(chunks[_roadSelfChunk].roads[j].id1 == current[i] && 
                                 chunks[_roadSelfChunk].roads[j].id2 == current[i+1])
                             {
-                                chunks[_roadSelfChunk].mainRoad.Add(j);
+                                chunks[_roadSelfChunk].mainRoad.Insert(i, j);
                                 chunks[_roadSelfChunk].roads[j].mainRoad = true;
                                 break;
                             }
                             else if (chunks[_roadSelfChunk].roads[j].id2 == current[i] &&
                                 chunks[_roadSelfChunk].roads[j].id1 == current[i + 1])
                             {
-                                chunks[_roadSelfChunk].mainRoad.Add(j);
+                                chunks[_roadSelfChunk].mainRoad.Insert(i, j);
                                 chunks[_roadSelfChunk].roads[j].Swap();
                                 chunks[_roadSelfChunk].roads[j].mainRoad = true;
                                 break;
