@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>Map from a height image and a colour (biome) image, centred on the global origin.</summary>
@@ -8,12 +10,21 @@ public class imageMapLoadScript : MonoBehaviour
     public float metresPerPixel = 10, heightScale = 500;
     public gamemodesettingsscript.mapClass map;
 
-    /// <summary>Reads the two images (through pathscript.LoadImage).</summary>
+    /// <summary>Reads the two images through pathscript.LoadImage: each path as given, else mapName + the image-map name + a known format in the map folder.</summary>
     public void Load(string heightPath, string colorPath, gamemodesettingsscript.mapClass _map)
     {
         map = _map;
-        heightMap = pathscript.LoadImage(heightPath, out Texture2D h) ? h : null;
-        colorMap = pathscript.LoadImage(colorPath, out Texture2D c) ? c : null;
+        heightMap = Read(heightPath, pathscript.imageMapHeightName);
+        colorMap = Read(colorPath, pathscript.imageMapColorName);
+    }
+
+    Texture2D Read(string path, string imageName)
+    {
+        var paths = new List<string> { path };
+        if (map != null) foreach (string f in pathscript.imageMapFormats) paths.Add(Path.Combine(pathscript.mapPath(), map.map.mapName + imageName + f));
+        foreach (string p in paths)
+            if (!string.IsNullOrEmpty(p) && pathscript.LoadImage(p, out Texture2D t)) { t.wrapMode = TextureWrapMode.Clamp; return t; }
+        return null;
     }
 
     /// <summary>Bilinear sample at a global position (image centre = global origin).</summary>
