@@ -17,6 +17,11 @@ public static partial class Program
         var map = sceneBuilder.Build(seed, true);
         EngineLoop.Frames(frames);
         Report(map);
+        StormRun(140);
+        TerrainRun(map, 300);
+        RoadRun(map, 300);
+        SaveRun();
+        PoiAndSceneryRun();
         Console.WriteLine($"script errors: {EngineLoop.errors.Count}");
         return EngineLoop.errors.Count == 0 ? 0 : 1;
     }

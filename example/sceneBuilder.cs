@@ -200,12 +200,14 @@ public static class sceneBuilder
         r.boneLength = len; r.heightAboveSand = 0.05f;
         r.randomPoleRotChance1 = 1; r.randomPoleRotAngleX1 = r.randomPoleRotAngleZ1 = 3; r.randomPoleRotAngleY1 = 10;
         r.randomPoleRotChance2 = 0.2f; r.randomPoleRotAngleX2 = r.randomPoleRotAngleZ2 = 12; r.randomPoleRotAngleY2 = 20;
-        r.powerPolePos = Obj("PowerPolePos", g.transform, new Vector3(w + 3, 0, 0)).transform;
         r.nr = Obj("nr", g.transform).transform;
         r.nr.localRotation = Quaternion.Euler(90, 0, 0); // bone length axis (y) along +z
         r.bones = new Transform[n];
         Transform prev = r.nr;
         for (int i = 0; i < n; i++) { r.bones[i] = Obj("b" + i, prev, i == 0 ? Vector3.zero : new Vector3(0, len, 0)).transform; prev = r.bones[i]; }
+        // On the first bone, so the pole stands beside the road whichever way it runs (bone y is along the road, -z up).
+        r.powerPolePos = Obj("PowerPolePos", r.bones[0], new Vector3(w + 3, 0, 0)).transform;
+        r.powerPolePos.localRotation = Quaternion.Euler(-90, 0, 0);
         var v = new Vector3[(n + 1) * 2];
         var bw = new BoneWeight[v.Length];
         var tris = new List<int>();

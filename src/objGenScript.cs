@@ -194,8 +194,9 @@ public class objGenScript : MonoBehaviour
                             gposID = gpos;
 
                             // gposID is the key stored on destruction; it is taken before height
-                            // and offset are applied, so y changes never break the match.
-                            if (saveDestroy && destroyed.ContainsKey(chunkID) && destroyed[chunkID].Contains(gposID))
+                            // and offset are applied, so y changes never break the match. It is
+                            // filed under its own chunk, the one a loaded save can compute.
+                            if (saveDestroy && destroyed.ContainsKey(mainscript.GetChunkPos(gposID, chunkSize)) && destroyed[mainscript.GetChunkPos(gposID, chunkSize)].Contains(gposID))
                                 continue;
 
                             roadsNear = null;
@@ -483,11 +484,11 @@ public class objGenScript : MonoBehaviour
                         // respawns.
                         if (saveDestroy && obj.Value.placed && obj.Value.obj == null)
                         {
-                            if (!destroyed.ContainsKey(obj.Value.chunkID))
+                            if (!destroyed.ContainsKey(mainscript.GetChunkPos(obj.Key, chunkSize)))
                             {
-                                destroyed.Add(obj.Value.chunkID, new List<Vector3d>());
+                                destroyed.Add(mainscript.GetChunkPos(obj.Key, chunkSize), new List<Vector3d>());
                             }
-                            destroyed[obj.Value.chunkID].Add(obj.Key);
+                            destroyed[mainscript.GetChunkPos(obj.Key, chunkSize)].Add(obj.Key);
                             generatedChunks[placeOrder[i]].objsToRemove.Add(obj.Key);
                         }
                         else if (obj.Value.obj == null)
@@ -678,8 +679,8 @@ public class objGenScript : MonoBehaviour
                     for (int i1 = 0; i1 < savedatascript.s.data.obj_destroyed[index][categories[i].rndCategoryOffset].Length; i1++)
                     {
                         loadedObj = savedatascript.s.data.obj_destroyed[index][categories[i].rndCategoryOffset][i1];
-                        // Re-bucketed using the category chunkSize, matching the chunkID key used
-                        // when destroyed entries are written.
+                        // Re-bucketed using the category chunkSize, matching the key (the chunk of
+                        // the object's own position) used when destroyed entries are written.
                         loadedChunkPos = mainscript.GetChunkPos(loadedObj, categories[i].chunkSize);
                         if (!categories[i].destroyed.ContainsKey(loadedChunkPos))
                         {

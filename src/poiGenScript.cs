@@ -385,6 +385,7 @@ public class poiGenScript : MonoBehaviour {
         _poi.pobj = g.GetComponent<poiScript>();
         if (_poi.pobj == null) {
             Debug.Log("CLOG poiscript null: " + g.name, g);
+            _poi.pobj = g.AddComponent<poiScript>();
         }
         _poi.pobj.roadgen = roadgen;
         _poi.pobj.FStart(index, _poi.posID);
