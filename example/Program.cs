@@ -11,8 +11,6 @@ public static partial class Program
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         int seed = args.Length > 0 ? int.Parse(args[0]) : 1;
         int frames = args.Length > 1 ? int.Parse(args[1]) : 300;
-        // A user's home has a documents folder; the game's user folder (pathscript.path) lies in it.
-        System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Documents");
         Console.WriteLine($"seed {seed}, {frames} frames, user folder {pathscript.path()}");
         var map = sceneBuilder.Build(seed, true);
         EngineLoop.Frames(frames);
