@@ -6,8 +6,6 @@ public struct Vector2d
 {
     public double x, y;
 
-    public Vector2d(double x, double y) { this.x = x; this.y = y; }
-
     public override bool Equals(object o) => o is Vector2d v && v.x == x && v.y == y;
     public override int GetHashCode() => Vector3d.Hash(Vector3d.Hash(17, x), y);
     public override string ToString() => "(" + x + ", " + y + ")";

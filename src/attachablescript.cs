@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Attaches its item to a parent item (targetTosave, at pointLocalPos) or to a world point.
-/// Defaults suit an AddComponent at load.
-/// </summary>
+/// <summary>Attaches its item to a parent item (targetTosave, at pointLocalPos) or to a world point.</summary>
 public class attachablescript : MonoBehaviour
 {
     public bool attached, reatach;

@@ -1,10 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Something that breaks when its health runs out: melee damage lowers health, shots shootHealth,
-/// explosions explosionHealth. A creature dies when broken; anything else is replaced by its
-/// broken prefab (if set) and destroyed.
-/// </summary>
+/// <summary>Breaks when its health runs out: a creature dies, anything else becomes its broken prefab.</summary>
 public class breakablescript : MonoBehaviour
 {
     public float health = 10f, shootHealth = 10f, explosionHealth = 10f;

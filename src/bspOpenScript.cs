@@ -6,11 +6,9 @@ public class bspOpenScript : MonoBehaviour
 {
     public string fileFormat = ".bsp";
     public byte[] data;
-    public bool newGame;
 
     public void Load(string mapFolder, string mapName, bool _newGame)
     {
-        newGame = _newGame;
         string f = Path.Combine(mapFolder, mapName + fileFormat);
         data = File.Exists(f) ? File.ReadAllBytes(f) : null;
         Debug.Log(data != null ? "Loaded map: " + f : "No map file: " + f);

@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Bus doors: each door is open or closed and may carry a sign. changed marks an open/close
-/// change, changed2 a sign change; Update re-applies all doors while either is set.
-/// </summary>
+/// <summary>Bus doors, each open or closed with an optional sign; Update re-applies them after a change.</summary>
 public class busdoorscripts : MonoBehaviour
 {
     [Serializable]

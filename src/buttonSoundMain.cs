@@ -4,7 +4,7 @@ using UnityEngine;
 public class buttonSoundMain : MonoBehaviour
 {
     public static buttonSoundMain s;
-    public enum buttonTypes { normal, small, toggle }
+    public enum buttonTypes { }
     public AudioSource source;
     /// <summary>Clips by (int)buttonTypes.</summary>
     public AudioClip[] down = new AudioClip[0], up = new AudioClip[0], tDown = new AudioClip[0], tUp = new AudioClip[0];

@@ -48,7 +48,6 @@ public class carscript : MonoBehaviour
         speed = v * 3.6f;
         distance += v * Time.fixedDeltaTime / 1000f;
         steer = Mathf.Clamp(steer, -wheelLock, wheelLock);
-        prevHandBrake = handbrake;
     }
 
     /// <summary>After a part was mounted or removed: finds tank and engine again and recomputes the wheel lock.</summary>

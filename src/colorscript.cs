@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Paintable colour of an item, applied to its renderers (its own when none are set). Unless a
-/// colour was loaded (set), it starts from the first renderer's material colour.
-/// </summary>
+/// <summary>Paintable colour of an item, applied to its renderers.</summary>
 public class colorscript : MonoBehaviour
 {
     public Color color = Color.white;

@@ -1,20 +1,15 @@
 using UnityEngine;
 
-/// <summary>
-/// Food: hp is the food value left, index the shown stage of parts (0 = whole, last = eaten or
-/// ruined), ateOnce whether it was bitten. A hit ruins it. ember (optional) glows once eaten.
-/// </summary>
+/// <summary>Food: hp left, the shown stage of parts, whether it was bitten; a hit ruins it.</summary>
 public class ediblescript : MonoBehaviour
 {
     /// <summary>Ember glow of smokable food; Up lights it.</summary>
     public class emberscript : MonoBehaviour
     {
         public GameObject glow;
-        public bool lit;
 
         public void Up()
         {
-            lit = true;
             if (glow != null)
             {
                 glow.SetActive(true);

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Explosive: damage adds up until health is gone, then it explodes: pushes bodies, damages
-/// breakables, tanks and other explosives within radius (falling off with distance) and destroys itself.
-/// </summary>
+/// <summary>Explosive: when its health is gone it pushes and damages what is within radius and destroys itself.</summary>
 public class explosivescript : MonoBehaviour
 {
     public float health = 1f;

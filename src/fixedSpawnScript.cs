@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Fixed content of a building: FStart spawns each listed item prefab (itemdatabase id) once, at its
-/// point (or at this transform), and registers it for saving. Host or single player only.
-/// </summary>
+/// <summary>Fixed content of a building: FStart spawns each listed item once and registers it for saving.</summary>
 public class fixedSpawnScript : MonoBehaviour
 {
     [Serializable]

@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The local player: look and walk from the input, inventory slots, the held item (pickedUp),
-/// the right-hand item, worn items, seats, teleport, bladder and vitals.
-/// </summary>
+/// <summary>The local player: look, walk, inventory, held and worn items, seats, bladder and vitals.</summary>
 public class fpscontroller : MonoBehaviour
 {
     /// <summary>Ground sensor: sensed while something that is not the player is just below the feet.</summary>
@@ -32,13 +29,11 @@ public class fpscontroller : MonoBehaviour
     public bool Bsitting;
     public seatscript seat;
     public groundsensor grounded = new groundsensor();
-    public bool started;
     int placedFrame = -1;
 
     /// <summary>Set up after spawn: finds or adds the body parts, camera, bladder and vitals.</summary>
     public void FStart()
     {
-        started = true;
         if (BodyRot == null) BodyRot = transform;
         if (Cam == null) Cam = GetComponentInChildren<Camera>(true);
         if (Th == null) Th = Cam != null ? Cam.transform : BodyRot;
@@ -105,7 +100,6 @@ public class fpscontroller : MonoBehaviour
         p.gameObject.SetActive(true);
         p.transform.SetParent(parent, true);
         p.inIninventory = 0;
-        p.dontMountTillPickup = false;
         for (int i = 0; i < inventory.Length; i++) if (inventory[i] == p) inventory[i] = null;
     }
 

@@ -10,7 +10,7 @@ public class imageMapLoadScript : MonoBehaviour
     public float metresPerPixel = 10, heightScale = 500;
     public gamemodesettingsscript.mapClass map;
 
-    /// <summary>Reads the two images through pathscript.LoadImage: each path as given, else mapName + the image-map name + a known format in the map folder.</summary>
+    /// <summary>Reads the two images by path, else by map name in the map folder.</summary>
     public void Load(string heightPath, string colorPath, gamemodesettingsscript.mapClass _map)
     {
         map = _map;

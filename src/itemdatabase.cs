@@ -17,7 +17,7 @@ public class itemdatabase : MonoBehaviour
     public GameObject[] storms = new GameObject[0];
 
     /// <summary>Building types, as Building ids.</summary>
-    public enum b { startHouse, house, shop, gasStation, motel, barn }
+    public enum b { startHouse, house, shop }
 
     void Awake() { s = this; }
 

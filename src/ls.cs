@@ -26,7 +26,7 @@ namespace ls
             return words.TryGetValue(word.ToString(), out string t) ? t : word.ToString();
         }
 
-        /// <summary>Reads a language file and relabels the registered dropdowns (not on the first lookup, which may come from a dropdown's own relabel).</summary>
+        /// <summary>Reads a language file and relabels the registered dropdowns (not on the first lookup).</summary>
         public static void Load(string _language, bool relabel = true)
         {
             language = _language;

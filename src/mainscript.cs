@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>
-/// Scene hub: the player, the global origin (visszarakva), shared settings and registries, static
-/// coordinate and geometry helpers, and the scene start (save read, map start, save applied).
-/// </summary>
+/// <summary>Scene hub: the player, the global origin (visszarakva), shared registries, coordinate helpers and the scene start.</summary>
 public class mainscript : MonoBehaviour
 {
     public static mainscript s;
@@ -43,8 +40,8 @@ public class mainscript : MonoBehaviour
     public enum holiday { none, christmas, halloween, newyear }
     public enum soundHitType { sand, glass, blood, plant, wood, metal }
     public enum particle { sand, blood, plant, wood, spark }
-    public enum fluidenum { water, gasoline, diesel, oil, urine }
-    public enum ammoType { bb, bullet, shell }
+    public enum fluidenum { water, gasoline }
+    public enum ammoType { }
 
     /// <summary>An amount of one fluid.</summary>
     [Serializable]
@@ -143,7 +140,7 @@ public class mainscript : MonoBehaviour
         if (displaySelectMain.s != null) displaySelectMain.s.UpdDisplays(settingsscript.s.S);
     }
 
-    /// <summary>Renders the mirror cameras (camscript.mirror) as seen from the eye: each camera goes to the eye's reflection in its mirror plane (the parent's forward is the normal).</summary>
+    /// <summary>Moves each mirror camera to the eye's reflection in its mirror plane (parent forward = normal).</summary>
     public void MirrorsUpdate(Vector3 eyePos, Camera cam)
     {
         foreach (var m in Cams)

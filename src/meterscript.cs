@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Gauges: needles (mutatok) turn with their value, dial faces (szamlapok) show the variant their
-/// value selects. Saved per tipus.
-/// </summary>
+/// <summary>Gauges: needles turn with their value, dial faces show the variant their value selects.</summary>
 public class meterscript : MonoBehaviour
 {
     /// <summary>Needle: T turns about its local axis (x, y or z) from minRot to maxRot as value goes min to max.</summary>

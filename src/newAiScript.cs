@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// NPC state: died, sleeping and first (its first wake-up has happened) are saved with its
-/// breakable's health. Die stops the listed behaviours (movement, animation).
-/// </summary>
+/// <summary>NPC state (died, sleeping, first), saved with its breakable; Die stops the listed behaviours.</summary>
 public class newAiScript : MonoBehaviour
 {
     public bool died, sleeping, first;

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Random loot point in a building: Spawn gives each listed item id its own chance (0..1) and
-/// spawns the winners here, stacked upward, at most maxCount (0 = no limit), once.
-/// </summary>
+/// <summary>Random loot point: Spawn gives each listed item its chance and stacks the winners here, once.</summary>
 public class newRandomStuffSpawnScript : MonoBehaviour
 {
     [Serializable]

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Rabbit: a random size (scale) and health at spawn, senses that can be lost, and a dying state.
-/// started is cleared by the loader so the next Update re-applies the look from the restored values.
-/// </summary>
+/// <summary>Rabbit: a random size and health at spawn and senses that can be lost.</summary>
 public class nyulscript : MonoBehaviour
 {
     /// <summary>Senses: alive, ears and eyes; losing one hides its object.</summary>
@@ -29,11 +26,9 @@ public class nyulscript : MonoBehaviour
     public class aiclass
     {
         public nyulscript owner;
-        public bool dying;
 
         public void StartDie()
         {
-            dying = true;
             owner.senses.alive = false;
             owner.transform.localRotation = Quaternion.Euler(0f, owner.transform.localEulerAngles.y, 90f);
         }

@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Clothing with selectable characters: only the selected character's object is shown, and each of
-/// its segments is shown or hidden and tinted by its colour.
-/// </summary>
+/// <summary>Clothing: shows the selected character and its segments, tinted by their colours.</summary>
 public class outfitscript : MonoBehaviour
 {
     [Serializable]

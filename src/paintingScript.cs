@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Painting that shows one of its pictures (materials) on R. An unselected painting picks a random
-/// picture at Start; Refresh shows the picture at index (a random one when index is out of range).
-/// </summary>
+/// <summary>Painting that shows one of its pictures (materials) on R, a random one when unset.</summary>
 public class paintingScript : MonoBehaviour
 {
     public bool selected;

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Wear and paint of a part: three wear steps 0 (clean) .. 5 (worst) — state (rust), state2
-/// (dirt), state3 (paint damage) — repaired step by step by cleaning tools.
-/// </summary>
+/// <summary>Wear of a part: rust, dirt and paint damage steps 0..5, repaired by cleaning tools.</summary>
 public class partconditionscript : MonoBehaviour
 {
     public int state, state2, state3;

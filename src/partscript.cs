@@ -12,7 +12,6 @@ public class partscript : MonoBehaviour
     /// <summary>A slot whose part covers this one; this part cannot come off while it is filled.</summary>
     public partslotscript cover_CantCraftIfCovered;
     public string[] maintipus, tipus;
-    public bool mounted;
 
     void Awake()
     {
@@ -37,9 +36,6 @@ public class partscript : MonoBehaviour
         }
     }
 
-    /// <summary>Mounted (true) or taken off (false).</summary>
-    public void Crafted(bool installed)
-    {
-        mounted = installed;
-    }
+    /// <summary>Mounted (true) or taken off (false); nothing here depends on it.</summary>
+    public void Crafted(bool installed) { }
 }

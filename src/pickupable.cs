@@ -1,16 +1,11 @@
 using UnityEngine;
 
-/// <summary>
-/// A carryable item: held, in the right hand, stored in an inventory slot, worn or mounted as a
-/// part. Its colliders, slots and part are found in Awake when not set.
-/// </summary>
+/// <summary>A carryable item: held, in the right hand, in an inventory slot, worn or mounted as a part.</summary>
 public class pickupable : MonoBehaviour
 {
     public bool pickedUp, inRightHand, crafted, weared;
     /// <summary>1-based inventory slot, 0 = not stored.</summary>
     public int inIninventory;
-    /// <summary>Set after falling off a slot: the item mounts nowhere until picked up again.</summary>
-    public bool dontMountTillPickup;
     public Rigidbody RB;
     public mainscript.RBStore RBs;
     public layerScript[] cols;
@@ -45,7 +40,6 @@ public class pickupable : MonoBehaviour
     {
         if (crafted)
         {
-            dontMountTillPickup = false;
             weared = false;
             inIninventory = 0;
         }
@@ -53,10 +47,8 @@ public class pickupable : MonoBehaviour
         if (_sync && tosave != null) tosave.mpequipped = false;
     }
 
-    public void SetDontMountTillPickup()
-    {
-        dontMountTillPickup = true;
-    }
+    /// <summary>After falling off a slot; no slot here auto-mounts, so nothing to block.</summary>
+    public void SetDontMountTillPickup() { }
 
     /// <summary>Puts the colliders back on the layers they had at start.</summary>
     public void resetLayer()

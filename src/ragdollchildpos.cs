@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Ragdoll pose: the local position and euler rotation of every child bone (all descendants in
-/// hierarchy order unless childs is set), saved and restored.
-/// </summary>
+/// <summary>Ragdoll pose: local position and rotation of every child bone, saved and restored.</summary>
 public class ragdollchildpos : MonoBehaviour
 {
     public Transform[] childs;

@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Random scale per part: at Start, unless loaded, each cscale gets a scale between min and max;
-/// Refresh applies each scale to its transform T (else the child of the same index).
-/// </summary>
+/// <summary>Random scale per part, chosen at Start unless loaded; Refresh applies it.</summary>
 public class randomScaleScript : MonoBehaviour
 {
     [Serializable]

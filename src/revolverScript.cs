@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Revolver cylinder: bullets marks the loaded chambers, CylinderRotated the chamber in line with
-/// the barrel; the cylinder turns one chamber step per index, bullet objects show loaded chambers.
-/// </summary>
+/// <summary>Revolver cylinder: loaded chambers (bullets) and the chamber in line with the barrel.</summary>
 public class revolverScript : MonoBehaviour
 {
     public bool[] bullets = new bool[6];

@@ -8,14 +8,12 @@ public class seatscript : MonoBehaviour
     public Vector3d poiid;
     public uint tosaveid;
     public int seatID;
-    public Transform owner;
 
     public void SetID(int _poigenid, Vector3d _poiid, int _index, Transform _owner)
     {
         poigenid = _poigenid;
         poiid = _poiid;
         seatID = _index;
-        owner = _owner;
         setidpoi = true;
         setid = true;
     }

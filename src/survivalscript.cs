@@ -1,17 +1,12 @@
 using UnityEngine;
 
-/// <summary>
-/// The player's vitals. The to* values are pending changes that flow into hp, food, water and
-/// shit over time; food and water slowly run down.
-/// </summary>
+/// <summary>The player's vitals; the pending to* values flow into hp, food, water and shit over time.</summary>
 public class survivalscript : MonoBehaviour
 {
     public float hp = 100f, maxHp = 100f, food = 100f, water = 100f, shit;
     public float toHp, toEat, toDrink, toShit;
     /// <summary>Units per second moved from the to* values; hunger and thirst per second.</summary>
     public float flowRate = 5f, hunger = 0.01f, thirst = 0.02f;
-    /// <summary>Blood on screen 0..1, from the missing hp.</summary>
-    public float blood;
     public bool dead;
 
     static float Flow(ref float pending, float step)
@@ -30,21 +25,16 @@ public class survivalscript : MonoBehaviour
         water = Mathf.Clamp(water + Flow(ref toDrink, step) - thirst * Time.deltaTime, 0f, 100f);
         shit = Mathf.Clamp(shit + Flow(ref toShit, step), 0f, 100f);
         if (food <= 0f || water <= 0f) Damage(0.1f * Time.deltaTime, false);
-        UpdBlood();
     }
 
-    /// <summary>Recomputes the blood amount from hp.</summary>
-    public void UpdBlood()
-    {
-        blood = maxHp > 0f ? Mathf.Clamp01(1f - hp / maxHp) : 0f;
-    }
+    /// <summary>Refreshes the screen blood overlay (there is none here).</summary>
+    public void UpdBlood() { }
 
-    /// <summary>Lowers hp by amount; bleeding shows blood at once. At 0 the player dies.</summary>
+    /// <summary>Lowers hp by amount. At 0 the player dies.</summary>
     public void Damage(float amount, bool bleed)
     {
         if (dead) return;
         hp -= amount;
-        if (bleed) UpdBlood();
         if (hp <= 0f)
         {
             hp = 0f;

@@ -21,14 +21,12 @@ public class tankscript : MonoBehaviour
     }
 
     public fluidHolder F;
-    public int poigenid, id;
+    /// <summary>Position id of its POI.</summary>
     public Vector3d posID;
-    public bool setidpoi;
     /// <summary>Hits TryExplode must deal (in sum) before a tank that canExplode bursts.</summary>
     public bool canExplode;
     public float health = 100f;
     public bool exploded;
-    public float lastSync;
 
     void Awake()
     {
@@ -64,19 +62,10 @@ public class tankscript : MonoBehaviour
         if (_sync) SyncMulti();
     }
 
-    public void SetID(int _poigenid, Vector3d _posID, int _index)
-    {
-        poigenid = _poigenid;
-        posID = _posID;
-        id = _index;
-        setidpoi = true;
-    }
+    public void SetID(int _poigenid, Vector3d _posID, int _index) { posID = _posID; }
 
-    /// <summary>Marks the content as sent to the other players (single player: only the time).</summary>
-    public void SyncMulti()
-    {
-        lastSync = Time.time;
-    }
+    /// <summary>Sends the content to the other players (none in single player).</summary>
+    public void SyncMulti() { }
 
     /// <summary>A hit of damage; a tank that canExplode bursts when its health runs out and loses its content.</summary>
     public void TryExplode(float damage, bool _sync)

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Save hub of a saveable object: its prefab index, its save id and the components whose state
-/// goes into its save record. Missing references are looked up on the object in Awake.
-/// </summary>
+/// <summary>Save hub of a saveable object: prefab index, save id and the components it saves.</summary>
 public class tosaveitemscript : MonoBehaviour
 {
     public int id;

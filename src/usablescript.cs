@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A knob, lever or slider: rotation (xRot, yRot), slide value and, when turnable, a
-/// discrete turn state; the state is applied to the transform from its start pose.
-/// </summary>
+/// <summary>A knob, lever or slider: rotation, slide value and turn state, applied from its start pose.</summary>
 public class usablescript : MonoBehaviour
 {
     public float xRot, yRot, slideValue, tunedFloat, tempTunedFloat;
@@ -13,10 +10,6 @@ public class usablescript : MonoBehaviour
     public float[] turnStateAngles;
     /// <summary>Local direction and length of a full slide.</summary>
     public Vector3 slideAxis = Vector3.forward;
-    public int poigenid, id;
-    public Vector3d posID;
-    public bool setidpoi;
-    public float lastSync;
     Vector3 startPos, startEuler;
     bool hasStart;
 
@@ -63,17 +56,9 @@ public class usablescript : MonoBehaviour
         transform.localPosition = startPos + slideAxis * slideValue;
     }
 
-    public void SetID(int _poigenid, Vector3d _posID, int _index)
-    {
-        poigenid = _poigenid;
-        posID = _posID;
-        id = _index;
-        setidpoi = true;
-    }
+    /// <summary>POI identity, needed only for multiplayer sync.</summary>
+    public void SetID(int _poigenid, Vector3d _posID, int _index) { }
 
-    /// <summary>Marks the state as sent to the other players (single player: only the time).</summary>
-    public void SyncMulti(bool _all)
-    {
-        lastSync = Time.time;
-    }
+    /// <summary>Sends the state to the other players (none in single player).</summary>
+    public void SyncMulti(bool _all) { }
 }

@@ -9,8 +9,6 @@ public class visszarako : MonoBehaviour
     public bool dontlookUnderMap;
     /// <summary>Follow vertical origin shifts too.</summary>
     public bool down = true;
-    /// <summary>A single object (its children ride along through the hierarchy).</summary>
-    public bool singlething = true;
     Vector3d last;
 
     void Awake() { if (mainscript.s != null) last = mainscript.s.visszarakva; }
@@ -19,7 +17,6 @@ public class visszarako : MonoBehaviour
     public void FStart(bool down, bool startful, bool singlething)
     {
         this.down = down;
-        this.singlething = singlething;
         if (mainscript.s == null) return;
         last = startful ? Vector3d.zero : mainscript.s.visszarakva;
         LateUpdate();

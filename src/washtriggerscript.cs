@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Washable surface: dirt (1 = dirty, 0 = clean) drops as a fitting tool washes it; the dirt object
-/// is hidden once clean.
-/// </summary>
+/// <summary>Washable surface: dirt (1 dirty .. 0 clean) drops as a fitting tool washes it.</summary>
 public class washtriggerscript : MonoBehaviour
 {
     public float dirt = 1f;

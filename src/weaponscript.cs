@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Firearm: FRValue is how far the barrel is broken open (0 closed .. 1 open), hasMag whether a
-/// magazine is in; bbgun and revolver are its optional parts.
-/// </summary>
+/// <summary>Firearm: how far the barrel is open (FRValue), whether a magazine is in, optional bbgun and revolver.</summary>
 public class weaponscript : MonoBehaviour
 {
     public bbgunscript bbgun;
