@@ -4,29 +4,22 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
         public enum MonoOrStereoscopicEye { Left, Right, Mono }
 
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public float depth { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
         public int targetDisplay { get; set; }
         public float stereoSeparation { get; set; } = 0.022f;
-        public float stereoConvergence { get; set; } = 10f;
         /// <summary>Mono: there is no stereo rendering.</summary>
         public MonoOrStereoscopicEye stereoActiveEye => MonoOrStereoscopicEye.Mono;
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main { get { foreach (var c in EngineLoop.s_cameras) if (!c.m_destroyed && c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c; return null; } }
-        public static Camera[] allCameras => EngineLoop.s_cameras.FindAll(c => !c.m_destroyed && c.isActiveAndEnabled).ToArray();
 
         /// <summary>Renders nothing (there is no renderer).</summary>
         public void Render() { }

@@ -42,29 +42,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Sphere around center; the radius scales with the largest axis of the object's scale.</summary>
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        Vector3 WorldCenter => transform.TransformPoint(center);
-        float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
-        internal override Box WorldBox() { float r = WorldRadius; return new Box(WorldCenter, new Vector3(r, 0, 0), new Vector3(0, r, 0), new Vector3(0, 0, r)); }
-        internal override bool RaycastWorld(Ray ray, float max, out RaycastHit hit)
-        {
-            hit = default;
-            var c = WorldCenter;
-            if (!Geo.RaySphere(c, WorldRadius, ray, max, out var t)) return false;
-            hit = Hit(ray, t, (ray.GetPoint(t) - c).normalized);
-            return true;
-        }
-        public override Vector3 ClosestPoint(Vector3 p)
-        {
-            var c = WorldCenter; var d = p - c; float r = WorldRadius;
-            return d.sqrMagnitude <= r * r ? p : c + d.normalized * r;
-        }
-        internal override bool OverlapsBox(Box b) { var c = WorldCenter; float r = WorldRadius; return (b.Closest(c) - c).sqrMagnitude <= r * r; }
-    }
 
     /// <summary>A collider made of a mesh's triangles (one-sided for rays, as the engine's default); convex ones use the mesh bounds.</summary>
     public class MeshCollider : Collider

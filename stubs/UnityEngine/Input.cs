@@ -7,9 +7,9 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
-        static readonly Dictionary<KeyCode, int> s_keyDown = new Dictionary<KeyCode, int>(), s_keyUp = new Dictionary<KeyCode, int>();
+        static readonly Dictionary<KeyCode, int> s_keyDown = new Dictionary<KeyCode, int>();
         static readonly HashSet<string> s_buttons = new HashSet<string>();
-        static readonly Dictionary<string, int> s_buttonDown = new Dictionary<string, int>(), s_buttonUp = new Dictionary<string, int>();
+        static readonly Dictionary<string, int> s_buttonDown = new Dictionary<string, int>();
         static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 
         // ---- host setters ----
@@ -18,39 +18,26 @@ namespace UnityEngine
         {
             if (down == s_keys.Contains(key)) return;
             if (down) { s_keys.Add(key); s_keyDown[key] = Time.frameCount + 1; }
-            else { s_keys.Remove(key); s_keyUp[key] = Time.frameCount + 1; }
+            else s_keys.Remove(key);
         }
+
         /// <summary>Host: presses or releases a virtual button.</summary>
         public static void SetButton(string name, bool down)
         {
             if (down == s_buttons.Contains(name)) return;
             if (down) { s_buttons.Add(name); s_buttonDown[name] = Time.frameCount + 1; }
-            else { s_buttons.Remove(name); s_buttonUp[name] = Time.frameCount + 1; }
+            else s_buttons.Remove(name);
         }
-        /// <summary>Host: sets an axis value (GetAxis and GetAxisRaw return it).</summary>
+        /// <summary>Host: sets an axis value (GetAxis returns it).</summary>
         public static void SetAxis(string name, float value) => s_axes[name] = value;
-        /// <summary>Host: presses or releases mouse button 0..6 (same as KeyCode.Mouse0 + button).</summary>
-        public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
-        /// <summary>Host: the mouse position in pixels.</summary>
-        public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
-        public static bool GetKey(KeyCode key) => s_keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_keyDown.TryGetValue(key, out var f) && f == Time.frameCount;
-        public static bool GetKeyUp(KeyCode key) => s_keyUp.TryGetValue(key, out var f) && f == Time.frameCount;
-        public static bool GetButton(string name) => s_buttons.Contains(name);
         public static bool GetButtonDown(string name) => s_buttonDown.TryGetValue(name, out var f) && f == Time.frameCount;
-        public static bool GetButtonUp(string name) => s_buttonUp.TryGetValue(name, out var f) && f == Time.frameCount;
         public static float GetAxis(string name) => s_axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static Vector3 mousePosition { get; private set; }
-        public static bool anyKey => s_keys.Count > 0 || s_buttons.Count > 0;
 
         internal static void Reset()
         {
-            s_keys.Clear(); s_keyDown.Clear(); s_keyUp.Clear(); s_buttons.Clear(); s_buttonDown.Clear(); s_buttonUp.Clear(); s_axes.Clear();
+            s_keys.Clear(); s_keyDown.Clear(); s_buttons.Clear(); s_buttonDown.Clear(); s_axes.Clear();
         }
     }
 }

@@ -8,10 +8,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name)
-        {
-            lock (ids) { if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1; return id; }
-        }
         internal static string NameOf(int id)
         {
             lock (ids) { foreach (var kv in ids) if (kv.Value == id) return kv.Key; }
@@ -38,27 +34,15 @@ namespace UnityEngine
         internal override Object CloneAsset() => new Material(this);
 
         T Get<T>(string n, T def) => m_props.TryGetValue(n, out var v) && v is T t ? t : def;
-        public bool HasProperty(string n) => m_props.ContainsKey(n);
-        public bool HasProperty(int id) => HasProperty(Shader.NameOf(id));
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public void SetColor(string n, Color c) => m_props[n] = c;
         public Color GetColor(string n) => Get(n, Color.white);
         public void SetFloat(string n, float f) => m_props[n] = f;
-        public float GetFloat(string n) => Get(n, 0f);
         public void SetInt(string n, int v) => m_props[n] = (float)v;
-        public int GetInt(string n) => (int)Get(n, 0f);
-        public void SetVector(string n, Vector4 v) => m_props[n] = v;
-        public Vector4 GetVector(string n) => Get(n, Vector4.zero);
         public void SetTexture(string n, Texture t) => m_props[n] = t;
         public Texture GetTexture(string n) => Get<Texture>(n, null);
-        public void SetFloat(int id, float f) => SetFloat(Shader.NameOf(id), f);
-        public void SetColor(int id, Color c) => SetColor(Shader.NameOf(id), c);
-        public void SetTexture(int id, Texture t) => SetTexture(Shader.NameOf(id), t);
 
-        public void EnableKeyword(string k) => m_keywords.Add(k);
-        public void DisableKeyword(string k) => m_keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => m_keywords.Contains(k);
     }
 }

@@ -54,7 +54,6 @@ namespace UnityEngine
             foreach (var s in m_subMeshes) l.AddRange(s);
             m_triangles = l.ToArray();
         }
-        public int[] GetTriangles(int submesh) => Copy(m_subMeshes[submesh]);
         public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true)
         {
             if (submesh >= m_subMeshes.Count) subMeshCount = submesh + 1;
@@ -76,19 +75,6 @@ namespace UnityEngine
             Vector3 mn = m_vertices[0], mx = m_vertices[0];
             foreach (var v in m_vertices) { mn = Vector3.Min(mn, v); mx = Vector3.Max(mx, v); }
             m_bounds = new Bounds((mn + mx) * 0.5f, mx - mn);
-        }
-        /// <summary>Per-vertex normals: area-weighted sum of the face normals of its triangles.</summary>
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[m_vertices.Length];
-            var t = m_triangles;
-            for (int i = 0; i + 2 < t.Length; i += 3)
-            {
-                var fn = Vector3.Cross(m_vertices[t[i + 1]] - m_vertices[t[i]], m_vertices[t[i + 2]] - m_vertices[t[i]]);
-                n[t[i]] += fn; n[t[i + 1]] += fn; n[t[i + 2]] += fn;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            m_normals = n;
         }
         internal override Object CloneAsset()
         {

@@ -41,7 +41,6 @@ namespace UnityEngine
             obj.DestroyNow();
         }
         internal virtual void DestroyNow() => m_destroyed = true;
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
         public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
@@ -65,12 +64,6 @@ namespace UnityEngine
             return c;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            foreach (var o in EngineLoop.FindAll(typeof(T), includeInactive)) return (T)o;
-            return null;
-        }
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {

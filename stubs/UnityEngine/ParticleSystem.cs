@@ -6,8 +6,7 @@ namespace UnityEngine
 {
     public enum ParticleSystemSimulationSpace { Local, World, Custom }
     public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
-    public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
-    public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, Circle = 10, Edge = 12, Rectangle = 18 }
+    public enum ParticleSystemGradientMode { Color, Gradient, TwoColors }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
     /// <summary>A value that is a constant or a random pick between two constants.</summary>
@@ -18,7 +17,6 @@ namespace UnityEngine
         public float constantMin, constantMax;
         public float curveMultiplier;
         public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; constantMin = 0f; constantMax = constant; curveMultiplier = 1f; }
-        public MinMaxCurve(float min, float max) { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; curveMultiplier = 1f; }
         public float constant { get => constantMax; set => constantMax = value; }
         /// <summary>Value at normalized time t with random blend lerpFactor (0..1).</summary>
         public float Evaluate(float t, float lerpFactor = 0f) =>
@@ -38,20 +36,11 @@ namespace UnityEngine
     {
         public ParticleSystemGradientMode mode;
         public Color colorMin, colorMax;
-        public Gradient gradientMin, gradientMax;
+        public Gradient gradientMax;
         public MinMaxGradient(Color color) : this() { mode = ParticleSystemGradientMode.Color; colorMax = color; }
-        public MinMaxGradient(Color min, Color max) : this() { mode = ParticleSystemGradientMode.TwoColors; colorMin = min; colorMax = max; }
         public MinMaxGradient(Gradient gradient) : this() { mode = ParticleSystemGradientMode.Gradient; gradientMax = gradient; }
         public Color color { get => colorMax; set => colorMax = value; }
-        public Gradient gradient { get => gradientMax; set => gradientMax = value; }
-        public Color Evaluate(float t, float lerpFactor = 0f) => mode switch
-        {
-            ParticleSystemGradientMode.Gradient => gradientMax != null ? gradientMax.Evaluate(t) : Color.white,
-            ParticleSystemGradientMode.TwoColors => Color.Lerp(colorMin, colorMax, lerpFactor),
-            _ => colorMax,
-        };
         public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-        public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
     }
 
     /// <summary>Particle emitter: play state, module settings, emitted particles counted with their lifetime.</summary>
@@ -59,9 +48,9 @@ namespace UnityEngine
     {
         [Serializable] internal class MainData
         {
-            public float duration = 5f, simulationSpeed = 1f, gravityModifier, startDelay;
+            public float duration = 5f, simulationSpeed = 1f;
             public bool loop = true, playOnAwake = true;
-            public MinMaxCurve startLifetime = 5f, startSpeed = 5f, startSize = 1f, startRotation = 0f;
+            public MinMaxCurve startLifetime = 5f, startSpeed = 5f;
             public MinMaxGradient startColor = Color.white;
             public ParticleSystemSimulationSpace simulationSpace;
             public Transform customSimulationSpace;
@@ -70,17 +59,17 @@ namespace UnityEngine
         [Serializable] internal class EmissionData { public bool enabled = true; public MinMaxCurve rateOverTime = 10f, rateOverDistance = 0f; }
         [Serializable] internal class ShapeData
         {
-            public bool enabled = true; public ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
+            public bool enabled = true;
             public float radius = 1f, angle = 25f;
         }
-        [Serializable] internal class TriggerData { public bool enabled; public float radiusScale = 1f; }
+        [Serializable] internal class TriggerData { public bool enabled; }
 
         internal MainData m_main = new MainData();
         internal EmissionData m_emission = new EmissionData();
         internal ShapeData m_shape = new ShapeData();
         internal TriggerData m_trigger = new TriggerData();
         List<float> m_deaths = new List<float>();
-        bool? m_playing; bool m_paused;
+        bool? m_playing;
         float m_playStart;
 
         public MainModule main => new MainModule(this);
@@ -88,19 +77,15 @@ namespace UnityEngine
         public ShapeModule shape => new ShapeModule(this);
         public TriggerModule trigger => new TriggerModule(this);
 
-        bool Playing => m_playing ?? m_main.playOnAwake;
         /// <summary>Playing from creation when playOnAwake, else from Play until Stop.</summary>
-        public bool isPlaying => Playing && !m_paused;
-        public bool isPaused => m_paused;
-        public bool isStopped => !Playing && !m_paused && particleCount == 0;
-        public bool isEmitting => Playing && !m_paused && m_emission.enabled;
+        public bool isPlaying => m_playing ?? m_main.playOnAwake;
 
         /// <summary>Playback position in seconds (wraps with the duration when looping).</summary>
         public float time
         {
             get
             {
-                if (!Playing) return 0f;
+                if (!isPlaying) return 0f;
                 float t = (Time.time - m_playStart) * m_main.simulationSpeed;
                 return m_main.loop && m_main.duration > 0f ? t % m_main.duration : MathF.Min(t, m_main.duration);
             }
@@ -112,20 +97,15 @@ namespace UnityEngine
 
         public void Play(bool withChildren = true)
         {
-            if (!Playing) m_playStart = Time.time;
-            m_playing = true; m_paused = false;
+            if (!isPlaying) m_playStart = Time.time;
+            m_playing = true;
             if (withChildren) foreach (var c in Children()) c.Play(false);
         }
         public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
         {
-            m_playing = false; m_paused = false;
+            m_playing = false;
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) m_deaths.Clear();
             if (withChildren) foreach (var c in Children()) c.Stop(false, stopBehavior);
-        }
-        public void Pause(bool withChildren = true)
-        {
-            m_paused = true;
-            if (withChildren) foreach (var c in Children()) c.Pause(false);
         }
         public void Clear(bool withChildren = true)
         {
@@ -138,8 +118,6 @@ namespace UnityEngine
         }
 
         public void Emit(int count) => Emit(count, m_main.startLifetime.Evaluate(0f, UnityEngine.Random.value));
-        public void Emit(EmitParams p, int count) =>
-            Emit(count, p.m_lifetimeSet ? p.startLifetime : m_main.startLifetime.Evaluate(0f, UnityEngine.Random.value));
         void Emit(int count, float lifetime)
         {
             int room = m_main.maxParticles - particleCount;
@@ -154,8 +132,6 @@ namespace UnityEngine
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
             public Color32 startColor { get; set; }
-            public float startSize { get; set; }
-            public bool applyShapeToPosition { get; set; }
             public float startLifetime { get => m_lifetime; set { m_lifetime = value; m_lifetimeSet = true; } }
         }
 
@@ -164,20 +140,10 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem p) { ps = p; }
             MainData D => ps.m_main;
-            public float duration { get => D.duration; set => D.duration = value; }
             public bool loop { get => D.loop; set => D.loop = value; }
-            public bool playOnAwake { get => D.playOnAwake; set => D.playOnAwake = value; }
-            public MinMaxCurve startDelay { get => D.startDelay; set => D.startDelay = value.constant; }
             public MinMaxCurve startLifetime { get => D.startLifetime; set => D.startLifetime = value; }
-            public float startLifetimeMultiplier { get => D.startLifetime.multiplier; set => D.startLifetime.multiplier = value; }
             public MinMaxCurve startSpeed { get => D.startSpeed; set => D.startSpeed = value; }
-            public float startSpeedMultiplier { get => D.startSpeed.multiplier; set => D.startSpeed.multiplier = value; }
-            public MinMaxCurve startSize { get => D.startSize; set => D.startSize = value; }
-            public float startSizeMultiplier { get => D.startSize.multiplier; set => D.startSize.multiplier = value; }
-            public MinMaxCurve startRotation { get => D.startRotation; set => D.startRotation = value; }
             public MinMaxGradient startColor { get => D.startColor; set => D.startColor = value; }
-            public MinMaxCurve gravityModifier { get => D.gravityModifier; set => D.gravityModifier = value.constant; }
-            public float simulationSpeed { get => D.simulationSpeed; set => D.simulationSpeed = value; }
             public ParticleSystemSimulationSpace simulationSpace { get => D.simulationSpace; set => D.simulationSpace = value; }
             /// <summary>Setting a transform also switches the space to Custom, as the engine expects.</summary>
             public Transform customSimulationSpace { get => D.customSimulationSpace; set { D.customSimulationSpace = value; if (value != null) D.simulationSpace = ParticleSystemSimulationSpace.Custom; } }
@@ -192,7 +158,6 @@ namespace UnityEngine
             public bool enabled { get => D.enabled; set => D.enabled = value; }
             public MinMaxCurve rateOverTime { get => D.rateOverTime; set => D.rateOverTime = value; }
             public float rateOverTimeMultiplier { get => D.rateOverTime.multiplier; set => D.rateOverTime.multiplier = value; }
-            public MinMaxCurve rateOverDistance { get => D.rateOverDistance; set => D.rateOverDistance = value; }
             public float rateOverDistanceMultiplier { get => D.rateOverDistance.multiplier; set => D.rateOverDistance.multiplier = value; }
         }
 
@@ -202,7 +167,6 @@ namespace UnityEngine
             internal ShapeModule(ParticleSystem p) { ps = p; }
             ShapeData D => ps.m_shape;
             public bool enabled { get => D.enabled; set => D.enabled = value; }
-            public ParticleSystemShapeType shapeType { get => D.shapeType; set => D.shapeType = value; }
             public float radius { get => D.radius; set => D.radius = value; }
             public float angle { get => D.angle; set => D.angle = value; }
         }
@@ -213,7 +177,6 @@ namespace UnityEngine
             internal TriggerModule(ParticleSystem p) { ps = p; }
             TriggerData D => ps.m_trigger;
             public bool enabled { get => D.enabled; set => D.enabled = value; }
-            public float radiusScale { get => D.radiusScale; set => D.radiusScale = value; }
         }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public int triangleIndex { get; internal set; }
-        public Vector3 barycentricCoordinate { get; set; }
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         public Transform transform { get { var rb = rigidbody; return rb != null ? rb.transform : m_Collider != null ? m_Collider.transform : null; } }
@@ -34,7 +33,7 @@ namespace UnityEngine
     /// <summary>Scene queries answered from the enabled colliders of active objects; no simulation.</summary>
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int DefaultRaycastLayers = -5, AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesHitBackfaces { get; set; }
@@ -52,8 +51,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         /// <summary>The nearest hit along the ray within maxDistance.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -65,10 +62,6 @@ namespace UnityEngine
                 if (c.RaycastWorld(ray, maxDistance, out var h) && (!any || h.distance < hitInfo.distance)) { hitInfo = h; any = true; }
             return any;
         }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 
         /// <summary>Every collider the ray hits within maxDistance (one hit each, unordered as in the engine).</summary>
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -80,8 +73,6 @@ namespace UnityEngine
                 if (c.RaycastWorld(ray, maxDistance, out var h)) l.Add(h);
             return l.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
 
         /// <summary>Colliders touching or inside the sphere.</summary>
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -156,7 +147,6 @@ namespace UnityEngine
             x = t.TransformPoint(Vector3.right) - o; y = t.TransformPoint(Vector3.up) - o; z = t.TransformPoint(Vector3.forward) - o;
         }
         public Vector3 Point(Vector3 v) => o + x * v.x + y * v.y + z * v.z;
-        public Vector3 Vector(Vector3 v) => x * v.x + y * v.y + z * v.z;
         /// <summary>World normal of a local normal (inverse transpose).</summary>
         public Vector3 Normal(Vector3 n)
         {
@@ -201,17 +191,6 @@ namespace UnityEngine
             if (float.IsNegativeInfinity(tmin) || tmin < 0 || tmin > max) return false;
             t = tmin; n = best.normalized;
             return true;
-        }
-        public static bool RaySphere(Vector3 c, float rad, Ray r, float max, out float t)
-        {
-            t = 0;
-            var oc = r.origin - c;
-            float b = Vector3.Dot(oc, r.direction), cc = oc.sqrMagnitude - rad * rad;
-            if (cc < 0) return false;
-            float disc = b * b - cc;
-            if (disc < 0) return false;
-            t = -b - (float)Math.Sqrt(disc);
-            return t >= 0 && t <= max;
         }
         public static Box Aabb(Box b)
         {

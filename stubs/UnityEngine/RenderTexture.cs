@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: RenderTexture, a render target (data holder; nothing is drawn).
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, Default = 7, ARGBFloat = 11, RFloat = 14, RHalf = 15, R8 = 16, DefaultHDR = 9 }
+    public enum RenderTextureFormat { Default = 7 }
 
     /// <summary>Render target description; Create/Release only track the created state.</summary>
     public class RenderTexture : Texture
@@ -25,6 +25,5 @@ namespace UnityEngine
 
         public bool Create() { m_created = true; return true; }
         public void Release() => m_created = false;
-        public bool IsCreated() => m_created;
     }
 }

@@ -28,9 +28,7 @@ namespace UnityEngine
         [NonSerialized] bool m_instanced;
         public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public bool isVisible => enabled && m_gameObject.activeInHierarchy;
 
         public Material sharedMaterial { get => m_materials.Length > 0 ? m_materials[0] : null; set { if (m_materials.Length == 0) m_materials = new Material[1]; m_materials[0] = value; m_instanced = false; } }
         public Material[] sharedMaterials { get => (Material[])m_materials.Clone(); set { m_materials = value == null ? new Material[0] : (Material[])value.Clone(); m_instanced = false; } }

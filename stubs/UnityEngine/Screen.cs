@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None }
 
     /// <summary>Width, height and refresh rate of a screen mode.</summary>
     public struct Resolution
@@ -12,13 +12,7 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-        public RefreshRate refreshRateRatio { get => new RefreshRate { numerator = (uint)refreshRate, denominator = 1 }; set => refreshRate = (int)Math.Round(value.value); }
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
-    }
-    public struct RefreshRate
-    {
-        public uint numerator, denominator;
-        public double value => denominator == 0 ? 0 : (double)numerator / denominator;
     }
 
     /// <summary>The game window; SetResolution changes width/height/mode.</summary>
@@ -46,12 +40,7 @@ namespace UnityEngine
         public Display(bool main = false) { active = main; }
         internal static void Reset() => displays = new[] { new Display(true) };
         public bool active { get; private set; }
-        public int systemWidth => 1920;
-        public int systemHeight => 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
         public void Activate() => active = true;
-        public void Activate(int width, int height, int refreshRate) => active = true;
     }
 
     /// <summary>Cursor lock and visibility (held only).</summary>

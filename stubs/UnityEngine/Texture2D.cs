@@ -4,9 +4,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, BGRA32 = 14, RHalf = 15, RGBAHalf = 17, RFloat = 18, RGBAFloat = 20, R8 = 63 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, RGB565 = 7, DXT1 = 10 }
+    public enum FilterMode { Point, Bilinear }
+    public enum TextureWrapMode { Repeat, Clamp, Mirror }
 
     /// <summary>Base of textures: size and sampling settings.</summary>
     public class Texture : Object
@@ -16,7 +16,6 @@ namespace UnityEngine
         public virtual int height { get => m_height; set => m_height = value; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public int anisoLevel { get; set; } = 1;
     }
 
     /// <summary>CPU-side image: pixels stored bottom row first, as the engine does.</summary>
@@ -27,7 +26,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Init(width, height, textureFormat); }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
 
         void Init(int w, int h, TextureFormat f)
         {
@@ -37,9 +35,6 @@ namespace UnityEngine
         public override int width { get => m_width; set => throw new InvalidOperationException("Can't set texture width."); }
         public override int height { get => m_height; set => throw new InvalidOperationException("Can't set texture height."); }
 
-        public bool Reinitialize(int w, int h) { Init(w, h, format); return true; }
-        public bool Reinitialize(int w, int h, TextureFormat f, bool hasMipMap) { Init(w, h, f); return true; }
-        public bool Resize(int w, int h) => Reinitialize(w, h);
 
         int Wrap(int v, int n)
         {
@@ -64,13 +59,6 @@ namespace UnityEngine
             Color b = Color.LerpUnclamped(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
             return Color.LerpUnclamped(a, b, ty);
         }
-        public Color[] GetPixels() => (Color[])m_pixels.Clone();
-        public Color[] GetPixels(int x, int y, int w, int h)
-        {
-            var r = new Color[w * h];
-            for (int j = 0; j < h; j++) Array.Copy(m_pixels, (y + j) * m_width + x, r, j * w, w);
-            return r;
-        }
         public void SetPixels(Color[] colors)
         {
             if (colors.Length < m_pixels.Length) throw new ArgumentException("Array size must be at least width*height");
@@ -80,17 +68,7 @@ namespace UnityEngine
         {
             for (int j = 0; j < h; j++) Array.Copy(colors, j * w, m_pixels, (y + j) * m_width + x, w);
         }
-        public Color32[] GetPixels32() => Array.ConvertAll(m_pixels, c => (Color32)c);
-        public void SetPixels32(Color32[] colors) => SetPixels(Array.ConvertAll(colors, c => (Color)c));
-        public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
-        /// <summary>Copies from the active render target; there is no renderer, so the area reads as black.</summary>
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
-        {
-            for (int j = 0; j < (int)source.height; j++)
-                for (int i = 0; i < (int)source.width; i++) SetPixel(destX + i, destY + j, Color.black);
-        }
 
         /// <summary>Decodes PNG/JPG data and replaces size and pixels; false when the data is not an image.</summary>
         public bool LoadImage(byte[] data, bool markNonReadable = false)

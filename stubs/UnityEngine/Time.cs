@@ -8,7 +8,6 @@ namespace UnityEngine
         static bool s_inFixed;
         public static float time { get; private set; }
         public static float deltaTime => s_inFixed ? fixedDeltaTime : s_delta;
-        public static float unscaledDeltaTime => s_unscaledDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         internal static float maximumDeltaTime = 1f / 3f;
         public static float timeScale { get; set; } = 1f;

@@ -58,12 +58,9 @@ namespace UnityEngine
             var l = m_parent == null ? p : m_parent.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(m_localRotation) * (l - m_localPosition), m_localScale);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Matrix4x4 localToWorldMatrix => m_parent == null ? Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale) : m_parent.localToWorldMatrix * Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale);
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             var q = Quaternion.Euler(eulers);
@@ -107,7 +104,6 @@ namespace UnityEngine
             }
             if (m_gameObject.activeInHierarchy != before) EngineLoop.ActivationChanged(m_gameObject, !before);
         }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
         /// <summary>Child by name, or a path of names separated by '/'.</summary>
         public Transform Find(string n)
         {

@@ -12,7 +12,6 @@ namespace UnityEngine
         public const float kEpsilon = 1e-5f;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public float this[int i]
         {
@@ -33,16 +32,12 @@ namespace UnityEngine
         public float sqrMagnitude => x * x + y * y + z * z;
         public Vector3 normalized => Normalize(this);
         public void Normalize() { this = Normalize(this); }
-        public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
-        public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 
         public static Vector3 Normalize(Vector3 v)
         {
             float m = v.magnitude;
             return m > kEpsilon ? v / m : zero;
         }
-        public static float Magnitude(Vector3 v) => v.magnitude;
-        public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) =>
@@ -76,12 +71,6 @@ namespace UnityEngine
             if (den < 1e-15f) return 0f;
             return MathF.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
         }
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            Vector3 c = Cross(from, to);
-            float s = MathF.Sign(axis.x * c.x + axis.y * c.y + axis.z * c.z);
-            return Angle(from, to) * (s == 0f ? 1f : s);
-        }
         public static Vector3 ClampMagnitude(Vector3 v, float maxLength) =>
             v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
 
@@ -103,16 +92,6 @@ namespace UnityEngine
             else axis = Cross(na, nb).normalized;
             float ang = MathF.Acos(dot) * t * Mathf.Rad2Deg;
             return Quaternion.AngleAxis(ang, axis) * na * len;
-        }
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float mc = current.magnitude, mt = target.magnitude;
-            if (mc < kEpsilon || mt < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-            float ang = Angle(current, target) * Mathf.Deg2Rad;
-            float len = Mathf.MoveTowards(mc, mt, maxMagnitudeDelta);
-            if (ang < 1e-6f) return target.normalized * len;
-            float t = MathF.Min(1f, maxRadiansDelta / ang);
-            return SlerpUnclamped(current.normalized, target.normalized, t).normalized * len;
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);

@@ -17,10 +17,7 @@ namespace UnityEngine.EventSystems
     /// <summary>Pointer event data: button, position, click count.</summary>
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
-        public InputButton button { get; set; }
         public Vector2 position { get; set; }
-        public int clickCount { get; set; }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
@@ -31,8 +28,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         void OnEnable() { if (current == null) current = this; }
         void OnDisable() { if (current == this) current = null; }
     }

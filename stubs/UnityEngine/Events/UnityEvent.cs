@@ -14,8 +14,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> m_calls = new List<UnityAction>();
         List<UnityAction> Calls => m_calls ??= new List<UnityAction>();
         public void AddListener(UnityAction call) => Calls.Add(call);
-        public void RemoveListener(UnityAction call) => Calls.Remove(call);
-        public void RemoveAllListeners() => Calls.Clear();
         public void Invoke() { foreach (var c in Calls.ToArray()) c(); }
     }
 
@@ -26,8 +24,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
         List<UnityAction<T0>> Calls => m_calls ??= new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
-        public void RemoveAllListeners() => Calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in Calls.ToArray()) c(arg0); }
     }
 }

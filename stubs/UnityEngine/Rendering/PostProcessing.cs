@@ -11,12 +11,9 @@ namespace UnityEngine.Rendering.PostProcessing
         public bool overrideState;
         public T value;
         public ParameterOverride() { }
-        public ParameterOverride(T value, bool overrideState = false) { this.value = value; this.overrideState = overrideState; }
-        public void Override(T x) { overrideState = true; value = x; }
         public static implicit operator T(ParameterOverride<T> prop) => prop.value;
     }
     [Serializable] public sealed class FloatParameter : ParameterOverride<float> { }
-    [Serializable] public sealed class IntParameter : ParameterOverride<int> { }
     [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
     [Serializable] public sealed class ColorParameter : ParameterOverride<Color> { }
     [Serializable] public sealed class Vector2Parameter : ParameterOverride<Vector2> { }
@@ -30,15 +27,12 @@ namespace UnityEngine.Rendering.PostProcessing
         public BoolParameter enabled = new BoolParameter { value = true };
     }
 
-    public enum KernelSize { Small, Medium, Large, VeryLarge }
-    public enum VignetteMode { Classic, Masked }
+    public enum VignetteMode { Classic }
 
     [Serializable]
     public sealed class DepthOfField : PostProcessEffectSettings
     {
         public FloatParameter focusDistance = new FloatParameter { value = 10f };
-        public FloatParameter aperture = new FloatParameter { value = 5.6f };
-        public FloatParameter focalLength = new FloatParameter { value = 50f };
     }
 
     [Serializable]
@@ -48,10 +42,7 @@ namespace UnityEngine.Rendering.PostProcessing
         public VignetteModeParameter mode = new VignetteModeParameter();
         public ColorParameter color = new ColorParameter { value = Color.black };
         public Vector2Parameter center = new Vector2Parameter { value = new Vector2(0.5f, 0.5f) };
-        public FloatParameter intensity = new FloatParameter();
-        public FloatParameter smoothness = new FloatParameter { value = 0.2f };
         public TextureParameter mask = new TextureParameter();
-        public FloatParameter opacity = new FloatParameter { value = 1f };
     }
 
     /// <summary>A list of effect settings.</summary>
@@ -63,26 +54,12 @@ namespace UnityEngine.Rendering.PostProcessing
             foreach (var s in settings) if (s is T t) { outSetting = t; return true; }
             outSetting = null; return false;
         }
-        public T AddSettings<T>() where T : PostProcessEffectSettings, new() { var s = new T(); settings.Add(s); return s; }
-        public bool HasSettings<T>() where T : PostProcessEffectSettings => TryGetSettings<T>(out _);
     }
 
-    /// <summary>Applies a profile in an area or globally.</summary>
-    public sealed class PostProcessVolume : MonoBehaviour
-    {
-        public PostProcessProfile sharedProfile;
-        public bool isGlobal;
-        public float weight = 1f, priority;
-        public PostProcessProfile profile { get => sharedProfile; set => sharedProfile = value; }
-    }
 
     /// <summary>Camera side of post-processing: which volume layers it uses.</summary>
     public sealed class PostProcessLayer : MonoBehaviour
     {
-        public enum Antialiasing { None, FastApproximateAntialiasing, SubpixelMorphologicalAntialiasing, TemporalAntialiasing }
-        public Transform volumeTrigger;
-        public LayerMask volumeLayer;
-        public Antialiasing antialiasingMode;
         public Fog fog = new Fog();
     }
 
@@ -91,6 +68,5 @@ namespace UnityEngine.Rendering.PostProcessing
     public sealed class Fog
     {
         public bool enabled = true;
-        public bool excludeSkybox = true;
     }
 }

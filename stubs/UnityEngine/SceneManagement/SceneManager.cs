@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     /// <summary>The scene an object lives in.</summary>
     public struct Scene
@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
     {
         internal static string s_active = "game";
         public static readonly List<string> loadRequests = new List<string>();
-        public static Scene GetActiveScene() => new Scene(true);
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => loadRequests.Add(sceneName);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => loadRequests.Add(sceneBuildIndex.ToString());
         internal static void Reset() => loadRequests.Clear();

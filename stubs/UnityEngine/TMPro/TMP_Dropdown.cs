@@ -18,7 +18,6 @@ namespace TMPro
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
             public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 

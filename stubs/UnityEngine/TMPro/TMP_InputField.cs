@@ -9,9 +9,7 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public int characterLimit { get; set; }
         public bool isFocused { get; private set; }
         public TMP_Text textComponent { get; set; }
@@ -25,9 +23,5 @@ namespace TMPro
         public void SetTextWithoutNotify(string value) { m_text = Limit(value); if (textComponent != null) textComponent.text = m_text; }
         string Limit(string v) { v ??= ""; return characterLimit > 0 && v.Length > characterLimit ? v.Substring(0, characterLimit) : v; }
 
-        /// <summary>Focus the field (the player starts typing).</summary>
-        public void ActivateInputField() => isFocused = true;
-        /// <summary>Leave the field: ends the edit.</summary>
-        public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(m_text); }
     }
 }

@@ -8,8 +8,6 @@ namespace TMPro
     {
         public virtual string text { get; set; } = "";
         public float fontSize { get; set; } = 36f;
-        public bool enableWordWrapping { get; set; } = true;
-        public bool richText { get; set; } = true;
     }
 
     /// <summary>Text in the 3D world.</summary>

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         bool m_isOn = true;
         public bool isOn { get => m_isOn; set { if (m_isOn == value) return; m_isOn = value; onValueChanged.Invoke(value); } }
-        public void SetIsOnWithoutNotify(bool value) => m_isOn = value;
         public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
     }
 
@@ -37,8 +36,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         float m_value, m_min, m_max = 1f;
-        public float minValue { get => m_min; set { m_min = value; SetValueWithoutNotify(m_value); } }
-        public float maxValue { get => m_max; set { m_max = value; SetValueWithoutNotify(m_value); } }
         public bool wholeNumbers { get; set; }
         float Fix(float v) { v = Mathf.Clamp(v, m_min, m_max); return wholeNumbers ? Mathf.Round(v) : v; }
         public float value
