@@ -58,7 +58,7 @@ namespace UnityEngine
             Compact();
         }
 
-        /// <summary>Sends OnApplicationQuit, destroys every scene object (scene.isLoaded is false meanwhile) and resets Time, Input, PlayerPrefs cache, Physics, Screen and scene requests.</summary>
+        /// <summary>Sends OnApplicationQuit, destroys every scene object (scene.isLoaded is false meanwhile) and resets Time, Input, Random, PlayerPrefs cache, Physics, Screen and scene requests.</summary>
         public static void Reset()
         {
             s_unloading = true;
@@ -68,7 +68,7 @@ namespace UnityEngine
             s_objects.Clear(); s_behaviours.Clear(); s_colliders.Clear(); s_cameras.Clear();
             s_pendingStart.Clear(); s_coroutines.Clear(); s_destroys.Clear();
             s_fixedAcc = 0; errors.Clear();
-            Time.Reset(); Input.Reset(); PlayerPrefs.ResetCache(); Physics.Reset(); Screen.Reset(); Cursor.Reset();
+            Time.Reset(); Input.Reset(); PlayerPrefs.ResetCache(); Physics.Reset(); Screen.Reset(); Cursor.Reset(); Random.InitState(0);
             SceneManagement.SceneManager.Reset();
         }
 
