@@ -196,7 +196,7 @@ public class objGenScript : MonoBehaviour
                             // gposID is the key stored on destruction; it is taken before height
                             // and offset are applied, so y changes never break the match. It is
                             // filed under its own chunk, the one a loaded save can compute.
-                            if (saveDestroy && destroyed.ContainsKey(mainscript.GetChunkPos(gposID, chunkSize)) && destroyed[mainscript.GetChunkPos(gposID, chunkSize)].Contains(gposID))
+                            if (saveDestroy && destroyed.TryGetValue(mainscript.GetChunkPos(gposID, chunkSize), out var destroyedHere) && destroyedHere.Contains(gposID))
                                 continue;
 
                             roadsNear = null;
@@ -484,11 +484,12 @@ public class objGenScript : MonoBehaviour
                         // respawns.
                         if (saveDestroy && obj.Value.placed && obj.Value.obj == null)
                         {
-                            if (!destroyed.ContainsKey(mainscript.GetChunkPos(obj.Key, chunkSize)))
+                            Vector3d destroyedChunk = mainscript.GetChunkPos(obj.Key, chunkSize);
+                            if (!destroyed.ContainsKey(destroyedChunk))
                             {
-                                destroyed.Add(mainscript.GetChunkPos(obj.Key, chunkSize), new List<Vector3d>());
+                                destroyed.Add(destroyedChunk, new List<Vector3d>());
                             }
-                            destroyed[mainscript.GetChunkPos(obj.Key, chunkSize)].Add(obj.Key);
+                            destroyed[destroyedChunk].Add(obj.Key);
                             generatedChunks[placeOrder[i]].objsToRemove.Add(obj.Key);
                         }
                         else if (obj.Value.obj == null)
