@@ -262,7 +262,7 @@ public static class sceneBuilder
         fp.survival = Add<survivalscript>(g);
         fp.BodyRot = Obj("BodyRot", g.transform).transform;
         fp.Th = Obj("Head", fp.BodyRot, new Vector3(0, 1.7f, 0)).transform;
-        fp.Cam = Add<Camera>(fp.Th.gameObject);
+        fp.Cam = Add<Camera>(Obj("Camera", fp.Th));
         fp.RightHand = Obj("RightHand", fp.Th, new Vector3(0.3f, -0.3f, 0.5f)).transform;
         return g;
     }

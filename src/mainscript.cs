@@ -130,12 +130,16 @@ public class mainscript : MonoBehaviour
         interiorCols = FindObjectsOfType<Collider>().Where(c => c.isTrigger && c.CompareTag(interiorTag)).ToList();
     }
 
-    /// <summary>Re-applies the settings to the cameras and displays.</summary>
+    /// <summary>Re-applies the settings to the cameras and displays; the settings take the player's eye-camera handler.</summary>
     public void SettingsRefreshed()
     {
         foreach (var c in FindObjectsOfType<camscript>()) if (!Cams.Contains(c)) Cams.Add(c);
         foreach (var c in Cams) if (c != null) c.FUpd();
         if (settingsscript.s == null) return;
+        if (player != null)
+        {
+            settingsscript.s.s3d = player.GetComponentInChildren<S3DCamsHandlerScript>(true);
+        }
         RenderSettings.fog = settingsscript.s.S.BFog;
         if (displaySelectMain.s != null) displaySelectMain.s.UpdDisplays(settingsscript.s.S);
     }

@@ -25,6 +25,8 @@ public class menuhandler : MonoBehaviour
     public Shadow TTankCapShadow;
     public int TankCapTextSize3D = 40, defTankCapTextSize = 20;
     public Vector2 TankCapShadow3D = new Vector2(2, -2), defTankCapShadow = new Vector2(1, -1);
+    /// <summary>Overlay canvas that copies canv when the stereo modes move it.</summary>
+    public CanvasMimic mimic;
 
     [Serializable]
     public class mapEntry

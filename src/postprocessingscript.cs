@@ -1,16 +1,10 @@
 using UnityEngine;
 
-/// <summary>A camera post effect switched by the settings (enabled follows its setting).</summary>
+/// <summary>A camera post effect; the camera's owner (S3DCamsHandlerScript, screenshotscript) switches it on and off.</summary>
 public class postprocessingscript : MonoBehaviour
 {
-    public enum settingType { always, heatHaze, fog }
-    public settingType follows;
-
-    /// <summary>Re-applies the effect from the settings.</summary>
+    /// <summary>Re-applies the effect's settings on a settings refresh; enabled stays as its owner set it.</summary>
     public void FStart()
     {
-        if (settingsscript.s == null) return;
-        var S = settingsscript.s.S;
-        enabled = follows == settingType.always || (follows == settingType.heatHaze ? S.BHeatHaze : S.BFog);
     }
 }

@@ -31,14 +31,29 @@ public class settingsscript : MonoBehaviour
 
     /// <summary>Settings-screen dropdowns read by OnChangedAnything (unset ones keep S's value).</summary>
     public dropdownsetting DResolution, DFullscreen, DStereo3D, DMainDisplay, DHiddenCamDisplay;
-    /// <summary>Eye-camera handler that takes the stereo mode and IPD.</summary>
+    /// <summary>Eye-camera handler of the spawned player (mainscript.SettingsRefreshed hands it over); takes the stereo mode and IPD.</summary>
     public S3DCamsHandlerScript s3d;
     static readonly FullScreenMode[] windowModes = { FullScreenMode.FullScreenWindow, FullScreenMode.MaximizedWindow, FullScreenMode.ExclusiveFullScreen, FullScreenMode.Windowed };
 
     void Awake() { s = this; }
 
-    /// <summary>The settings screen opens: its dropdowns fill their options.</summary>
-    void Start() { foreach (var d in FindObjectsOfType<dropdownsetting>(true)) d.FStart(); }
+    /// <summary>The settings screen opens: its dropdowns fill their options and show the settings' values.</summary>
+    void Start()
+    {
+        foreach (var d in FindObjectsOfType<dropdownsetting>(true)) d.FStart();
+        Show(DFullscreen, S.IFullscreen);
+        Show(DStereo3D, S.IStereo3D);
+        Show(DMainDisplay, S.IMainDisplay);
+        Show(DHiddenCamDisplay, S.IHiddenCamDisplay);
+    }
+
+    void Show(dropdownsetting _d, int _value)
+    {
+        if (_d != null)
+        {
+            _d.SetValueWithoutNotify(_value);
+        }
+    }
 
     /// <summary>Takes the dropdowns' values and applies the settings to the screen, the 3D cameras, the displays and the running game.</summary>
     public void OnChangedAnything()

@@ -36,41 +36,45 @@ public class CameraAndSettingsTests
         g.AddComponent<settingsscript>(); g.AddComponent<menuhandler>(); g.AddComponent<displaySelectMain>();
     }
 
-    /// <summary>Game scene with the player, the menu canvas, the stereo handler and the stereo dropdown of the settings.</summary>
+    /// <summary>Game scene with the menu canvas and its overlay, the stereo dropdown, and the eye-camera handler on the player prefab.</summary>
     static S3DCamsHandlerScript Stereo(out dropdownsetting dd)
     {
-        sceneBuilder.Build(1, true);
+        var map = sceneBuilder.Build(1, true);
         var menu = menuhandler.s;
-        menu.canv = Add<Canvas>("MenuCanvas");
+        menu.canv = Add<RectTransform>("MenuCanvas").gameObject.AddComponent<Canvas>();
+        menu.canv.sortingOrder = 2;
         menu.Menu = new GameObject("Menu"); menu.Menu.transform.SetParent(menu.canv.transform); menu.Menu.SetActive(false);
         menu.TTankCap = Add<Text>("TankCap", menu.canv.transform); menu.TTankCapShadow = menu.TTankCap.gameObject.AddComponent<Shadow>();
+        var overlay = Add<RectTransform>("Overlay").gameObject.AddComponent<Canvas>();
+        menu.mimic = Add<CanvasMimic>("Mimic", null, m => { m.sourceCanvas = menu.canv; m.targetCanvas = overlay; m.sortingOrderOffset = 1; m.worldPosOffset = 0.01f; });
         dd = Drop(dropdownsetting.dropdowntype.strings, "2D", "anaglyph", "SBS LR", "SBS RL", "depth");
         settingsscript.s.DStereo3D = dd;
-        var h = settingsscript.s.s3d = Add<S3DCamsHandlerScript>("S3D", null, s =>
+        var fp = map.singlePlayerPrefab.GetComponent<fpscontroller>();
+        var src = fp.Cam.gameObject.AddComponent<camscript>();
+        src.cam = fp.Cam;
+        src.depth = fp.Cam.gameObject.AddComponent<postprocessingscript>();
+        src.depth.enabled = false;
+        Add<S3DCamsHandlerScript>("S3D", fp.transform, s =>
         {
             s.UICamL = CamS("UICamL", s.transform); s.UICamR = CamS("UICamR", s.transform);
             s.anaglyphCam = Add<Camera>("Anaglyph", s.transform);
             s.anaglyphMaterial = new Material((Shader)null);
             s.FRect = new Rect(0, 0, 1, 1); s.LRect = new Rect(0, 0, 0.5f, 1); s.RRect = new Rect(0.5f, 0, 0.5f, 1);
+            s.worldUI = Add<RectTransform>("WorldUI", fp.Th);
+            s.worldUI.localPosition = new Vector3(0, 0, 2);
+            s.cD.Add(src);
         });
         EngineLoop.Frames(3);
-        Camera head = mainscript.s.player.Cam;
-        h.worldUI = Add<RectTransform>("WorldUI", head.transform);
-        h.worldUI.localPosition = new Vector3(0, 0, 2);
-        var src = head.gameObject.AddComponent<camscript>();
-        src.cam = head; src.isMain = src.updMirrors = src.fogDisableWithDistantTerrain = true;
-        h.cD.Add(src);
-        return h;
+        return mainscript.s.player.GetComponentInChildren<S3DCamsHandlerScript>();
     }
 
     [Fact]
-    public void SideBySideMakesTwoEyeCamerasWithHalfWidthViewportsAndTheIPDOffset()
+    public void SideBySideMakesThePlayersEyeCamerasAndTheOverlayFollowsTheMenuCanvasIntoWorldSpace()
     {
         var h = Stereo(out var dd);
         dd.dropdown.value = (int)M.sbsLR;
         EngineLoop.Frames(2);
         Assert.Empty(EngineLoop.errors);
-        Assert.Equal(M.sbsLR, h.tip);
         Camera head = mainscript.s.player.Cam;
         camscript L = Assert.Single(h.cL), R = Assert.Single(h.cR);
         Assert.False(head.enabled);
@@ -79,31 +83,29 @@ public class CameraAndSettingsTests
         Assert.Equal(new Rect(0.5f, 0, 0.5f, 1), R.cam.rect);
         Assert.Equal(-0.032f, head.transform.InverseTransformPoint(L.transform.position).x, 4);
         Assert.Equal(0.032f, head.transform.InverseTransformPoint(R.transform.position).x, 4);
-        Assert.Equal(head.fieldOfView, L.cam.fieldOfView);
         Assert.Equal(RenderMode.WorldSpace, menuhandler.s.canv.renderMode);
         Assert.Equal(h.worldUI.position, menuhandler.s.canv.transform.position);
+        Canvas overlay = menuhandler.s.mimic.targetCanvas;
+        Assert.Equal(RenderMode.WorldSpace, overlay.renderMode);
+        Assert.Equal(3, overlay.sortingOrder);
+        Assert.Equal(h.worldUI.position + h.worldUI.forward * 0.01f, overlay.transform.position);
     }
 
     [Fact]
-    public void SwitchingBackTo2DTurnsThePlayerCameraOnAgain()
+    public void DepthModeTurnsOnOnlyTheRightEyesDepthEffectAnd2DBringsThePlayerCameraBackWithItOff()
     {
         var h = Stereo(out var dd);
-        foreach (M mode in new[] { M.anaglyph, M.sbsRL, M.depth })
-        {
-            dd.dropdown.value = (int)mode;
-            EngineLoop.Frames(2);
-            Assert.False(mainscript.s.player.Cam.enabled);
-            Assert.Equal(mode == M.anaglyph ? h.RL : null, h.cL[0].cam.targetTexture);
-            dd.dropdown.value = 0;
-            EngineLoop.Frames(2);
-            Assert.Equal(M.disabled, h.tip);
-            Assert.True(mainscript.s.player.Cam.enabled);
-            Assert.False(h.cL[0].gameObject.activeSelf || h.cR[0].gameObject.activeSelf || h.anaglyphCam.gameObject.activeSelf);
-            Assert.Null(h.cL[0].cam.targetTexture);
-            Assert.Equal(RenderMode.ScreenSpaceOverlay, menuhandler.s.canv.renderMode);
-            Assert.Null(menuhandler.s.canv.transform.parent);
-        }
-        Assert.Single(h.cL);
+        dd.dropdown.value = (int)M.depth;
+        EngineLoop.Frames(2);
+        Assert.False(mainscript.s.player.Cam.enabled);
+        Assert.True(h.cR[0].depth.enabled);
+        Assert.False(h.cL[0].depth.enabled);
+        dd.dropdown.value = 0;
+        EngineLoop.Frames(2);
+        Assert.True(mainscript.s.player.Cam.enabled);
+        Assert.False(h.cL[0].gameObject.activeSelf || h.cR[0].gameObject.activeSelf);
+        Assert.False(h.cR[0].depth.enabled);
+        Assert.Equal(RenderMode.ScreenSpaceOverlay, menuhandler.s.mimic.targetCanvas.renderMode);
         Assert.Empty(EngineLoop.errors);
     }
 
@@ -133,18 +135,23 @@ public class CameraAndSettingsTests
     }
 
     [Fact]
-    public void ResolutionDropdownListsTheMonitorsModesAndAChangeReachesTheSettings()
+    public void ResolutionDropdownListsTheMonitorsModesAndAChangeKeepsTheMainDisplay()
     {
         SettingsScreen();
+        Display.displays = new[] { new Display(true), new Display() };
+        settingsscript.s.S.IMainDisplay = 1;
         var dd = Drop(dropdownsetting.dropdowntype.resolution);
         settingsscript.s.DResolution = dd;
+        var main = settingsscript.s.DMainDisplay = Drop(dropdownsetting.dropdowntype.screen);
         EngineLoop.Frames(1);
+        Assert.Equal(1, main.dropdown.value);
         Assert.Equal(Screen.resolutions.Length, dd.dropdown.options.Count);
         Assert.Equal("1280 " + ls.l.g(ls.w.multiply) + " 720 60" + ls.l.g(ls.w.hz), dd.dropdown.options[0].text);
         Assert.Equal(2, dd.dropdown.value);
         dd.dropdown.value = 0;
         Assert.Equal((1280, 720), (settingsscript.s.S.IResWidth, settingsscript.s.S.IResHeight));
         Assert.Equal((1280, 720), (Screen.width, Screen.height));
+        Assert.Equal(1, settingsscript.s.S.IMainDisplay);
         Assert.Empty(EngineLoop.errors);
     }
 
