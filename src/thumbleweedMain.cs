@@ -20,7 +20,7 @@ public class thumbleweedMain : MonoBehaviour
         while (weeds.Count < count) weeds.Add(Instantiate(prefab, Spawn(p, w), Quaternion.identity).transform);
         foreach (var t in weeds)
         {
-            t.position += w * speed * Time.deltaTime;
+            t.position = OnGround(t.position + w * speed * Time.deltaTime);
             t.Rotate(Vector3.Cross(Vector3.up, w), speed * 60 * Time.deltaTime, Space.World);
             Vector3 d = t.position - p;
             d.y = 0;
@@ -31,7 +31,12 @@ public class thumbleweedMain : MonoBehaviour
     Vector3 Spawn(Vector3 p, Vector3 w)
     {
         Vector3 side = Vector3.Cross(Vector3.up, w) * Random.Range(-radius, radius) * 0.7f;
-        Vector3 q = p - w * radius * 0.9f + side;
+        return OnGround(p - w * radius * 0.9f + side);
+    }
+
+    /// <summary>q moved to 0.5 m above the ground there.</summary>
+    Vector3 OnGround(Vector3 q)
+    {
         q.y = (float)(terrainGenSettings.GetFirstHeight(mainscript.GlobalFromUnityPos(q)) + mainscript.s.visszarakva.y) + 0.5f;
         return q;
     }

@@ -165,6 +165,23 @@ public class PoiAndSceneryTests
         Assert.Empty(EngineLoop.errors);
     }
 
+    [Fact]
+    public void TumbleweedsRollOnTheGround()
+    {
+        var map = sceneBuilder.Build(7, true);
+        var weeds = new GameObject("Tumbleweeds").AddComponent<thumbleweedMain>();
+        weeds.prefab = Prefab("Tumbleweed");
+        map.thumbleweeds = new List<thumbleweedMain> { weeds };
+        Time.timeScale = 8;
+        EngineLoop.Frames(120); // 16 s
+        Assert.NotEmpty(weeds.weeds);
+        foreach (var t in weeds.weeds)
+        {
+            Vector3d g = mainscript.GlobalFromUnityPos(t.position);
+            Assert.InRange(g.y - map.terrainGenSettings[0].Height(g), 0, 1);
+        }
+    }
+
     static Dictionary<Vector3d, objGenScript.objClass> SceneryOf(objGenScript.categoryClass c) => Placed(c).ToDictionary(o => o.gposID);
 
     [Fact]
