@@ -98,11 +98,11 @@ public class mainscript : MonoBehaviour
             if (sd.saveScreen != null) sd.saveScreen.ReadSave(d.savefilename);
             else { sd.data = pathscript.LoadFile(d.savefilename) as savedata; if (sd.data != null) sd.FixLoadStuff(); }
             load = sd.data != null;
+            d.newgame = !load;
             if (!load) sd.data = new savedata();
             else
             {
                 d.seed = sd.data.properties.seed;
-                d.newgame = false;
             }
             d.load = false;
         }

@@ -152,6 +152,19 @@ public class SaveTests
     }
 
     [Fact]
+    public void AnUnreadableSaveStartsANewGameAtTheStartHouse()
+    {
+        Directory.CreateDirectory(Dir);
+        File.WriteAllText(Dir + "TLDsaveData_broken.tlds", "not a save");
+        var map = sceneBuilder.Build(11, false);
+        DataFromMenuScript.s.load = true;
+        DataFromMenuScript.s.savefilename = Dir + "TLDsaveData_broken.tlds";
+        EngineLoop.Frames(5);
+        var start = map.poiGens[0].chunks.Values.SelectMany(c => c.pois.Values).Single(p => p.id == (int)itemdatabase.b.startHouse);
+        Assert.True((mainscript.s.player.transform.position - start.pobj.transform.Find("PlayerStart").position).magnitude < 1);
+    }
+
+    [Fact]
     public void ContinueLoadsTheLastSaveOnlyWhenItsVersionMatches()
     {
         NewGame(7);
