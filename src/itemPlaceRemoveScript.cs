@@ -52,13 +52,17 @@ public class itemPlaceRemoveScript : MonoBehaviour
             if (budget <= 0) return;
             if (!sd.items.ContainsKey(id)) { PlaceOne(id); budget--; }
         }
-        // Store: live items far from every centre, unless carried by the player.
+        // Store: live items far from every centre, unless carried by the player or mounted (left to the owner).
         temp.Clear();
         foreach (var kv in sd.items)
         {
             var t = kv.Value;
             if (t == null || t.useThisForDistance == null) continue;
             if (t.P != null && (t.P.pickedUp || t.P.inRightHand || t.P.inIninventory > 0 || t.P.isweared())) continue;
+            if (t.part != null && t.part.slot != null)
+            {
+                continue;
+            }
             if (MinDist(mainscript.GlobalFromUnityPos(t.useThisForDistance.position)) > itemRemoveDist) temp.Add(kv.Key);
         }
         foreach (uint id in temp)

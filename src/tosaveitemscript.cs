@@ -197,8 +197,16 @@ public class tosaveitemscript : MonoBehaviour
         }
     }
 
+    /// <summary>Leaves the registry; a mounted part leaves its record for its owner's slot to place it again.</summary>
     void OnDestroy()
     {
-        if (IsRegistered()) savedatascript.s.items.Remove(idInSave);
+        if (IsRegistered())
+        {
+            if (part != null && part.slot != null)
+            {
+                savedatascript.SaveToDictionary(this, savedatascript.s.data.items);
+            }
+            savedatascript.s.items.Remove(idInSave);
+        }
     }
 }

@@ -116,6 +116,25 @@ public class PoiAndSceneryTests
     }
 
     [Fact]
+    public void APartMountedInABuildingStaysInItsSlotAfterAWalkAwayAndBack()
+    {
+        var map = sceneBuilder.Build(7, true);
+        FurnishShop();
+        EngineLoop.Frames(30);
+        var shops = Pois(map).Where(p => p.pobj != null && p.pobj.partslots.Count > 0 && p.pobj.partslots[0].part != null).ToList();
+        Assert.NotEmpty(shops);
+        Vector3d home = mainscript.GlobalFromUnityPos(mainscript.s.player.transform.position);
+        // 100 m a frame: a frame falls between the item and the building remove distances.
+        foreach (int i in Enumerable.Range(1, 25).Concat(Enumerable.Range(0, 25).Reverse()))
+        {
+            MoveTo(map, home + new Vector3d(100 * i, 0, 0));
+            EngineLoop.Frame();
+        }
+        Assert.All(shops, p => Assert.NotNull(p.pobj.partslots[0].part));
+        Assert.All(Object.FindObjectsOfType<partscript>(), p => Assert.NotNull(p.slot));
+    }
+
+    [Fact]
     public void SceneryStandsAroundThePlayerOffRoadsAndOutOfBuildingQuadsWithinTheFrameBudgets()
     {
         var map = sceneBuilder.Build(1, true);
