@@ -4,12 +4,18 @@ using UnityEngine;
 public class inputscript : MonoBehaviour
 {
     public static inputscript i;
-    public enum IN { screenshot3D }
+    public enum IN { screenshot3D, use, drop, fire, reload }
     /// <summary>Key bound to each IN, by (int)IN.</summary>
-    public KeyCode[] keys = { KeyCode.F11 };
+    public KeyCode[] keys = { KeyCode.F11, KeyCode.E, KeyCode.G, KeyCode.Mouse0, KeyCode.R };
 
     void Awake() { i = this; }
 
     /// <summary>True the frame the key bound to k goes down.</summary>
     public bool GetKeyDown(IN k) => (int)k < keys.Length && Input.GetKeyDown(keys[(int)k]);
+
+    /// <summary>True while the key bound to k is held.</summary>
+    public bool GetKey(IN k)
+    {
+        return Input.GetKey(keys[(int)k]);
+    }
 }

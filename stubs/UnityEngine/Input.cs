@@ -31,6 +31,7 @@ namespace UnityEngine
         /// <summary>Host: sets an axis value (GetAxis returns it).</summary>
         public static void SetAxis(string name, float value) => s_axes[name] = value;
 
+        public static bool GetKey(KeyCode key) => s_keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_keyDown.TryGetValue(key, out var f) && f == Time.frameCount;
         public static bool GetButtonDown(string name) => s_buttonDown.TryGetValue(name, out var f) && f == Time.frameCount;
         public static float GetAxis(string name) => s_axes.TryGetValue(name, out var v) ? v : 0f;
