@@ -254,12 +254,13 @@ public static class sceneBuilder
         return g;
     }
 
-    /// <summary>The player: controller and vitals on the root, BodyRot (yaw) with the head camera.</summary>
+    /// <summary>The player: controller, vitals and body on the root, BodyRot (yaw) with the head camera.</summary>
     static GameObject PlayerPrefab()
     {
         var g = Prefab("Player");
         var fp = Add<fpscontroller>(g);
         fp.survival = Add<survivalscript>(g);
+        Add<Rigidbody>(g);
         fp.BodyRot = Obj("BodyRot", g.transform).transform;
         fp.Th = Obj("Head", fp.BodyRot, new Vector3(0, 1.7f, 0)).transform;
         fp.Cam = Add<Camera>(fp.Th.gameObject);

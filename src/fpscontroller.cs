@@ -24,6 +24,10 @@ public class fpscontroller : MonoBehaviour
     public pickupable pickedUp;
     /// <summary>Where the held item sits, local to the head.</summary>
     public Vector3 holdOffset = new Vector3(0f, -0.2f, 0.6f);
+    /// <summary>How far from the head the use action reaches.</summary>
+    public float reach = 2f;
+    /// <summary>The swing state a held melee weapon reads.</summary>
+    public weaponhandlingscript handling;
     public tankscript bladder;
     public survivalscript survival;
     public bool Bsitting;
@@ -45,6 +49,10 @@ public class fpscontroller : MonoBehaviour
         bladder.FStart();
         if (survival == null) survival = GetComponent<survivalscript>();
         if (survival == null) survival = gameObject.AddComponent<survivalscript>();
+        if (handling == null)
+        {
+            handling = gameObject.AddComponent<weaponhandlingscript>();
+        }
     }
 
     void Awake()
@@ -64,6 +72,105 @@ public class fpscontroller : MonoBehaviour
         if (Th != BodyRot && Th != transform) Th.localEulerAngles = new Vector3(FxRot, FyRot, 0f);
         earRinging = Mathf.MoveTowards(earRinging, earRingingTarget, Mathf.Abs(earRingDir) * Time.deltaTime);
         hearing = Mathf.Clamp01(1f - earRinging);
+        Hands();
+    }
+
+    /// <summary>The held item takes the player's input; use takes, mounts or opens what the head aims at; drop lets go.</summary>
+    void Hands()
+    {
+        bool fire = input.GetKey(inputscript.IN.fire);
+        if (pickedUp != null)
+        {
+            tapeMeasureScript tape = pickedUp.GetComponentInChildren<tapeMeasureScript>();
+            if (tape != null)
+            {
+                tape.lmb = fire;
+                tape.reload = input.GetKey(inputscript.IN.reload);
+            }
+            meleeweaponscript weapon = pickedUp.GetComponentInChildren<meleeweaponscript>();
+            if (weapon != null)
+            {
+                weapon.handling = handling;
+                handling.isAttacking = fire;
+                weapon.currentAttackType = fire ? meleeweaponscript.attackType.front : meleeweaponscript.attackType.idle;
+            }
+            drotkefescript tool = pickedUp.GetComponentInChildren<drotkefescript>();
+            if (tool != null)
+            {
+                tool.Equipped(Th, Th, RightHand);
+                if (fire)
+                {
+                    tool.Use(Th, Th, RightHand);
+                }
+            }
+            tavcsoscript scope = pickedUp.GetComponentInChildren<tavcsoscript>();
+            if (scope != null && Input.GetAxis("Mouse ScrollWheel") != 0f)
+            {
+                scope.Focusing(Input.GetAxis("Mouse ScrollWheel"));
+                scope.V = 1;
+            }
+            if (input.GetKeyDown(inputscript.IN.drop))
+            {
+                Drop();
+            }
+        }
+        if (input.GetKeyDown(inputscript.IN.use))
+        {
+            Use();
+        }
+    }
+
+    /// <summary>On the nearest collider the head aims at within reach (not the player's own): mounts the held part in a slot that takes it, else flips a door, else takes a pickupable.</summary>
+    void Use()
+    {
+        Collider c = null;
+        float dist = reach;
+        foreach (RaycastHit h in Physics.RaycastAll(Th.position, Th.forward, reach, ~0, QueryTriggerInteraction.Ignore))
+        {
+            if (h.distance <= dist && h.collider.GetComponentInParent<fpscontroller>() != this)
+            {
+                c = h.collider;
+                dist = h.distance;
+            }
+        }
+        if (c == null)
+        {
+            return;
+        }
+        partslotscript slot = c.GetComponentInParent<partslotscript>();
+        door_rot rot = c.GetComponentInParent<door_rot>();
+        door_move move = c.GetComponentInParent<door_move>();
+        if (pickedUp != null && pickedUp.part != null && slot != null && slot.CanCraft(pickedUp.part))
+        {
+            partscript part = pickedUp.part;
+            Drop();
+            slot.Craft(part, true);
+        }
+        else if (rot != null)
+        {
+            rot.input = rot.input > 0f ? -1f : 1f;
+        }
+        else if (move != null)
+        {
+            move.input = move.input > 0f ? -1f : 1f;
+        }
+        else
+        {
+            Pickup(c.GetComponentInParent<pickupable>());
+        }
+    }
+
+    /// <summary>Lets go of the held item; a melee weapon no longer reads the player's swing.</summary>
+    void Drop()
+    {
+        meleeweaponscript weapon = pickedUp.GetComponentInChildren<meleeweaponscript>();
+        if (weapon != null)
+        {
+            weapon.handling = null;
+        }
+        pickedUp.pickedUp = false;
+        pickedUp.transform.SetParent(null, true);
+        pickedUp = null;
     }
 
     void FixedUpdate()
@@ -138,8 +245,7 @@ public class fpscontroller : MonoBehaviour
         if (p.crafted && p.part != null && p.part.slot != null && !p.part.slot.UnCraft(false)) return;
         if (pickedUp != null && pickedUp != p)
         {
-            pickedUp.pickedUp = false;
-            pickedUp.transform.SetParent(null, true);
+            Drop();
         }
         if (inHandP == p) { inHandP = null; p.inRightHand = false; }
         p.weared = false;

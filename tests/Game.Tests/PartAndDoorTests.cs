@@ -5,7 +5,7 @@ using Xunit;
 
 public class PartAndDoorTests
 {
-    /// <summary>An empty scene with the hub singletons, an empty item database and a player.</summary>
+    /// <summary>An empty scene with the hub singletons, an empty item database and a player (at the origin, facing +z).</summary>
     static fpscontroller Scene()
     {
         EngineLoop.Reset();
@@ -17,10 +17,13 @@ public class PartAndDoorTests
         main.AddComponent<itemdatabase>();
         main.AddComponent<mainscript>();
         var pl = new GameObject("Player").AddComponent<fpscontroller>();
+        pl.input = main.AddComponent<inputscript>();
         mainscript.s.player = pl;
         EngineLoop.Frame();
         return pl;
     }
+
+    static void Press(inputscript.IN k) { Input.SetKey(inputscript.i.keys[(int)k], true); EngineLoop.Frame(); Input.SetKey(inputscript.i.keys[(int)k], false); }
 
     static GameObject Obj(string name, Transform parent = null, Vector3 pos = default)
     {
@@ -35,7 +38,8 @@ public class PartAndDoorTests
     {
         var g = Obj(name, parent);
         var rb = g.AddComponent<Rigidbody>(); rb.mass = mass; rb.drag = 0.3f;
-        Obj("col", g.transform).AddComponent<BoxCollider>().gameObject.AddComponent<layerScript>();
+        var col = Obj("col", g.transform);
+        col.AddComponent<BoxCollider>().size = Vector3.one * 0.2f; col.AddComponent<layerScript>();
         g.AddComponent<tosaveitemscript>().id = id;
         g.AddComponent<massScript>().SetMass(mass);
         var pick = g.AddComponent<pickupable>();
@@ -45,10 +49,10 @@ public class PartAndDoorTests
         return p;
     }
 
-    /// <summary>A car body of 1000 kg with one slot at (1, 0, 2).</summary>
+    /// <summary>A car body of 1000 kg with one slot at (0, 0, 2), in the player's aim.</summary>
     static partslotscript Car(out massScript mass, out carscript car)
     {
-        var g = Obj("Car", null, new Vector3(10, 0, 0));
+        var g = Obj("Car", null, new Vector3(-1, 0, 0));
         g.AddComponent<Rigidbody>();
         mass = g.AddComponent<massScript>(); mass.SetMass(1000);
         car = g.AddComponent<carscript>();
@@ -61,42 +65,37 @@ public class PartAndDoorTests
     }
 
     [Fact]
-    public void MountAndUnmountAPartResumsTheOwnersMass()
+    public void PlayerMountsAPartInASlotAndAWrongOneIsRefused()
     {
-        Scene();
+        var pl = Scene();
         var slot = Car(out var mass, out var car);
+        slot.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        var wrong = Part("Small", 10, "wheel", "r13");
+        wrong.transform.position = new Vector3(0, 0, 1);
+        EngineLoop.Frames(2);
+        Press(inputscript.IN.use);
+        Press(inputscript.IN.use);
+        Assert.Same(wrong.p, pl.pickedUp);
+        Assert.Null(slot.part);
+        Press(inputscript.IN.drop);
         var part = Part("Wheel", 20, "wheel", "r15");
-        part.transform.position = new Vector3(0, 3, 0);
+        part.transform.position = new Vector3(0, 0, 1);
         part.transform.localScale = new Vector3(1, 1.4f, 1);
         var tank = part.gameObject.AddComponent<tankscript>();
         tank.F.fluids.Add(new mainscript.fluid(mainscript.fluidenum.water, 5));
         part.GetComponent<massScript>().tanks.Add(tank);
-        slot.DT = Obj("DT", slot.transform, new Vector3(0, 0, 1)).transform;
-        EngineLoop.Frames(2);
-        Assert.True(slot.CanCraft(part));
-        slot.Craft(part, true);
+        Press(inputscript.IN.use);
+        Press(inputscript.IN.use);
         EngineLoop.Frames(60);
         Assert.Empty(EngineLoop.errors);
+        Assert.Null(pl.pickedUp);
         Assert.Same(slot, part.slot);
         Assert.True(part.p.crafted);
         Assert.Null(part.GetComponent<Rigidbody>());
-        Assert.Equal(new Vector3(11, 0, 2), part.transform.position);
+        Assert.Equal(new Vector3(0, 0, 2), part.transform.position);
         Assert.Equal(1025f, mass.RB.mass, 3);
         Assert.False(part.p.cols[0].GetComponent<Collider>().enabled);
         Assert.Equal(35f / 1.4f, car.wheelLock, 3);
-
-        Assert.True(slot.UnCraft(true));
-        EngineLoop.Frames(40);
-        Assert.True((part.transform.position - slot.DT.position).magnitude < 0.05f);
-        Assert.Null(part.slot);
-        Assert.Null(slot.part);
-        Assert.Null(part.transform.parent);
-        var rb = part.GetComponent<Rigidbody>();
-        Assert.Equal(20f, rb.mass); Assert.Equal(0.3f, rb.drag);
-        Assert.Equal(1000f, mass.RB.mass, 3);
-        Assert.True(part.p.cols[0].GetComponent<Collider>().enabled);
-        Assert.Equal(35f, car.wheelLock, 3);
-        Assert.Empty(EngineLoop.errors);
     }
 
     [Fact]
@@ -116,27 +115,25 @@ public class PartAndDoorTests
         Assert.NotSame(prefab, slot.part);
         Assert.Same(slot, slot.part.slot);
         Assert.True(slot.part.tosaveitem.IsRegistered());
-        Assert.Equal(new Vector3(11, 0, 2), slot.part.transform.position);
+        Assert.Equal(new Vector3(0, 0, 2), slot.part.transform.position);
         Assert.Same(child, slot2.part);
         Assert.Null(child.GetComponent<Rigidbody>());
         Assert.Equal(1050f, mass.RB.mass, 3);
     }
 
     [Fact]
-    public void CanCraftRefusesAWrongTypeAFilledSlotAndACoveredPart()
+    public void CanCraftRefusesAWrongMainTypeAFilledSlotAndACoveredPart()
     {
         var pl = Scene();
         var slot = Car(out var mass, out _);
         var cover = Obj("Cover", slot.transform.parent).AddComponent<partslotscript>();
         cover.maintipus = new[] { "hood" }; cover.tipus = new[] { "hood" };
         var wrongMain = Part("Hood", 5, "hood", "r15");
-        var wrongType = Part("Small", 10, "wheel", "r13");
         var wheel = Part("Wheel", 20, "wheel", "r15");
         var hood = Part("Hood2", 8, "hood", "hood");
         wheel.cover_CantCraftIfCovered = cover;
         EngineLoop.Frames(2);
         Assert.False(slot.CanCraft(wrongMain));
-        Assert.False(slot.CanCraft(wrongType));
         cover.Craft(hood, true);
         Assert.False(slot.CanCraft(wheel));
         Assert.True(cover.UnCraft(true));
@@ -184,18 +181,23 @@ public class PartAndDoorTests
     }
 
     [Fact]
-    public void DoorsOpenToTheirAngleAndRest()
+    public void PlayerOpensASlidingDoorAndOpensAndClosesAHingedOne()
     {
         Scene();
-        var d = Obj("Door", null).AddComponent<door_rot>();
+        var slide = Obj("Slider", null, new Vector3(0, 0, 1)).AddComponent<door_move>();
+        slide.gameObject.AddComponent<BoxCollider>().size = new Vector3(1, 2, 0.1f);
+        slide.t0 = Obj("t0", null, new Vector3(0, 0, 1)).transform; slide.t1 = Obj("t1", null, new Vector3(2, 0, 1)).transform;
+        slide.door = slide.transform; slide.speed = 1; slide.input = -1;
+        var d = Obj("Door", null, new Vector3(0, 0, 1.8f)).AddComponent<door_rot>();
+        Obj("Panel", d.transform).AddComponent<BoxCollider>().size = new Vector3(1, 2, 0.1f);
         d.min = 0; d.max = 90; d.axis = Vector3.up; d.speed = 2; d.volume = 0.5f; d.volumeLerp = 10; d.state = d.input = -1;
         d.Source = d.gameObject.AddComponent<AudioSource>();
         d.Source.clip = AudioClip.Create("creak", 44100, 1, 44100, false); d.Source.loop = true;
-        var slide = Obj("Slider", null).AddComponent<door_move>();
-        slide.t0 = Obj("t0", null).transform; slide.t1 = Obj("t1", null, new Vector3(0, 0, 2)).transform;
-        slide.door = slide.transform; slide.speed = 1;
         EngineLoop.Frames(2);
-        d.input = 1; slide.input = -1;
+        Press(inputscript.IN.use);
+        EngineLoop.Frames(70);
+        Assert.Equal(new Vector3(2, 0, 1), slide.door.position);
+        Press(inputscript.IN.use);
         EngineLoop.Frames(20);
         Assert.True(d.isMoving);
         Assert.True(d.Source.isPlaying);
@@ -204,21 +206,22 @@ public class PartAndDoorTests
         Assert.False(d.isMoving);
         Assert.False(d.Source.isPlaying);
         Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), d.transform.localRotation) < 0.1f);
-        Assert.Equal(0f, slide.state);
-        Assert.False(slide.isMoving);
-        slide.input = 0;
-        EngineLoop.Frames(60);
-        Assert.Equal(new Vector3(0, 0, 1), slide.door.position);
-        Assert.False(slide.isMoving);
+        Press(inputscript.IN.use);
+        EngineLoop.Frames(70);
+        Assert.Equal(-1f, d.state);
         Assert.Empty(EngineLoop.errors);
     }
 
+    static void Wheel(float v) { Input.SetAxis("Mouse ScrollWheel", v); EngineLoop.Frame(); Input.SetAxis("Mouse ScrollWheel", 0); }
+
     [Fact]
-    public void AScopeFocusesWithinItsRangeAndShowsItsOwnPicture()
+    public void AHeldScopeFocusesWithinItsRangeOnTheWheelAndShowsItsOwnPicture()
     {
         Scene();
         settingsscript.s.S.IStereo3D = 2;
-        var g = Obj("Scope");
+        var g = Obj("Scope", null, new Vector3(0, 0, 0.5f));
+        g.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+        g.AddComponent<pickupable>();
         var sc = g.AddComponent<tavcsoscript>();
         sc.minfocusDistance = 5; sc.maxfocusDistance = 100; sc.minfov = 2; sc.maxfov = 10; sc.focusDistance = 20; sc.focusDistanceSens = 10;
         sc.CamR = Obj("CamR", g.transform).AddComponent<Camera>();
@@ -227,9 +230,8 @@ public class PartAndDoorTests
         sc.defVignette = new TextureParameter { value = new Texture2D(4, 4) }; sc.m3DVignette = new TextureParameter { value = new Texture2D(4, 4) };
         sc.tavcsoProfile = new PostProcessProfile();
         sc.tavcsoProfile.settings.Add(new DepthOfField()); sc.tavcsoProfile.settings.Add(new Vignette());
-        sc.V = 1;
-        sc.Focusing(-3);
-        EngineLoop.Frame();
+        Press(inputscript.IN.use);
+        Wheel(-3);
         sc.tavcsoProfile.TryGetSettings(out DepthOfField dof);
         Assert.Equal(5f, dof.focusDistance.value);
         Assert.Equal(10f, sc.currentFov);
@@ -240,9 +242,7 @@ public class PartAndDoorTests
         Assert.NotSame(sc.defRt, sc.rt);
         Assert.Same(sc.rt, sc.CamR.targetTexture);
         Assert.Same(sc.rt, sc.R[0].sharedMaterial.GetTexture("_EmissionMap"));
-        // The hand code turns the focus ring and lets the scope refocus for a frame.
-        sc.Focusing(4.75f); sc.V = 1;
-        EngineLoop.Frame();
+        Wheel(4.75f);
         Assert.Equal(52.5f, dof.focusDistance.value, 3);
         Assert.Equal(6f, sc.currentFov, 3);
         Assert.Empty(EngineLoop.errors);

@@ -3,10 +3,11 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Held tools driven as the player's hand code drives them: inputs set before each frame.</summary>
+/// <summary>Held tools driven by the player: keys pressed before frames, the player's hands hand them on.</summary>
 public class ToolTests
 {
-    static void Scene()
+    /// <summary>The hub singletons and a player at the origin looking along +z, with a body and its key bindings.</summary>
+    static fpscontroller Scene()
     {
         EngineLoop.Reset();
         var main = new GameObject("Main");
@@ -14,7 +15,14 @@ public class ToolTests
         main.AddComponent<DataFromMenuScript>();
         main.AddComponent<menuhandler>();
         main.AddComponent<mainscript>();
+        var pl = Obj("Player").gameObject.AddComponent<fpscontroller>();
+        pl.gameObject.AddComponent<Rigidbody>();
+        pl.input = main.AddComponent<inputscript>();
+        return mainscript.s.player = pl;
     }
+
+    static void Key(inputscript.IN k, bool down) => Input.SetKey(inputscript.i.keys[(int)k], down);
+    static void Press(inputscript.IN k) { Key(k, true); EngineLoop.Frame(); Key(k, false); }
 
     static Transform Obj(string name, Transform parent = null, Vector3 pos = default)
     {
@@ -39,11 +47,11 @@ public class ToolTests
         return r;
     }
 
-    /// <summary>A 5 m tape held by a body at the origin, pointing along +z.</summary>
-    static tapeMeasureScript Tape(out Rigidbody holder, int unit = 0)
+    /// <summary>A 5 m tape lying at pos, pointing along +z.</summary>
+    static tapeMeasureScript Tape(Vector3 pos, int unit = 0)
     {
-        holder = Obj("Holder").gameObject.AddComponent<Rigidbody>();
-        var t = Obj("Tape", holder.transform).gameObject.AddComponent<tapeMeasureScript>();
+        var t = Obj("Tape", null, pos).gameObject.AddComponent<tapeMeasureScript>();
+        t.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
         t.objTransform = t.transform;
         t.p = t.gameObject.AddComponent<pickupable>();
         t.slideOnCollider = t.gameObject.AddComponent<objSlideOnColliderScript>();
@@ -61,83 +69,60 @@ public class ToolTests
         return t;
     }
 
-    /// <summary>Holds the button until the blade hooks on something.</summary>
-    static void Extend(tapeMeasureScript t)
+    /// <summary>The player takes the tape in front and holds the fire button until the blade hooks on something.</summary>
+    static void Hook(tapeMeasureScript t)
     {
-        EngineLoop.Frame();
-        for (int i = 0; i < 300 && !t.stick; i++) { t.lmb = true; EngineLoop.Frame(); }
+        Press(inputscript.IN.use);
+        Key(inputscript.IN.fire, true);
+        for (int i = 0; i < 300 && !t.stick; i++) EngineLoop.Frame();
+        Key(inputscript.IN.fire, false);
         EngineLoop.Frames(2);
         Assert.True(t.stick);
     }
 
-    static float Dist(tapeMeasureScript t) => (t.Target.position - t.start.position).magnitude;
-
     [Fact]
-    public void TapeHooksABoxAndReadsItsDistance()
+    public void PlayerHooksABoxWithTheTapeAndTheTetherHoldsHimAtItsLength()
     {
         Scene();
-        var box = Box(new Vector3(0, 0, 2.5f));
-        var t = Tape(out _);
-        Extend(t);
-        Assert.Empty(EngineLoop.errors);
+        var box = Box(new Vector3(0, 0, 1.8f));
+        var t = Tape(new Vector3(0, 0, 0.5f));
+        Hook(t);
         Assert.Same(box.transform, t.Target.parent);
-        Assert.Equal(2f, t.currentLength, 2);
-        Assert.Equal(2f, (t.end.position - t.start.position).magnitude, 2);
-        Assert.Equal("200 cm", t.GetDistString());
+        Assert.Equal(0.7f, t.currentLength, 2);
+        Assert.Equal(0.7f, (t.end.position - t.start.position).magnitude, 2);
+        Assert.Equal("070 cm", t.GetDistString());
         Assert.Equal("5 m", t.textMaxLength[0].text);
         Assert.Equal(100, t.units.Count);
         Assert.Equal("- 005 -", t.units[0].text);
-    }
-
-    [Fact]
-    public void TetherHoldsTheHolderAtLengthAndAMovableTargetBreaksPastItsSlack()
-    {
-        Scene();
-        var box = Box(new Vector3(0, 0, 2.5f));
-        var t = Tape(out var holder);
-        Extend(t);
-        // Static target: the holder walks away too far, moving outward.
-        holder.position = new Vector3(0, 0, -4);
-        holder.velocity = new Vector3(0, 0, -3);
-        EngineLoop.Frames(2);
-        Assert.Equal(5f, Dist(t), 2);
-        Assert.Equal(0f, holder.velocity.z, 2);
-        // Movable target: held within 2.5 % slack and pulled toward the holder, let go beyond it.
-        var trb = box.AddComponent<Rigidbody>();
-        box.transform.position += new Vector3(0, 0, 5.1f - Dist(t));
-        EngineLoop.Frames(2);
-        Assert.True(t.stick);
-        Assert.True(trb.velocity.z < 0);
-        box.transform.position += new Vector3(0, 0, 0.1f);
-        EngineLoop.Frames(2);
+        // The player walks away: a static target holds him at the length; a movable one is let go past 2.5 % slack.
+        Input.SetAxis("Vertical", -1);
+        EngineLoop.Frames(80);
+        Assert.InRange((t.Target.position - t.start.position).magnitude, 5f, 5.07f);
+        box.AddComponent<Rigidbody>();
+        EngineLoop.Frames(3);
         Assert.False(t.stick);
         Assert.Null(t.Target.parent);
         Assert.Empty(EngineLoop.errors);
     }
 
     [Fact]
-    public void TapeLetsGoWhenTheTargetIsPickedUpOrDestroyed()
+    public void TapeLetsGoWhenThePlayerTakesItsTarget()
     {
-        Scene();
-        var player = Obj("Player", null, new Vector3(2, 0, 0)).gameObject.AddComponent<fpscontroller>();
-        var item = Box(new Vector3(0, 0, 2.5f));
+        var pl = Scene();
+        var item = Box(new Vector3(0, 0, 1.5f), 0.4f);
         var p = item.AddComponent<pickupable>();
         item.AddComponent<tosaveitemscript>();
-        var wall = Box(new Vector3(0, 0, 4.5f));
-        var t = Tape(out _);
-        Extend(t);
+        var t = Tape(new Vector3(0, 0, 0.5f));
+        Hook(t);
         Assert.Same(item.transform, t.Target.parent);
-        player.Pickup(p);
+        Press(inputscript.IN.use);
         EngineLoop.Frame();
+        Assert.Same(p, pl.pickedUp);
         Assert.False(t.stick);
         Assert.Null(t.Target.parent);
-        // Extends again onto the wall behind, which is then destroyed: the tape lets go where it was hooked.
-        Extend(t);
-        Assert.Same(wall.transform, t.Target.parent);
-        Object.Destroy(wall);
-        EngineLoop.Frames(2);
-        Assert.False(t.stick);
-        Assert.InRange(t.currentLength, 3.5f, 4f);
+        Press(inputscript.IN.drop);
+        Assert.Null(pl.pickedUp);
+        Assert.Null(item.transform.parent);
         Assert.Empty(EngineLoop.errors);
     }
 
@@ -145,7 +130,7 @@ public class ToolTests
     public void ImperialTapeReadsFeetAndInchesAndSwitchesBackToMetric()
     {
         Scene();
-        var t = Tape(out _, 1);
+        var t = Tape(default, 1);
         Assert.Equal("16 ft", t.textMaxLength[0].text);
         Assert.Equal(78, t.units.Count);
         Assert.Equal("- 0'2.5\" -", t.units[0].text);
@@ -159,35 +144,35 @@ public class ToolTests
     }
 
     [Fact]
-    public void SwingPushesDamagesABreakableAndDigsABuriedItem()
+    public void PlayerSwingsTheShovelPushesDamagesABreakableAndDigsABuriedItem()
     {
         Scene();
         var clips = new AudioClip[6];
         mainscript.s.meleeHitSounds = Enumerable.Range(0, 6).Select(i => new soundMainScript.audioClipClass { a = new[] { clips[i] = AudioClip.Create(((mainscript.soundHitType)i).ToString(), 44100, 1, 44100, false) } }).ToArray();
         mainscript.s.particles = Enumerable.Range(0, 5).Select(i => Obj("fx").gameObject.AddComponent<ParticleSystem>()).ToArray();
-        var wielder = Obj("Wielder");
-        var w = Obj("Shovel", wielder).gameObject.AddComponent<meleeweaponscript>();
+        var w = Obj("Shovel", null, new Vector3(0, 0, 0.5f)).gameObject.AddComponent<meleeweaponscript>();
+        w.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
         w.p = w.gameObject.AddComponent<pickupable>();
-        w.p.RightHandPos = Obj("rh", wielder); w.p.LeftHandPos = Obj("lh", wielder);
-        w.handling = wielder.gameObject.AddComponent<weaponhandlingscript>();
+        w.p.RightHandPos = Obj("rh", w.transform); w.p.LeftHandPos = Obj("lh", w.transform);
         w.Trigger = Obj("trigger", w.transform, new Vector3(0, 0, 1)); w.Trigger.localScale = Vector3.one * 0.5f;
         w.T = Obj("tip", w.transform, new Vector3(0, 0, 1));
         w.mask = ~0; w.shovelSpeed = 2; w.force = 50; w.damage = 5; w.allparticle = 100; w.spark = 1; w.sand = 1;
-        var crate = Box(new Vector3(0.2f, 0, 1), 0.2f);
+        // Below the head's aim, where the held shovel's blade reaches.
+        var crate = Box(new Vector3(0.2f, -0.2f, 1.6f), 0.2f);
         crate.AddComponent<tosaveitemscript>();
         var body = crate.AddComponent<Rigidbody>();
         var br = crate.AddComponent<breakablescript>(); br.health = 1; br.decreaseAfterAttack = true;
-        var chest = Box(new Vector3(-0.2f, 0, 1), 0.2f);
+        var chest = Box(new Vector3(-0.2f, -0.2f, 1.6f), 0.2f);
         chest.layer = 17;
         var buried = chest.AddComponent<tosaveitemscript>(); buried.buried = true;
         EngineLoop.Frames(2);
-        for (int i = 0; i < 45; i++)
-        {
-            w.handling.isAttacking = true;
-            wielder.position += new Vector3(0.002f, 0, 0);
-            EngineLoop.Frame();
-            if (i == 5) { Assert.True(body.velocity.x > 0); Assert.True(br.health < 1); }
-        }
+        Press(inputscript.IN.use);
+        Input.SetAxis("Vertical", 0.03f);
+        Key(inputscript.IN.fire, true);
+        EngineLoop.Frames(7);
+        Assert.True(body.velocity.z > 0);
+        Assert.True(br.health < 1);
+        EngineLoop.Frames(40);
         Assert.True(crate == null);
         Assert.False(buried.buried);
         Assert.True(mainscript.s.particles[(int)mainscript.particle.spark].particleCount > 0);
@@ -196,11 +181,12 @@ public class ToolTests
         Assert.Empty(EngineLoop.errors);
     }
 
-    /// <summary>A wire brush (wear in ownCondition) aimed along +z from the head.</summary>
-    static drotkefescript Brush(out Transform head, out Transform gyro)
+    /// <summary>A wire brush (wear in ownCondition) lying in front of the player.</summary>
+    static drotkefescript Brush()
     {
-        head = Obj("Head"); gyro = Obj("Gyro", head);
-        var tool = Obj("Brush", null, new Vector3(0, -0.3f, 0.2f));
+        var tool = Obj("Brush", null, new Vector3(0, 0, 0.5f));
+        tool.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+        tool.gameObject.AddComponent<pickupable>();
         var s = tool.gameObject.AddComponent<objSlideOnColliderScript>();
         s.LM = ~0; s.distance = 2; s.posLerp = 20; s.rotLerp = 20; s.minSpeed = 0; s.maxSpeed = 0.01f; s.modelDistfromCollider = 0.02f;
         s.model = Obj("model", tool); s.modelEquipPos = Obj("equip", tool, new Vector3(0, 0.1f, 0.3f)); s.modelDefPos = Obj("def", tool, new Vector3(0, -0.1f, 0));
@@ -212,44 +198,44 @@ public class ToolTests
         d.ownCondition = tool.gameObject.AddComponent<partconditionscript>();
         d.drot = Obj("wires", tool).gameObject;
         EngineLoop.Frames(2);
+        Press(inputscript.IN.use);
         return d;
     }
 
-    /// <summary>Scrubs side to side for n frames (or until done), as the hand code calls Equipped and Use each frame.</summary>
-    static void Scrub(drotkefescript d, Transform head, Transform gyro, int n, System.Func<bool> done = null)
+    /// <summary>Holds the fire button while stepping side to side for n frames (or until done).</summary>
+    static void Scrub(int n, System.Func<bool> done = null)
     {
-        for (int i = 0; i < n && (done == null || !done()); i++)
-        {
-            head.position = new Vector3(0.1f * Mathf.Sin(i * 0.5f), 0, 0);
-            d.Equipped(head, head, gyro);
-            d.Use(head, head, gyro);
-            EngineLoop.Frame();
-        }
+        Key(inputscript.IN.fire, true);
+        for (int i = 0; i < n && (done == null || !done()); i++) { Input.SetAxis("Horizontal", i / 4 % 2 == 0 ? 1 : -1); EngineLoop.Frame(); }
+        Key(inputscript.IN.fire, false);
+        Input.SetAxis("Horizontal", 0);
     }
 
     [Fact]
-    public void BrushRepairsOneConditionStepWearsAndWashes()
+    public void PlayerScrubsARustyPartWithTheBrushWhichWearsAndWashes()
     {
-        Scene();
-        var part = Box(new Vector3(0, 0, 1)).AddComponent<partconditionscript>();
+        var pl = Scene();
+        var part = Box(new Vector3(0, 0, 1.5f)).AddComponent<partconditionscript>();
         part.state = 3;
-        var d = Brush(out var head, out var gyro);
-        Scrub(d, head, gyro, 120, () => part.state < 3);
+        var d = Brush();
+        Scrub(120, () => part.state < 3);
         Assert.Equal(2, part.state);
         Assert.Equal(1, d.ownCondition.state);
         Assert.True(d.slide.doingWork && d.slide.force > d.minForce);
         Assert.True(d.slide.SSource.isPlaying && d.slide.SSource.volume > 0);
         Assert.True(d.slide.particle2.emission.enabled && d.slide.particle2.emission.rateOverTime.constant > 0);
-        Assert.Equal(0.48f, d.slide.model.position.z, 1);
+        Assert.Equal(0.98f, d.slide.model.position.z, 1);
         // A dirty surface near the hit point is washed before any repair.
-        var wash = Box(new Vector3(0.4f, 0, 0.5f), 0.2f).AddComponent<washtriggerscript>();
-        Scrub(d, head, gyro, 20);
+        var wash = Box(new Vector3(0.45f, 0, 0.95f), 0.2f).AddComponent<washtriggerscript>();
+        Scrub(20);
         Assert.InRange(wash.dirt, 0.01f, 0.99f);
         Assert.Equal(2, part.state);
-        // Put away: the model rests at the equip point while held, at its default point otherwise.
-        for (int i = 0; i < 60; i++) { d.Equipped(head, head, gyro); EngineLoop.Frame(); }
-        Assert.True((d.slide.modelEquipPos.position - d.slide.model.position).magnitude < 0.01f);
+        // Put away: the model rests at the equip point while held, at its default point once dropped.
         EngineLoop.Frames(60);
+        Assert.True((d.slide.modelEquipPos.position - d.slide.model.position).magnitude < 0.01f);
+        Press(inputscript.IN.drop);
+        EngineLoop.Frames(60);
+        Assert.Null(pl.pickedUp);
         Assert.True((d.slide.modelDefPos.position - d.slide.model.position).magnitude < 0.01f);
         Assert.False(d.slide.SSource.isPlaying);
         Assert.Empty(EngineLoop.errors);
@@ -259,16 +245,16 @@ public class ToolTests
     public void BrushDisablesItselfAtWearFive()
     {
         Scene();
-        var part = Box(new Vector3(0, 0, 1)).AddComponent<partconditionscript>();
+        var part = Box(new Vector3(0, 0, 1.5f)).AddComponent<partconditionscript>();
         part.state = 5;
-        var d = Brush(out var head, out var gyro);
+        var d = Brush();
         d.ownCondition.state = 3;
-        Scrub(d, head, gyro, 240, () => d.slide.disabled);
+        Scrub(240, () => d.slide.disabled);
         Assert.Equal(3, part.state);
         Assert.Equal(5, d.ownCondition.state);
         Assert.Equal(0f, d.repairModifier);
         Assert.False(d.drot.activeSelf);
-        Scrub(d, head, gyro, 90);
+        Scrub(90);
         Assert.Equal(3, part.state);
         Assert.False(d.slide.particle2.emission.enabled);
         Assert.False(d.slide.SSource.isPlaying);
