@@ -23,26 +23,8 @@ public class breakablescript : MonoBehaviour
         }
     }
 
-    /// <summary>Applies explosion damage; breaks at zero explosionHealth.</summary>
-    public void TryBreakExplosion(float damage)
-    {
-        if (broken)
-        {
-            return;
-        }
-        explosionHealth -= damage;
-        if (explosionHealth <= 0f)
-        {
-            Break();
-        }
-    }
-
     public void Break()
     {
-        if (broken)
-        {
-            return;
-        }
         broken = true;
         newAiScript ai = GetComponentInParent<newAiScript>();
         if (ai != null)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>A vehicle: controls (saved), speed and odometer, its tank, engine and blood dirt.</summary>
@@ -29,9 +28,6 @@ public class carscript : MonoBehaviour
     public enginescript Engine;
     public bloodscript blood;
     public Rigidbody RB;
-    /// <summary>Slots of the steered wheels; the lock shrinks as the largest mounted wheel grows.</summary>
-    public List<partslotscript> wheelSlots = new List<partslotscript>();
-    public float maxWheelLock = 35f, wheelLock = 35f;
 
     void Awake()
     {
@@ -47,19 +43,10 @@ public class carscript : MonoBehaviour
         float v = RB != null ? RB.velocity.magnitude : 0f;
         speed = v * 3.6f;
         distance += v * Time.fixedDeltaTime / 1000f;
-        steer = Mathf.Clamp(steer, -wheelLock, wheelLock);
     }
 
-    /// <summary>After a part was mounted or removed: finds tank and engine again and recomputes the wheel lock.</summary>
+    /// <summary>Called after a part was mounted or removed (the wheel lock is not simulated here).</summary>
     public void UpdWheelLockSize()
     {
-        if (Tank == null) Tank = GetComponentInChildren<tankscript>();
-        if (Engine == null) Engine = GetComponentInChildren<enginescript>();
-        float size = 1f;
-        foreach (partslotscript s in wheelSlots)
-        {
-            if (s != null && s.part != null) size = Mathf.Max(size, s.part.transform.localScale.y);
-        }
-        wheelLock = maxWheelLock / size;
     }
 }

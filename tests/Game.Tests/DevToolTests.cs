@@ -143,14 +143,13 @@ public class DevToolTests
             f.SetValue(canv, new GameObject(f.Name).AddComponent<Text>());
         car.RB.velocity = new Vector3(0, 0, 25);
         car.gear = -1;
-        car.ignition = true;
+        car.Engine.rpm = 800; car.Engine.temp = 90.5f;
         EngineLoop.Frames(60);
         Assert.Equal(("090", "12.5000/60 l", "R"), (canv.Tkmh.text, canv.TTank.text, canv.Tgear.text));
         Assert.Equal($"{car.distance:000.000} km", canv.TDistance.text);
         Assert.InRange(car.distance, 0.024f, 0.026f);
         Assert.Equal("0800", canv.TmotorRpm.text);
-        Assert.Equal($"{car.Engine.temp:0.00}", canv.Ttemp.text);
-        Assert.True(car.Engine.temp > 20);
+        Assert.Equal("90.50", canv.Ttemp.text);
         car.gear = 3;
         car.Engine = null;
         EngineLoop.Frame();

@@ -55,7 +55,6 @@ public class PartAndDoorTests
         var slot = Obj("Slot", g.transform, new Vector3(1, 0, 2)).AddComponent<partslotscript>();
         slot.maintipus = new[] { "wheel" }; slot.tipus = new[] { "r15" };
         slot.disableCollidersOnCraft = true;
-        car.wheelSlots.Add(slot);
         g.AddComponent<tosaveitemscript>();
         return slot;
     }
@@ -83,7 +82,6 @@ public class PartAndDoorTests
         Assert.Equal(new Vector3(11, 0, 2), part.transform.position);
         Assert.Equal(1025f, mass.RB.mass, 3);
         Assert.False(part.p.cols[0].GetComponent<Collider>().enabled);
-        Assert.Equal(35f / 1.4f, car.wheelLock, 3);
 
         Assert.True(slot.UnCraft(true));
         EngineLoop.Frames(40);
@@ -95,7 +93,6 @@ public class PartAndDoorTests
         Assert.Equal(20f, rb.mass); Assert.Equal(0.3f, rb.drag);
         Assert.Equal(1000f, mass.RB.mass, 3);
         Assert.True(part.p.cols[0].GetComponent<Collider>().enabled);
-        Assert.Equal(35f, car.wheelLock, 3);
         Assert.Empty(EngineLoop.errors);
     }
 
