@@ -24,7 +24,6 @@ namespace UnityEngine
         internal virtual bool OverlapsBox(Box b) => WorldBox().Overlaps(b);
         internal RaycastHit Hit(Ray ray, float t, Vector3 n) => new RaycastHit { m_Collider = this, distance = t, point = ray.GetPoint(t), normal = n };
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => RaycastWorld(ray, maxDistance, out hitInfo);
         /// <summary>Nearest point of the shape to position (position itself when inside).</summary>
         public virtual Vector3 ClosestPoint(Vector3 position) => WorldBox().Closest(position);
         public Vector3 ClosestPointOnBounds(Vector3 position) => Geo.Aabb(WorldBox()).Closest(position);
@@ -43,11 +42,10 @@ namespace UnityEngine
     }
 
 
-    /// <summary>A collider made of a mesh's triangles (one-sided for rays, as the engine's default); convex ones use the mesh bounds.</summary>
+    /// <summary>A collider made of a mesh's triangles (one-sided for rays, as the engine's default).</summary>
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
         internal override Box WorldBox()
         {
             if (sharedMesh == null) return base.WorldBox();
@@ -58,7 +56,6 @@ namespace UnityEngine
         {
             hit = default;
             if (sharedMesh == null) return false;
-            if (convex) return base.RaycastWorld(ray, max, out hit);
             var ab = Geo.Aabb(WorldBox());
             if (!InsideAabb(ab, ray.origin) && !Geo.RayBox(ab, ray, max, out _, out _)) return false;
             var f = new Affine(transform);
@@ -69,7 +66,7 @@ namespace UnityEngine
             {
                 Vector3 a = v[tr[i]], b = v[tr[i + 1]], c = v[tr[i + 2]];
                 Vector3 e1 = b - a, e2 = c - a, n = Vector3.Cross(e1, e2);
-                if (!Physics.queriesHitBackfaces && Vector3.Dot(n, d) >= 0) continue;
+                if (Vector3.Dot(n, d) >= 0) continue;
                 var pv = Vector3.Cross(d, e2); float det = Vector3.Dot(e1, pv);
                 if (Math.Abs(det) < 1e-12f) continue;
                 float inv = 1f / det; var tv = o - a;
@@ -81,13 +78,12 @@ namespace UnityEngine
             }
             if (bi < 0) return false;
             hit = Hit(ray, best, f.Normal(bn));
-            hit.triangleIndex = bi;
             return true;
         }
         static bool InsideAabb(Box ab, Vector3 p) => Math.Abs(p.x - ab.c.x) <= ab.a.x && Math.Abs(p.y - ab.c.y) <= ab.b.y && Math.Abs(p.z - ab.c.z) <= ab.d.z;
         public override Vector3 ClosestPoint(Vector3 p)
         {
-            if (sharedMesh == null || convex) return base.ClosestPoint(p);
+            if (sharedMesh == null) return base.ClosestPoint(p);
             var f = new Affine(transform); var v = sharedMesh.m_vertices; var tr = sharedMesh.m_triangles;
             Vector3 best = p; float bd = float.PositiveInfinity;
             for (int i = 0; i + 2 < tr.Length; i += 3)
@@ -103,7 +99,6 @@ namespace UnityEngine
             if (sharedMesh == null) return false;
             var ab = Geo.Aabb(WorldBox());
             if ((ab.Closest(p) - p).sqrMagnitude > r * r) return false;
-            if (convex) return base.OverlapsSphere(p, r);
             var f = new Affine(transform); var v = sharedMesh.m_vertices; var tr = sharedMesh.m_triangles;
             for (int i = 0; i + 2 < tr.Length; i += 3)
                 if ((Geo.ClosestOnTriangle(p, f.Point(v[tr[i]]), f.Point(v[tr[i + 1]]), f.Point(v[tr[i + 2]])) - p).sqrMagnitude <= r * r) return true;
@@ -112,7 +107,6 @@ namespace UnityEngine
         internal override bool OverlapsBox(Box b)
         {
             if (sharedMesh == null || !Geo.Aabb(WorldBox()).Overlaps(b)) return false;
-            if (convex) return base.OverlapsBox(b);
             var f = new Affine(transform); var v = sharedMesh.m_vertices; var tr = sharedMesh.m_triangles;
             for (int i = 0; i + 2 < tr.Length; i += 3)
                 if (b.Overlaps(f.Point(v[tr[i]]), f.Point(v[tr[i + 1]]), f.Point(v[tr[i + 2]]))) return true;

@@ -10,7 +10,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message?.ToString() ?? "Null");
         public static void Log(object message, Object context) => Log(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + (message?.ToString() ?? "Null"));
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
 }

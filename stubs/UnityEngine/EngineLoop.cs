@@ -13,8 +13,6 @@ namespace UnityEngine
         public static float deltaTime = 1f / 60f;
         /// <summary>Exceptions thrown by the scripts' messages and coroutines (they are logged and the loop goes on).</summary>
         public static readonly List<Exception> errors = new List<Exception>();
-        /// <summary>When true, an exception in a script message is rethrown to the host.</summary>
-        public static bool rethrow;
 
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
@@ -58,7 +56,7 @@ namespace UnityEngine
             Compact();
         }
 
-        /// <summary>Sends OnApplicationQuit, destroys every scene object (scene.isLoaded is false meanwhile) and resets Time, Input, Random, PlayerPrefs cache, Physics, Screen and scene requests.</summary>
+        /// <summary>Sends OnApplicationQuit, destroys every scene object (scene.isLoaded is false meanwhile) and resets Time, Input, Random, PlayerPrefs cache, Screen and scene requests.</summary>
         public static void Reset()
         {
             s_unloading = true;
@@ -68,7 +66,7 @@ namespace UnityEngine
             s_objects.Clear(); s_behaviours.Clear(); s_colliders.Clear(); s_cameras.Clear();
             s_pendingStart.Clear(); s_coroutines.Clear(); s_destroys.Clear();
             s_fixedAcc = 0; errors.Clear();
-            Time.Reset(); Input.Reset(); PlayerPrefs.ResetCache(); Physics.Reset(); Screen.Reset(); Cursor.Reset(); Random.InitState(0);
+            Time.Reset(); Input.Reset(); PlayerPrefs.ResetCache(); Screen.Reset(); Random.InitState(0);
             SceneManagement.SceneManager.Reset();
         }
 
@@ -77,7 +75,6 @@ namespace UnityEngine
             if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
             errors.Add(e);
             Debug.LogException(e);
-            if (rethrow) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
         }
 
         static void Broadcast(Func<Messages, MethodInfo> pick)

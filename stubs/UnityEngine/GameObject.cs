@@ -55,9 +55,6 @@ namespace UnityEngine
         /// <summary>Adds a component; serialized fields are filled; Awake and OnEnable run when active.</summary>
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && req != type && GetComponent(req) == null) AddComponent(req);
             if (type == typeof(RectTransform) || type == typeof(Transform))
             {
                 if (type == typeof(RectTransform) && !(m_transform is RectTransform)) m_transform.ReplaceWith(new RectTransform());
@@ -71,7 +68,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { foreach (var c in m_components) if (c is T t && !c.m_destroyed) return t; return default; }
-        public Component GetComponent(Type type) { foreach (var c in m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) return c; return null; }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -87,11 +83,6 @@ namespace UnityEngine
             }
             return default;
         }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            foreach (var c in GetComponentsInChildren(type, includeInactive)) return c;
-            return null;
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
@@ -106,12 +97,6 @@ namespace UnityEngine
             foreach (var ch in m_transform.m_children)
                 if (includeInactive || ch.m_gameObject.m_activeSelf) ch.m_gameObject.CollectChildren(includeInactive, results);
         }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var l = new List<Component>();
-            foreach (var c in GetComponentsInChildren<Component>(includeInactive)) if (type.IsInstanceOfType(c)) l.Add(c);
-            return l.ToArray();
-        }
         public T GetComponentInParent<T>(bool includeInactive)
         {
             for (var t = m_transform; t != null; t = t.m_parent)
@@ -121,34 +106,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return default;
-        }
-        public Component GetComponentInParent(Type type, bool includeInactive = false)
-        {
-            for (var t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.activeInHierarchy) continue;
-                var c = t.m_gameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-        /// <summary>The first active object with that name (a path with '/' is searched from the roots).</summary>
-        public static GameObject Find(string name)
-        {
-            foreach (var g in EngineLoop.s_objects)
-            {
-                if (g.m_destroyed || !g.activeInHierarchy) continue;
-                if (name.Contains("/"))
-                {
-                    if (g.m_transform.m_parent != null) continue;
-                    var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-                    if (g.name != parts[0]) continue;
-                    var t = parts.Length > 1 ? g.m_transform.Find(parts[1]) : g.m_transform;
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                else if (g.name == name) return g;
-            }
-            return null;
         }
         internal override void DestroyNow() => EngineLoop.DestroyGameObject(this);
     }

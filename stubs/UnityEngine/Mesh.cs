@@ -4,17 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Skin weights of one vertex: up to four bones.</summary>
+    /// <summary>Skin weight of one vertex (the first of the engine's four bones).</summary>
     public struct BoneWeight
     {
         public int boneIndex0 { get; set; }
-        public int boneIndex1 { get; set; }
-        public int boneIndex2 { get; set; }
-        public int boneIndex3 { get; set; }
         public float weight0 { get; set; }
-        public float weight1 { get; set; }
-        public float weight2 { get; set; }
-        public float weight3 { get; set; }
     }
 
     /// <summary>Geometry; array getters return copies as the engine does; setting triangles recomputes the bounds.</summary>

@@ -24,7 +24,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public int triangleIndex { get; internal set; }
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         public Transform transform { get { var rb = rigidbody; return rb != null ? rb.transform : m_Collider != null ? m_Collider.transform : null; } }
@@ -34,14 +33,10 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5, AllLayers = -1;
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesHitBackfaces { get; set; }
-        internal static void Reset() { gravity = new Vector3(0, -9.81f, 0); queriesHitTriggers = true; queriesHitBackfaces = false; }
 
         static IEnumerable<Collider> Candidates(int mask, QueryTriggerInteraction q)
         {
-            bool triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+            bool triggers = q != QueryTriggerInteraction.Ignore;
             var list = EngineLoop.s_colliders;
             for (int i = 0; i < list.Count; i++)
             {

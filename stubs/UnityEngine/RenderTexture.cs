@@ -1,29 +1,22 @@
 // Stand-in for the Unity engine: RenderTexture, a render target (data holder; nothing is drawn).
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { Default = 7 }
-
-    /// <summary>Render target description; Create/Release only track the created state.</summary>
+    /// <summary>Render target description; Create/Release do nothing.</summary>
     public class RenderTexture : Texture
     {
-        bool m_created;
         public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public static RenderTexture active { get; set; }
 
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        public RenderTexture(int width, int height, int depth)
         {
-            m_width = width; m_height = height; this.depth = depth; this.format = format;
+            m_width = width; m_height = height; this.depth = depth;
         }
         /// <summary>A new render texture with the same settings as the given one.</summary>
-        public RenderTexture(RenderTexture other) : this(other.width, other.height, other.depth, other.format)
+        public RenderTexture(RenderTexture other) : this(other.width, other.height, other.depth)
         {
-            antiAliasing = other.antiAliasing; filterMode = other.filterMode; wrapMode = other.wrapMode;
+            wrapMode = other.wrapMode;
         }
 
-        public bool Create() { m_created = true; return true; }
-        public void Release() => m_created = false;
+        public bool Create() => true;
+        public void Release() { }
     }
 }

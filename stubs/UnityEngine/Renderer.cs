@@ -44,11 +44,6 @@ namespace UnityEngine
             get { Instance(); return sharedMaterial; }
             set { sharedMaterial = value; m_instanced = true; }
         }
-        public Material[] materials
-        {
-            get { Instance(); return (Material[])m_materials.Clone(); }
-            set { sharedMaterials = value; m_instanced = true; }
-        }
 
         internal virtual Bounds LocalBounds() { var mf = GetComponent<MeshFilter>(); return mf != null && mf.sharedMesh != null ? mf.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero); }
         /// <summary>World axis-aligned bounds of the local bounds.</summary>
@@ -72,9 +67,8 @@ namespace UnityEngine
         public Transform rootBone { get; set; }
         internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
 
-        public void BakeMesh(Mesh mesh) => BakeMesh(mesh, false);
-        /// <summary>Fills mesh with the shared mesh as the bones place it, in this renderer's space (unit scale unless useScale).</summary>
-        public void BakeMesh(Mesh mesh, bool useScale)
+        /// <summary>Fills mesh with the shared mesh as the bones place it, in this renderer's space (unit scale).</summary>
+        public void BakeMesh(Mesh mesh)
         {
             var src = sharedMesh;
             mesh.Clear();
@@ -95,9 +89,8 @@ namespace UnityEngine
                 if (!skin) { ov[i] = v[i]; if (i < n.Length) on[i] = n[i]; continue; }
                 var w = bw[i];
                 Vector3 p = Vector3.zero, q = Vector3.zero;
-                void Add(int bi, float wt) { if (wt == 0 || bi < 0 || bi >= skinM.Length) return; p += skinM[bi].MultiplyPoint3x4(v[i]) * wt; if (i < n.Length) q += skinM[bi].MultiplyVector(n[i]) * wt; }
-                Add(w.boneIndex0, w.weight0); Add(w.boneIndex1, w.weight1); Add(w.boneIndex2, w.weight2); Add(w.boneIndex3, w.weight3);
-                ov[i] = useScale ? t.InverseTransformPoint(p) : inv * (p - pos);
+                if (w.weight0 != 0 && w.boneIndex0 >= 0 && w.boneIndex0 < skinM.Length) { p = skinM[w.boneIndex0].MultiplyPoint3x4(v[i]) * w.weight0; if (i < n.Length) q = skinM[w.boneIndex0].MultiplyVector(n[i]) * w.weight0; }
+                ov[i] = inv * (p - pos);
                 if (i < n.Length) on[i] = (inv * q).normalized;
             }
             mesh.m_vertices = ov; mesh.m_normals = on;

@@ -1,10 +1,9 @@
-// Stand-in for the Unity engine: one 1920x1080 60 Hz monitor (Screen, Display, Resolution, Cursor).
+// Stand-in for the Unity engine: one 1920x1080 60 Hz monitor (Screen, Display, Resolution).
 using System;
 
 namespace UnityEngine
 {
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public enum CursorLockMode { None }
 
     /// <summary>Width, height and refresh rate of a screen mode.</summary>
     public struct Resolution
@@ -41,13 +40,5 @@ namespace UnityEngine
         internal static void Reset() => displays = new[] { new Display(true) };
         public bool active { get; private set; }
         public void Activate() => active = true;
-    }
-
-    /// <summary>Cursor lock and visibility (held only).</summary>
-    public static class Cursor
-    {
-        public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
-        internal static void Reset() { lockState = CursorLockMode.None; visible = true; }
     }
 }

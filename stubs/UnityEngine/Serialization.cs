@@ -89,7 +89,7 @@ namespace UnityEngine
             return s_all[t] = l.ToArray();
         }
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (ReferenceEquals(original, null) || original.m_destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.m_gameObject;
@@ -105,13 +105,6 @@ namespace UnityEngine
                 rt.position = pos.Value; rt.rotation = rot.Value;
             }
             else if (parent == null) { rt.m_localPosition = st.position; rt.m_localRotation = st.rotation; }
-            else if (worldStays)
-            {
-                Vector3 p = st.position, s = st.lossyScale; Quaternion q = st.rotation;
-                rt.m_parent = parent; parent.m_children.Add(rt);
-                rt.position = p; rt.rotation = q; var ps = parent.lossyScale;
-                rt.m_localScale = new Vector3(ps.x == 0 ? 0 : s.x / ps.x, ps.y == 0 ? 0 : s.y / ps.y, ps.z == 0 ? 0 : s.z / ps.z);
-            }
             else { rt.m_parent = parent; parent.m_children.Add(rt); }
             foreach (var (src, dst) in pairs)
             {

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Transform, the position/rotation/scale hierarchy.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +7,7 @@ namespace UnityEngine
     public enum Space { World, Self }
 
     /// <summary>Local position, rotation and scale under a parent; world values follow the parents.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 m_localPosition = Vector3.zero;
         internal Quaternion m_localRotation = Quaternion.identity;
@@ -119,7 +118,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 
         /// <summary>Puts another transform (a RectTransform) in this one's place, keeping pose and children.</summary>
         internal void ReplaceWith(Transform n)

@@ -27,7 +27,7 @@ public class DevToolTests
     static deguScript Overlay()
     {
         var d = new GameObject("Degu").AddComponent<deguScript>();
-        d.material = new Material(Shader.Find("Standard"));
+        d.material = new Material((Shader)null);
         d.textPrefab = Prefab("Label", typeof(TextMeshPro));
         return d;
     }

@@ -125,7 +125,7 @@ public class TerrainTests
     {
         var map = sceneBuilder.Build(1, true);
         // A 4x4 height image given by path, and a colour image found by the map's name in the map folder.
-        Texture2D Img(Func<int, int, Color> f) { var t = new Texture2D(4, 4); for (int y = 0; y < 4; y++) for (int x = 0; x < 4; x++) t.SetPixel(x, y, f(x, y)); return t; }
+        Texture2D Img(Func<int, int, Color> f) { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Range(0, 16).Select(i => f(i % 4, i / 4)).ToArray()); return t; }
         string hp = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
         File.WriteAllBytes(hp, Img((x, y) => new Color(x * 0.2f + y * 0.05f, x * 0.2f + y * 0.05f, x * 0.2f + y * 0.05f)).EncodeToPNG());
         Directory.CreateDirectory(pathscript.mapPath());

@@ -4,20 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    /// <summary>Listener list called in order by Invoke.</summary>
-    [Serializable]
-    public class UnityEvent
-    {
-        [NonSerialized] List<UnityAction> m_calls = new List<UnityAction>();
-        List<UnityAction> Calls => m_calls ??= new List<UnityAction>();
-        public void AddListener(UnityAction call) => Calls.Add(call);
-        public void Invoke() { foreach (var c in Calls.ToArray()) c(); }
-    }
-
-    /// <summary>Listener list taking one argument.</summary>
+    /// <summary>Listener list taking one argument, called in order by Invoke.</summary>
     [Serializable]
     public class UnityEvent<T0>
     {

@@ -1,33 +1,24 @@
-// Stand-in for the Unity engine: the post-processing stack (profiles, volumes, layers, effect settings; data holders).
+// Stand-in for the Unity engine: the post-processing stack (profiles, layers, effect settings; data holders).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering.PostProcessing
 {
-    /// <summary>An effect setting with its override flag; reads as its value.</summary>
+    /// <summary>An effect setting's value; reads as its value.</summary>
     [Serializable]
     public class ParameterOverride<T>
     {
-        public bool overrideState;
         public T value;
-        public ParameterOverride() { }
         public static implicit operator T(ParameterOverride<T> prop) => prop.value;
     }
     [Serializable] public sealed class FloatParameter : ParameterOverride<float> { }
-    [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
-    [Serializable] public sealed class ColorParameter : ParameterOverride<Color> { }
-    [Serializable] public sealed class Vector2Parameter : ParameterOverride<Vector2> { }
     [Serializable] public sealed class TextureParameter : ParameterOverride<Texture> { }
 
-    /// <summary>Base of effect settings: the effect's own enabled switch and active flag.</summary>
+    /// <summary>Base of effect settings.</summary>
     [Serializable]
     public class PostProcessEffectSettings : Object
     {
-        public bool active = true;
-        public BoolParameter enabled = new BoolParameter { value = true };
     }
-
-    public enum VignetteMode { Classic }
 
     [Serializable]
     public sealed class DepthOfField : PostProcessEffectSettings
@@ -38,10 +29,6 @@ namespace UnityEngine.Rendering.PostProcessing
     [Serializable]
     public sealed class Vignette : PostProcessEffectSettings
     {
-        [Serializable] public sealed class VignetteModeParameter : ParameterOverride<VignetteMode> { }
-        public VignetteModeParameter mode = new VignetteModeParameter();
-        public ColorParameter color = new ColorParameter { value = Color.black };
-        public Vector2Parameter center = new Vector2Parameter { value = new Vector2(0.5f, 0.5f) };
         public TextureParameter mask = new TextureParameter();
     }
 
@@ -57,7 +44,7 @@ namespace UnityEngine.Rendering.PostProcessing
     }
 
 
-    /// <summary>Camera side of post-processing: which volume layers it uses.</summary>
+    /// <summary>Camera side of post-processing: its fog switch.</summary>
     public sealed class PostProcessLayer : MonoBehaviour
     {
         public Fog fog = new Fog();
