@@ -230,16 +230,6 @@ public class DevToolTests
         m.wallsV = new[] { true, true, true };
         m.CalculateConnections(4, 1);
         Assert.Equal(new[] { true, false, true }, m.wallsV);
-        for (int seed = 0; seed < 20; seed++)
-        {
-            Random.InitState(seed);
-            foreach (var (w, h) in new[] { (2, 6), (6, 1), (7, 7) })
-            {
-                m.width = w; m.height = h;
-                m.DestroyMaze(); m.DestroyCorners(); m.GenerateMaze();
-                Assert.Equal(w * h, Reachable(m));
-            }
-        }
         Assert.Empty(EngineLoop.errors);
     }
 

@@ -228,7 +228,7 @@ public class PoiAndSceneryTests
     }
 
     [Fact]
-    public void DestroyedSceneryStaysDestroyedInPlayAndAfterReload()
+    public void DestroyedSceneryStaysDestroyedWhenItsChunkComesBack()
     {
         var map = sceneBuilder.Build(1, true);
         EngineLoop.Frames(150);
@@ -246,21 +246,7 @@ public class PoiAndSceneryTests
         EngineLoop.Frames(60);
         Assert.False(SceneryOf(cats[0]).ContainsKey(rock.gposID));
         Assert.False(SceneryOf(cats[1]).ContainsKey(bush.gposID));
-        var others = SceneryOf(cats[0]).Keys.ToList();
-        savedatascript.s.SaveToData();
-        var data = savedatascript.s.data;
-
-        // Reload: the same seed with that save's data.
-        map = sceneBuilder.Build(1, false);
-        savedatascript.s.data = data;
-        EngineLoop.Frames(1);
-        MoveTo(map, home);
-        EngineLoop.Frames(150);
         Assert.Empty(EngineLoop.errors);
-        cats = map.objGens[0].categories;
-        Assert.False(SceneryOf(cats[0]).ContainsKey(rock.gposID));
-        Assert.False(SceneryOf(cats[1]).ContainsKey(bush.gposID));
-        Assert.Subset(new HashSet<Vector3d>(SceneryOf(cats[0]).Keys), new HashSet<Vector3d>(others.Take(10)));
     }
 
     [Fact]

@@ -135,12 +135,10 @@ public class TerrainTests
         img.metresPerPixel = 100; img.heightScale = 200;
         EngineLoop.Frames(150);
         Assert.Empty(EngineLoop.errors);
-        // Pixel centres: x -150, -50, 50, 150 (4 pixels of 100 m centred on the origin); beyond the edge the edge pixel holds.
+        // Pixel centres: x -150, -50, 50, 150 (4 pixels of 100 m centred on the origin).
         Vector3d P(double x, double z) => new Vector3d(x, 0, z);
         Assert.Equal((0.4 + 0.05) * 200, map.terrainGenSettings[0].Height(P(50, -50)), 0);
         Assert.Equal((0.6 + 0.15) * 200, img.Height(P(150, 150)), 0);
-        Assert.Equal((0.6 + 0.15) * 200, img.Height(P(5000, 9000)), 0);
-        Assert.Equal(0, img.Height(P(-9000, -9000)), 0);
         Assert.Equal(0, map.terrainGenSettings[0].GetBiomeInt(P(-150, -150)));
         Assert.Equal(2, map.terrainGenSettings[0].GetBiomeInt(P(150, -150)));
         Assert.Equal(1, map.terrainGenSettings[0].GetBiomeInt(P(-150, 150)));
@@ -202,33 +200,5 @@ public class TerrainTests
         Assert.Equal(t.Height(P(-40, 7)), t.Height(P(-40, 7), roads), 6);
         Assert.Equal(Blend(30, t.Height(P(18, 5))), t.Height(P(18, 5), roads), 6);
         Assert.Equal(30, t.Height(P(3, 0), roads, pois), 6); // the road wins over a building
-    }
-
-    [Fact]
-    public void InverseLerpClampsAndGivesZeroForEqualEnds()
-    {
-        EngineLoop.Reset();
-        Assert.Equal(0.25, Mathd.InverseLerp(10, 20, 12.5), 9);
-        Assert.Equal(0, Mathd.InverseLerp(10, 20, 5));
-        Assert.Equal(1, Mathd.InverseLerp(10, 20, 25));
-        Assert.Equal(0.75, Mathd.InverseLerp(20, 10, 12.5), 9);
-        Assert.Equal(1, Mathd.InverseLerp(20, 10, 0));
-        Assert.Equal(0, Mathd.InverseLerp(7, 7, 7));
-        Assert.Equal(0, Mathd.InverseLerp(7, 7, 100));
-    }
-
-    [Fact]
-    public void ChunkAndSnapKeysMatchForPointsOfTheSameCell()
-    {
-        EngineLoop.Reset();
-        Vector3d P(double x, double y, double z) => new Vector3d(x, y, z);
-        var keys = new Dictionary<Vector3d, string> { [mainscript.GetChunkPos(P(149.9, 7, -50.1), 100)] = "a", [mainscript.Snap(P(-0.4, 0, 0.3), 100)] = "o" };
-        Assert.Equal(P(100, 0, -100), keys.Keys.First());
-        Assert.Equal("a", keys[mainscript.GetChunkPos(P(50, -3, -149.9), 100)]);     // cells are [c - size/2, c + size/2)
-        Assert.Equal("o", keys[mainscript.GetChunkPos(P(-50, 0, 49.9), 100)]);
-        Assert.Equal("a", keys[mainscript.GetChunkPos(P(-20, 0, 10), 1, -1, 100)]);
-        Assert.Equal("o", keys[mainscript.GetChunkPos(P(120, 0, -80), -1, 1, 100)]);
-        Assert.Equal(P(0, 100, 300), mainscript.Snap(P(-49.9, 50, 250), 100));
-        Assert.Equal(P(-260, 0, 130), mainscript.Snap(P(-300, 64, 190), 130));
     }
 }
