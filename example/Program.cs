@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>The host: builds the game scene for a seed, runs the engine loop, prints what the world holds.</summary>
-public static partial class Program
+public static class Program
 {
     public static int Main(string[] args)
     {
@@ -15,11 +15,6 @@ public static partial class Program
         var map = sceneBuilder.Build(seed, true);
         EngineLoop.Frames(frames);
         Report(map);
-        StormRun(140);
-        TerrainRun(map, 300);
-        RoadRun(map, 300);
-        SaveRun();
-        PoiAndSceneryRun();
         Console.WriteLine($"script errors: {EngineLoop.errors.Count}");
         return EngineLoop.errors.Count == 0 ? 0 : 1;
     }
@@ -28,9 +23,7 @@ public static partial class Program
 
     static void Report(mapSettingScript map)
     {
-        double digest = 0;
         var tiles = map.terrainGen[0].terrains.Values.Where(t => t != null).ToList();
-        foreach (var t in tiles) { digest += t.t.position.x * 1e-3 + t.t.position.z * 1e-3; foreach (var v in t.mf.sharedMesh.vertices) digest += v.y; }
         Console.WriteLine($"terrain tiles: {tiles.Count} (size {map.terrainGen[0].tileSize} m, {map.terrainGen[0].resolution}x{map.terrainGen[0].resolution} vertices)");
         foreach (var t in tiles.Take(3))
         {
@@ -38,7 +31,6 @@ public static partial class Program
             Console.WriteLine($"  tile at {P(t.t.position)} height {vs.Min(v => v.y):0.0}..{vs.Max(v => v.y):0.0}");
         }
         var roads = UnityEngine.Object.FindObjectsOfType<roadscript>();
-        foreach (var r in roads) digest += r.transform.position.y;
         Console.WriteLine($"road pieces: {roads.Length}, road chunks with dots: {map.roadGens[0].chunks.Count}");
         foreach (var r in roads.Take(3)) Console.WriteLine($"  road piece at {P(r.transform.position)}");
         var ropes = UnityEngine.Object.FindObjectsOfType<ropeScript>();
@@ -47,18 +39,15 @@ public static partial class Program
         var pois = UnityEngine.Object.FindObjectsOfType<poiScript>();
         int known = map.poiGens[0].chunks.Values.Sum(c => c.pois.Count);
         Console.WriteLine($"buildings: {pois.Length} spawned of {known} generated");
-        foreach (var p in pois) { digest += p.transform.position.x + p.transform.position.z; Console.WriteLine($"  {p.name} at {P(p.transform.position)}"); }
+        foreach (var p in pois) Console.WriteLine($"  {p.name} at {P(p.transform.position)}");
         foreach (var c in map.objGens[0].categories)
         {
             var placed = c.generatedChunks.Values.SelectMany(ch => ch.objs.Values).Where(o => o.obj != null).ToList();
-            foreach (var o in placed) digest += o.gpos.x * 1e-3 + o.gpos.y;
             Console.WriteLine($"scenery '{c.name}': {placed.Count}" + (placed.Count > 0 ? $", first at {P(placed[0].obj.transform.position)}" : ""));
         }
         var storms = UnityEngine.Object.FindObjectsOfType<sandstormscript>();
         Console.WriteLine($"sandstorms: {storms.Length}" + string.Concat(storms.Select(s => $" {P(s.transform.position)} size {s.size:0.00} life {s.life:0.00}")));
         var pl = mainscript.s.player;
         Console.WriteLine(pl != null ? $"player at {P(pl.transform.position)}" : "player: none");
-        if (pl != null) digest += pl.transform.position.x + pl.transform.position.y + pl.transform.position.z;
-        Console.WriteLine($"digest: {digest:0.000}");
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -86,50 +84,5 @@ public static class saveScene
         d = DataFromMenuScript.s;
         d.load = load; d.savefilename = file;
         return map;
-    }
-}
-
-public static partial class Program
-{
-    /// <summary>Saves the running game under a name on the save screen, shows it in the list, loads it and prints the state before and after.</summary>
-    static void SaveRun()
-    {
-        saveScene.AddTo();
-        var pl = mainscript.s.player;
-        var crate = UnityEngine.Object.Instantiate(itemdatabase.s.items.Last(), pl.transform.position + new Vector3(3, 0, 0), Quaternion.identity).GetComponent<tosaveitemscript>();
-        crate.FStart();
-        crate.partconditions[0].state = 3;
-        crate.tanks[0].F.fluids.Add(new mainscript.fluid(mainscript.fluidenum.gasoline, 12));
-        crate.door_rots[0].input = 1;
-        pl.survival.food = 55;
-        EngineLoop.Frames(60);
-        string before = SaveState(crate.idInSave);
-        var ui = savedatascript.s.saveScreen;
-        ui.Open();
-        ui.InputFieldSaveName.text = "example";
-        EngineLoop.Frame();
-        ui.PressedSave();
-        if (ui.ButtonSaveYesNo.activeSelf) ui.PressedSaveYes(); // a save of that name exists: overwrite
-        string dir = pathscript.path() + "/" + pathscript.saveFolderName;
-        Console.WriteLine("saved: " + string.Join(", ", Directory.GetFiles(dir, "*_example.*").Select(f => $"{Path.GetFileName(f)} {new FileInfo(f).Length} B")));
-        var r = ui.LSaveReferences.Find(x => x.name == "example");
-        Console.WriteLine($"save list ({ui.saveCount}): {r.name}, thumbnail {r.sprite.texture.width}x{r.sprite.texture.height}; {ui.TextInfoDate.text}, {ui.TextInfoSeed.text}, {ui.TextInfoDriven.text}, {ui.TextInfoVersion.text}, map {ui.TextMapName.text}");
-        ui.PressedLoad();
-        ui.PressedLoadYes();
-        var errors = EngineLoop.errors.ToList();
-        saveScene.FollowSceneLoad();
-        EngineLoop.Frames(30);
-        EngineLoop.errors.InsertRange(0, errors);
-        Console.WriteLine("before load: " + before);
-        Console.WriteLine("after load:  " + SaveState(crate.idInSave));
-    }
-
-    static string SaveState(uint crateId)
-    {
-        var pl = mainscript.s.player;
-        var c = savedatascript.s.items[crateId];
-        var house = UnityEngine.Object.FindObjectsOfType<poiScript>().OrderBy(p => p.transform.position.x).First();
-        return $"player {P(pl.transform.position)} food {pl.survival.food:0}; crate #{crateId} {P(c.transform.position)} wear {c.partconditions[0].state}, "
-            + $"{string.Join(" ", c.tanks[0].F.fluids.Select(f => $"{f.type} {f.amount:0} L"))}, lid {c.door_rots[0].state:0}; {house.name} at {P(house.transform.position)}";
     }
 }
