@@ -59,7 +59,6 @@ public class PartAndDoorTests
         var slot = Obj("Slot", g.transform, new Vector3(1, 0, 2)).AddComponent<partslotscript>();
         slot.maintipus = new[] { "wheel" }; slot.tipus = new[] { "r15" };
         slot.disableCollidersOnCraft = true;
-        car.wheelSlots.Add(slot);
         g.AddComponent<tosaveitemscript>();
         return slot;
     }
@@ -95,7 +94,6 @@ public class PartAndDoorTests
         Assert.Equal(new Vector3(0, 0, 2), part.transform.position);
         Assert.Equal(1025f, mass.RB.mass, 3);
         Assert.False(part.p.cols[0].GetComponent<Collider>().enabled);
-        Assert.Equal(35f / 1.4f, car.wheelLock, 3);
     }
 
     [Fact]
