@@ -13,18 +13,32 @@ public class DataFromMenuScript : MonoBehaviour
     /// <summary>Load screen shown while loading (optional).</summary>
     public GameObject loadScreen;
 
-    void Awake() { s = this; }
+    void Awake()
+    {
+        s = this;
+    }
 
     /// <summary>Clears an earlier request.</summary>
     public void ResetStuff()
     {
-        newgame = false; multi = false; load = false; savefilename = ""; multiHostPos = Vector3d.zero;
+        newgame = false;
+        multi = false;
+        load = false;
+        savefilename = "";
+        multiHostPos = Vector3d.zero;
     }
 
     /// <summary>true: load requested and load screen on; false: load screen off.</summary>
     public void SetLoad(bool _load)
     {
-        if (_load) load = true;
-        if (loadScreen != null) loadScreen.SetActive(_load);
+        if (_load)
+        {
+            load = true;
+        }
+
+        if (loadScreen != null)
+        {
+            loadScreen.SetActive(_load);
+        }
     }
 }

@@ -9,8 +9,20 @@ public class ammoscript : MonoBehaviour
     public int ammo;
     public float fammo;
 
-    public int GetIntAmmo() { return ammo; }
-    public void SetIntAmmo(int _count) { ammo = Mathf.Max(0, _count); }
-    public float GetFloatAmmo() { return fammo; }
-    public void SetFloatAmmo(float _amount) { fammo = Mathf.Max(0f, _amount); }
+    public int GetIntAmmo()
+    {
+        return ammo;
+    }
+    public void SetIntAmmo(int _count)
+    {
+        ammo = Mathf.Max(0, _count);
+    }
+    public float GetFloatAmmo()
+    {
+        return fammo;
+    }
+    public void SetFloatAmmo(float _amount)
+    {
+        fammo = Mathf.Max(0f, _amount);
+    }
 }

@@ -16,22 +16,32 @@ public class attachablescript : MonoBehaviour
 
     void Awake()
     {
-        if (tosave == null) tosave = GetComponentInParent<tosaveitemscript>();
-        if (C == null) C = new List<Collider>();
+        if (tosave == null)
+        {
+            tosave = GetComponentInParent<tosaveitemscript>();
+        }
+
+        if (C == null)
+        {
+            C = new List<Collider>();
+        }
     }
 
     /// <summary>Re-attaches: pos is local to targetTosave when set, else a global position.</summary>
-    public void Load(Vector3d pos)
+    public void Load(Vector3d _pos)
     {
         if (targetTosave != null)
         {
-            pointLocalPos = (Vector3)pos;
+            pointLocalPos = (Vector3)_pos;
             transform.position = targetTosave.transform.TransformPoint(pointLocalPos);
-            if (parentAtAttach) transform.SetParent(targetTosave.transform, true);
+            if (parentAtAttach)
+            {
+                transform.SetParent(targetTosave.transform, true);
+            }
         }
         else
         {
-            transform.position = mainscript.UnityPosFromGlobal(pos);
+            transform.position = mainscript.UnityPosFromGlobal(_pos);
         }
         attached = true;
         reatach = false;

@@ -10,13 +10,13 @@ public class breakablescript : MonoBehaviour
     public bool broken;
 
     /// <summary>Applies melee damage; breaks at zero health.</summary>
-    public void TryBreak(float damage)
+    public void TryBreak(float _damage)
     {
         if (broken)
         {
             return;
         }
-        health -= damage;
+        health -= _damage;
         if (health <= 0f)
         {
             Break();

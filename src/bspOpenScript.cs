@@ -7,9 +7,9 @@ public class bspOpenScript : MonoBehaviour
     public string fileFormat = ".bsp";
     public byte[] data;
 
-    public void Load(string mapFolder, string mapName, bool _newGame)
+    public void Load(string _mapFolder, string _mapName, bool _newGame)
     {
-        string f = Path.Combine(mapFolder, mapName + fileFormat);
+        string f = Path.Combine(_mapFolder, _mapName + fileFormat);
         data = File.Exists(f) ? File.ReadAllBytes(f) : null;
         Debug.Log(data != null ? "Loaded map: " + f : "No map file: " + f);
     }

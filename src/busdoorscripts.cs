@@ -31,15 +31,15 @@ public class busdoorscripts : MonoBehaviour
     }
 
     /// <summary>Applies a door's open state and sign.</summary>
-    public void Refresh(door d)
+    public void Refresh(door _d)
     {
-        if (d.T != null)
+        if (_d.T != null)
         {
-            d.T.localRotation = Quaternion.Euler(d.Bopened ? d.openedRot : d.closedRot);
+            _d.T.localRotation = Quaternion.Euler(_d.Bopened ? _d.openedRot : _d.closedRot);
         }
-        if (d.sign != null)
+        if (_d.sign != null)
         {
-            d.sign.SetActive(d.Bsigned);
+            _d.sign.SetActive(_d.Bsigned);
         }
     }
 }

@@ -12,7 +12,10 @@ public class carscript : MonoBehaviour
         public void GotDirty()
         {
             ON = true;
-            if (dirt != null) dirt.SetActive(true);
+            if (dirt != null)
+            {
+                dirt.SetActive(true);
+            }
         }
     }
 
@@ -31,15 +34,34 @@ public class carscript : MonoBehaviour
 
     void Awake()
     {
-        if (Tank == null) Tank = GetComponentInChildren<tankscript>();
-        if (Engine == null) Engine = GetComponentInChildren<enginescript>();
-        if (blood == null) blood = GetComponentInChildren<bloodscript>();
-        if (RB == null) RB = GetComponent<Rigidbody>();
+        if (Tank == null)
+        {
+            Tank = GetComponentInChildren<tankscript>();
+        }
+
+        if (Engine == null)
+        {
+            Engine = GetComponentInChildren<enginescript>();
+        }
+
+        if (blood == null)
+        {
+            blood = GetComponentInChildren<bloodscript>();
+        }
+
+        if (RB == null)
+        {
+            RB = GetComponent<Rigidbody>();
+        }
     }
 
     void FixedUpdate()
     {
-        if (RB == null) RB = GetComponent<Rigidbody>();
+        if (RB == null)
+        {
+            RB = GetComponent<Rigidbody>();
+        }
+
         float v = RB != null ? RB.velocity.magnitude : 0f;
         speed = v * 3.6f;
         distance += v * Time.fixedDeltaTime / 1000f;

@@ -30,14 +30,14 @@ public class fixedSpawnScript : MonoBehaviour
     }
 
     /// <summary>Instantiates an item prefab and registers its save component under a new id.</summary>
-    public static GameObject SpawnItem(int id, Vector3 pos, Quaternion rot)
+    public static GameObject SpawnItem(int _id, Vector3 _pos, Quaternion _rot)
     {
-        GameObject prefab = itemdatabase.s.Item(id);
+        GameObject prefab = itemdatabase.s.Item(_id);
         if (prefab == null)
         {
             return null;
         }
-        GameObject g = Instantiate(prefab, pos, rot);
+        GameObject g = Instantiate(prefab, _pos, _rot);
         tosaveitemscript ts = g.GetComponent<tosaveitemscript>();
         childunparent cu = g.GetComponent<childunparent>();
         if (ts == null && cu != null && cu.g != null)

@@ -38,17 +38,57 @@ public class fpscontroller : MonoBehaviour
     /// <summary>Set up after spawn: finds or adds the body parts, camera, bladder and vitals.</summary>
     public void FStart()
     {
-        if (BodyRot == null) BodyRot = transform;
-        if (Cam == null) Cam = GetComponentInChildren<Camera>(true);
-        if (Th == null) Th = Cam != null ? Cam.transform : BodyRot;
-        if (RightHand == null) RightHand = Th;
-        if (inventory == null || inventory.Length == 0) inventory = new pickupable[invSize];
-        if (grounded == null) grounded = new groundsensor();
-        if (bladder == null) bladder = GetComponentInChildren<tankscript>();
-        if (bladder == null) bladder = gameObject.AddComponent<tankscript>();
+        if (BodyRot == null)
+        {
+            BodyRot = transform;
+        }
+
+        if (Cam == null)
+        {
+            Cam = GetComponentInChildren<Camera>(true);
+        }
+
+        if (Th == null)
+        {
+            Th = Cam != null ? Cam.transform : BodyRot;
+        }
+
+        if (RightHand == null)
+        {
+            RightHand = Th;
+        }
+
+        if (inventory == null || inventory.Length == 0)
+        {
+            inventory = new pickupable[invSize];
+        }
+
+        if (grounded == null)
+        {
+            grounded = new groundsensor();
+        }
+
+        if (bladder == null)
+        {
+            bladder = GetComponentInChildren<tankscript>();
+        }
+
+        if (bladder == null)
+        {
+            bladder = gameObject.AddComponent<tankscript>();
+        }
+
         bladder.FStart();
-        if (survival == null) survival = GetComponent<survivalscript>();
-        if (survival == null) survival = gameObject.AddComponent<survivalscript>();
+        if (survival == null)
+        {
+            survival = GetComponent<survivalscript>();
+        }
+
+        if (survival == null)
+        {
+            survival = gameObject.AddComponent<survivalscript>();
+        }
+
         if (handling == null)
         {
             handling = gameObject.AddComponent<weaponhandlingscript>();
@@ -69,7 +109,11 @@ public class fpscontroller : MonoBehaviour
             transform.position += move * walkSpeed * (1f - duckValue * 0.5f) * Time.deltaTime;
         }
         FxRot = Mathf.Clamp(FxRot - Input.GetAxis("Mouse Y") * lookSpeed, -89f, 89f);
-        if (Th != BodyRot && Th != transform) Th.localEulerAngles = new Vector3(FxRot, FyRot, 0f);
+        if (Th != BodyRot && Th != transform)
+        {
+            Th.localEulerAngles = new Vector3(FxRot, FyRot, 0f);
+        }
+
         earRinging = Mathf.MoveTowards(earRinging, earRingingTarget, Mathf.Abs(earRingDir) * Time.deltaTime);
         hearing = Mathf.Clamp01(1f - earRinging);
         Hands();
@@ -178,7 +222,11 @@ public class fpscontroller : MonoBehaviour
         grounded.sensed = false;
         foreach (RaycastHit h in Physics.RaycastAll(transform.position + Vector3.up * 0.1f, Vector3.down, 0.1f + grounded.distance))
         {
-            if (h.collider.transform.root != transform.root) { grounded.sensed = true; break; }
+            if (h.collider.transform.root != transform.root)
+            {
+                grounded.sensed = true;
+                break;
+            }
         }
     }
 
@@ -195,27 +243,45 @@ public class fpscontroller : MonoBehaviour
     }
 
     /// <summary>Moves the held item (this frame) to pos, rot.</summary>
-    public void UpdPPos(Vector3 pos, Quaternion rot)
+    public void UpdPPos(Vector3 _pos, Quaternion _rot)
     {
-        if (pickedUp == null) return;
-        pickedUp.transform.SetPositionAndRotation(pos, rot);
+        if (pickedUp == null)
+        {
+            return;
+        }
+
+        pickedUp.transform.SetPositionAndRotation(_pos, _rot);
         placedFrame = Time.frameCount;
     }
 
-    void Hold(pickupable p, Transform parent)
+    void Hold(pickupable _p, Transform _parent)
     {
-        p.gameObject.SetActive(true);
-        p.transform.SetParent(parent, true);
-        p.inIninventory = 0;
-        for (int i = 0; i < inventory.Length; i++) if (inventory[i] == p) inventory[i] = null;
+        _p.gameObject.SetActive(true);
+        _p.transform.SetParent(_parent, true);
+        _p.inIninventory = 0;
+        for (int i = 0; i < inventory.Length; i++)
+        {
+            if (inventory[i] == _p)
+            {
+                inventory[i] = null;
+            }
+        }
     }
 
     /// <summary>Selects an inventory slot: the held item goes into the old slot, the new slot's item comes into the hand.</summary>
-    public void InvSwitchTo(int slot, bool _instant = false)
+    public void InvSwitchTo(int _slot, bool _instant = false)
     {
-        if (inventory == null || inventory.Length == 0) FStart();
-        slot = Mathf.Clamp(slot, 0, inventory.Length - 1);
-        if (slot == selectedInv && !_instant) return;
+        if (inventory == null || inventory.Length == 0)
+        {
+            FStart();
+        }
+
+        _slot = Mathf.Clamp(_slot, 0, inventory.Length - 1);
+        if (_slot == selectedInv && !_instant)
+        {
+            return;
+        }
+
         if (pickedUp != null)
         {
             pickupable p = pickedUp;
@@ -227,38 +293,60 @@ public class fpscontroller : MonoBehaviour
                 p.inIninventory = selectedInv + 1;
                 p.transform.SetParent(BodyRot, true);
                 p.transform.localPosition = Vector3.zero;
-                if (p.dontDisableWhenStored == null) p.gameObject.SetActive(false);
+                if (p.dontDisableWhenStored == null)
+                {
+                    p.gameObject.SetActive(false);
+                }
             }
             else
             {
                 p.transform.SetParent(null, true);
             }
         }
-        selectedInv = slot;
-        if (inventory[slot] != null) Pickup(inventory[slot]);
+        selectedInv = _slot;
+        if (inventory[_slot] != null)
+        {
+            Pickup(inventory[_slot]);
+        }
     }
 
     /// <summary>Takes p into the hand (off its mount), dropping what was held.</summary>
-    public void Pickup(pickupable p)
+    public void Pickup(pickupable _p)
     {
-        if (p == null) return;
-        if (p.crafted && p.part != null && p.part.slot != null && !p.part.slot.UnCraft(false)) return;
-        if (pickedUp != null && pickedUp != p)
+        if (_p == null)
+        {
+            return;
+        }
+
+        if (_p.crafted && _p.part != null && _p.part.slot != null && !_p.part.slot.UnCraft(false))
+        {
+            return;
+        }
+
+        if (pickedUp != null && pickedUp != _p)
         {
             Drop();
         }
-        if (inHandP == p) { inHandP = null; p.inRightHand = false; }
-        p.weared = false;
-        Hold(p, Th);
-        p.pickedUp = true;
-        pickedUp = p;
+        if (inHandP == _p)
+        {
+            inHandP = null;
+            _p.inRightHand = false;
+        }
+        _p.weared = false;
+        Hold(_p, Th);
+        _p.pickedUp = true;
+        pickedUp = _p;
         UpdPPos(Th.TransformPoint(holdOffset), Th.rotation);
     }
 
     /// <summary>Moves the held item into the right hand.</summary>
     public void RightHandGrip()
     {
-        if (pickedUp == null) return;
+        if (pickedUp == null)
+        {
+            return;
+        }
+
         pickupable p = pickedUp;
         pickedUp = null;
         p.pickedUp = false;
@@ -268,46 +356,69 @@ public class fpscontroller : MonoBehaviour
     }
 
     /// <summary>Puts p on the body.</summary>
-    public void Wear(pickupable p)
+    public void Wear(pickupable _p)
     {
-        if (p == null) return;
-        if (pickedUp == p) { pickedUp = null; p.pickedUp = false; }
-        if (inHandP == p) { inHandP = null; p.inRightHand = false; }
-        Hold(p, BodyRot);
-        p.transform.localPosition = Vector3.zero;
-        p.weared = true;
-        if (p.tosave != null && p.tosave.wear != null && p.tosave.wear.player <= 0) p.tosave.wear.player = 1;
+        if (_p == null)
+        {
+            return;
+        }
+
+        if (pickedUp == _p)
+        {
+            pickedUp = null;
+            _p.pickedUp = false;
+        }
+        if (inHandP == _p)
+        {
+            inHandP = null;
+            _p.inRightHand = false;
+        }
+        Hold(_p, BodyRot);
+        _p.transform.localPosition = Vector3.zero;
+        _p.weared = true;
+        if (_p.tosave != null && _p.tosave.wear != null && _p.tosave.wear.player <= 0)
+        {
+            _p.tosave.wear.player = 1;
+        }
     }
 
     /// <summary>Sits down on s and rides along with it.</summary>
-    public void GetIn(seatscript s)
+    public void GetIn(seatscript _s)
     {
-        if (s == null) return;
-        seat = s;
+        if (_s == null)
+        {
+            return;
+        }
+
+        seat = _s;
         Bsitting = true;
-        transform.SetParent(s.transform, false);
+        transform.SetParent(_s.transform, false);
         transform.localPosition = Vector3.zero;
         transform.localRotation = Quaternion.identity;
     }
 
     void GetOut()
     {
-        if (!Bsitting) return;
+        if (!Bsitting)
+        {
+            return;
+        }
+
         transform.SetParent(null, true);
         Bsitting = false;
         seat = null;
     }
 
-    public void Teleport(Vector3 pos)
+    public void Teleport(Vector3 _pos)
     {
         GetOut();
-        transform.position = pos;
+        transform.position = _pos;
     }
 
     /// <summary>Teleports and turns the body to the yaw of euler.</summary>
-    public void Teleport(Vector3 pos, Vector3 euler)
+    public void Teleport(Vector3 _pos, Vector3 _euler)
     {
-        Teleport(pos);
-        BodyRot.eulerAngles = new Vector3(0f, euler.y, 0f);
+        Teleport(_pos);
+        BodyRot.eulerAngles = new Vector3(0f, _euler.y, 0f);
     }
 }

@@ -10,17 +10,29 @@ public class gamemodesettingsscript : MonoBehaviour
     public dropdownsetting mapDropdown;
 
     [Serializable]
-    public class gameSettings { public mapClass map = new mapClass(); }
+    public class gameSettings
+    {
+        public mapClass map = new mapClass();
+    }
 
     /// <summary>The chosen map; saved in saveproperties.map.</summary>
     [Serializable]
-    public class mapClass { public mapSave map = new mapSave(); }
+    public class mapClass
+    {
+        public mapSave map = new mapSave();
+    }
 
     /// <summary>Map record.</summary>
     [Serializable]
-    public class mapSave { public string mapName = ""; }
+    public class mapSave
+    {
+        public string mapName = "";
+    }
 
-    void Awake() { s = this; }
+    void Awake()
+    {
+        s = this;
+    }
 
     /// <summary>Takes the map chosen in the map dropdown.</summary>
     public void OnChangedAnything()
@@ -28,7 +40,10 @@ public class gamemodesettingsscript : MonoBehaviour
         if (mapDropdown != null && menuhandler.s != null)
         {
             int i = mapDropdown.dropdown.value;
-            if (i >= 0 && i < menuhandler.s.allMaps.Count) S.map.map = menuhandler.s.allMaps[i].mapSave;
+            if (i >= 0 && i < menuhandler.s.allMaps.Count)
+            {
+                S.map.map = menuhandler.s.allMaps[i].mapSave;
+            }
         }
     }
 }

@@ -11,29 +11,53 @@ public class imageMapLoadScript : MonoBehaviour
     public gamemodesettingsscript.mapClass map;
 
     /// <summary>Reads the two images by path, else by map name in the map folder.</summary>
-    public void Load(string heightPath, string colorPath, gamemodesettingsscript.mapClass _map)
+    public void Load(string _heightPath, string _colorPath, gamemodesettingsscript.mapClass _map)
     {
         map = _map;
-        heightMap = Read(heightPath, pathscript.imageMapHeightName);
-        colorMap = Read(colorPath, pathscript.imageMapColorName);
+        heightMap = Read(_heightPath, pathscript.imageMapHeightName);
+        colorMap = Read(_colorPath, pathscript.imageMapColorName);
     }
 
-    Texture2D Read(string path, string imageName)
+    Texture2D Read(string _path, string _imageName)
     {
-        var paths = new List<string> { path };
-        if (map != null) foreach (string f in pathscript.imageMapFormats) paths.Add(Path.Combine(pathscript.mapPath(), map.map.mapName + imageName + f));
+        var paths = new List<string> { _path };
+        if (map != null)
+        {
+            foreach (string f in pathscript.imageMapFormats)
+            {
+                paths.Add(Path.Combine(pathscript.mapPath(), map.map.mapName + _imageName + f));
+            }
+        }
+
+        Texture2D t;
         foreach (string p in paths)
-            if (!string.IsNullOrEmpty(p) && pathscript.LoadImage(p, out Texture2D t)) { t.wrapMode = TextureWrapMode.Clamp; return t; }
+        {
+            if (!string.IsNullOrEmpty(p) && pathscript.LoadImage(p, out t))
+            {
+                t.wrapMode = TextureWrapMode.Clamp;
+                return t;
+            }
+        }
+
         return null;
     }
 
     /// <summary>Bilinear sample at a global position (image centre = global origin).</summary>
-    Color Sample(Texture2D t, Vector3d g) => t.GetPixelBilinear(
-        Mathf.Clamp01((float)(g.x / metresPerPixel / t.width + 0.5)), Mathf.Clamp01((float)(g.z / metresPerPixel / t.height + 0.5)));
+    Color Sample(Texture2D _t, Vector3d _g)
+    {
+        return _t.GetPixelBilinear(
+        Mathf.Clamp01((float)(_g.x / metresPerPixel / _t.width + 0.5)), Mathf.Clamp01((float)(_g.z / metresPerPixel / _t.height + 0.5)));
+    }
 
     /// <summary>Terrain height at a global position (grey value times heightScale).</summary>
-    public double Height(Vector3d gpos) => heightMap == null ? 0 : Sample(heightMap, gpos).grayscale * (double)heightScale;
+    public double Height(Vector3d _gpos)
+    {
+        return heightMap == null ? 0 : Sample(heightMap, _gpos).grayscale * (double)heightScale;
+    }
 
     /// <summary>Biome colour at a global position.</summary>
-    public Color Texture(Vector3d gpos) => colorMap == null ? Color.black : Sample(colorMap, gpos);
+    public Color Texture(Vector3d _gpos)
+    {
+        return colorMap == null ? Color.black : Sample(colorMap, _gpos);
+    }
 }

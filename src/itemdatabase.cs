@@ -17,19 +17,44 @@ public class itemdatabase : MonoBehaviour
     public GameObject[] storms = new GameObject[0];
 
     /// <summary>Building types, as Building ids.</summary>
-    public enum b { startHouse, house, shop }
+    public enum b
+    {
+        startHouse, house, shop
+    }
 
-    void Awake() { s = this; }
+    void Awake()
+    {
+        s = this;
+    }
 
-    public GameObject Item(int id) => id >= 0 && id < items.Length ? items[id] : null;
-    public GameObject Building(int id) => id >= 0 && id < pois.Length ? pois[id] : null;
-    public GameObject Road(int id) => id >= 0 && id < roads.Length ? roads[id] : null;
+    public GameObject Item(int _id)
+    {
+        return _id >= 0 && _id < items.Length ? items[_id] : null;
+    }
+
+    public GameObject Building(int _id)
+    {
+        return _id >= 0 && _id < pois.Length ? pois[_id] : null;
+    }
+
+    public GameObject Road(int _id)
+    {
+        return _id >= 0 && _id < roads.Length ? roads[_id] : null;
+    }
 
     /// <summary>Road prefab id for a biome; the snow road where it is snowy and one exists.</summary>
-    public int RoadID(int biome, bool snow)
+    public int RoadID(int _biome, bool _snow)
     {
-        if (snow && snowRoad >= 0) return snowRoad;
-        if (biome >= 0 && biome < roadByBiome.Length) return roadByBiome[biome];
-        return Mathf.Clamp(biome, 0, Mathf.Max(roads.Length - 1, 0));
+        if (_snow && snowRoad >= 0)
+        {
+            return snowRoad;
+        }
+
+        if (_biome >= 0 && _biome < roadByBiome.Length)
+        {
+            return roadByBiome[_biome];
+        }
+
+        return Mathf.Clamp(_biome, 0, Mathf.Max(roads.Length - 1, 0));
     }
 }

@@ -18,13 +18,26 @@ public class kaposztaleves : MonoBehaviour
 
     bool shownBacon;
 
-    void Awake() { s = this; }
+    void Awake()
+    {
+        s = this;
+    }
 
     /// <summary>Shows or hides the registered markers when the bacon setting changes.</summary>
     void Update()
     {
-        if (settings.bacon == shownBacon) return;
+        if (settings.bacon == shownBacon)
+        {
+            return;
+        }
+
         shownBacon = settings.bacon;
-        foreach (var b in devBacons) if (b != null) b.Show(shownBacon);
+        foreach (var b in devBacons)
+        {
+            if (b != null)
+            {
+                b.Show(shownBacon);
+            }
+        }
     }
 }

@@ -20,25 +20,45 @@ namespace ls
         static Dictionary<string, string> words;
 
         /// <summary>The word in the current language; the member name when the file lacks it.</summary>
-        public static string g(w word)
+        public static string g(w _word)
         {
-            if (words == null) Load(language, false);
-            return words.TryGetValue(word.ToString(), out string t) ? t : word.ToString();
+            if (words == null)
+            {
+                Load(language, false);
+            }
+
+            string t;
+            return words.TryGetValue(_word.ToString(), out t) ? t : _word.ToString();
         }
 
         /// <summary>Reads a language file and relabels the registered dropdowns (not on the first lookup).</summary>
-        public static void Load(string _language, bool relabel = true)
+        public static void Load(string _language, bool _relabel = true)
         {
             language = _language;
             words = new Dictionary<string, string>();
             string file = pathscript.languagePath() + _language + ".txt";
             if (File.Exists(file))
+            {
                 foreach (string line in File.ReadAllLines(file))
                 {
                     int i = line.IndexOf('=');
-                    if (i > 0) words[line.Substring(0, i).Trim()] = line.Substring(i + 1).Replace("\\n", "\n");
+                    if (i > 0)
+                    {
+                        words[line.Substring(0, i).Trim()] = line.Substring(i + 1).Replace("\\n", "\n");
+                    }
                 }
-            if (relabel) foreach (var d in dropdowns.ToArray()) if (d != null) d.Upd();
+            }
+
+            if (_relabel)
+            {
+                foreach (var d in dropdowns.ToArray())
+                {
+                    if (d != null)
+                    {
+                        d.Upd();
+                    }
+                }
+            }
         }
     }
 }

@@ -12,14 +12,21 @@ public class mainScript2 : MonoBehaviour
     void Awake()
     {
         s = this;
-        if (inp == null) inp = GetComponent<inputscript>();
+        if (inp == null)
+        {
+            inp = GetComponent<inputscript>();
+        }
     }
 
     /// <summary>In VR, puts the menu canvas in world space in front of the player's head when the menu opens.</summary>
-    public void UpdVRCanv(bool openedMenu)
+    public void UpdVRCanv(bool _openedMenu)
     {
         var m = mainscript.s.menu;
-        if (!mainscript.IsVR() || !openedMenu || m == null || m.canv == null || mainscript.s.player == null || mainscript.s.player.Cam == null) return;
+        if (!mainscript.IsVR() || !_openedMenu || m == null || m.canv == null || mainscript.s.player == null || mainscript.s.player.Cam == null)
+        {
+            return;
+        }
+
         Transform head = mainscript.s.player.Cam.transform;
         Vector3 f = Vector3.ProjectOnPlane(head.forward, Vector3.up).normalized;
         m.canv.renderMode = RenderMode.WorldSpace;

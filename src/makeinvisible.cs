@@ -12,17 +12,37 @@ public class makeinvisible : MonoBehaviour
     {
         hidden.Clear();
         Hide(hide);
-        foreach (var p in parentScript) if (p != null) Hide(p.hide);
+        foreach (var p in parentScript)
+        {
+            if (p != null)
+            {
+                Hide(p.hide);
+            }
+        }
     }
 
-    void Hide(List<Renderer> l)
+    void Hide(List<Renderer> _l)
     {
-        foreach (var r in l) if (r != null && r.enabled) { r.enabled = false; hidden.Add(r); }
+        foreach (var r in _l)
+        {
+            if (r != null && r.enabled)
+            {
+                r.enabled = false;
+                hidden.Add(r);
+            }
+        }
     }
 
     void OnPostRender()
     {
-        foreach (var r in hidden) if (r != null) r.enabled = true;
+        foreach (var r in hidden)
+        {
+            if (r != null)
+            {
+                r.enabled = true;
+            }
+        }
+
         hidden.Clear();
     }
 }

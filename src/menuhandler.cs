@@ -32,30 +32,60 @@ public class menuhandler : MonoBehaviour
     public class mapEntry
     {
         public gamemodesettingsscript.mapSave mapSave;
-        public mapEntry(gamemodesettingsscript.mapSave _m) { mapSave = _m; }
+        public mapEntry(gamemodesettingsscript.mapSave _m)
+        {
+            mapSave = _m;
+        }
     }
 
-    void Awake() { s = this; }
-    void Start() { started = true; }
+    void Awake()
+    {
+        s = this;
+    }
+    void Start()
+    {
+        started = true;
+    }
 
     /// <summary>The menu is up and ready.</summary>
-    public static bool isStarted() => s != null && s.started;
+    public static bool isStarted()
+    {
+        return s != null && s.started;
+    }
 
     /// <summary>Loads the game scene; its mainscript.Start then reads a requested save.</summary>
-    public void LoadScene() { SceneManager.LoadScene(gameScene); }
+    public void LoadScene()
+    {
+        SceneManager.LoadScene(gameScene);
+    }
 
     /// <summary>Refreshes allMaps: built-in maps, then one per file in the user map folder.</summary>
     public void UpdMaps()
     {
         allMaps.Clear();
-        foreach (var m in builtInMaps) allMaps.Add(new mapEntry(m));
+        foreach (var m in builtInMaps)
+        {
+            allMaps.Add(new mapEntry(m));
+        }
+
         string dir = pathscript.mapPath();
         if (Directory.Exists(dir))
+        {
             foreach (string f in Directory.GetFiles(dir))
+            {
                 allMaps.Add(new mapEntry(new gamemodesettingsscript.mapSave { mapName = Path.GetFileNameWithoutExtension(f) }));
+            }
+        }
     }
 
-    public int MapIndexFromName(gamemodesettingsscript.mapSave _map) => _map == null ? -1 : MapIndexFromName(_map.mapName);
+    public int MapIndexFromName(gamemodesettingsscript.mapSave _map)
+    {
+        return _map == null ? -1 : MapIndexFromName(_map.mapName);
+    }
+
     /// <summary>Index in allMaps of the map with that name, -1 when absent.</summary>
-    public int MapIndexFromName(string _name) => allMaps.FindIndex(m => m.mapSave.mapName == _name);
+    public int MapIndexFromName(string _name)
+    {
+        return allMaps.FindIndex(m => m.mapSave.mapName == _name);
+    }
 }

@@ -7,19 +7,31 @@ public class mountStuff : MonoBehaviour
     public List<pickupable> stored = new List<pickupable>();
 
     /// <summary>Stores p here; with _disablePhys its Rigidbody is taken off (kept in RBs).</summary>
-    public void Store(pickupable p, bool _disablePhys)
+    public void Store(pickupable _p, bool _disablePhys)
     {
-        if (p == null) return;
-        if (!stored.Contains(p)) stored.Add(p);
-        p.transform.SetParent(transform, true);
+        if (_p == null)
+        {
+            return;
+        }
+
+        if (!stored.Contains(_p))
+        {
+            stored.Add(_p);
+        }
+
+        _p.transform.SetParent(transform, true);
         if (_disablePhys)
         {
-            if (p.RB == null) p.RB = p.GetComponent<Rigidbody>();
-            if (p.RB != null)
+            if (_p.RB == null)
             {
-                p.RBs = new mainscript.RBStore(p.RB);
-                mainscript.RemoveRB(p.RB);
-                p.RB = null;
+                _p.RB = _p.GetComponent<Rigidbody>();
+            }
+
+            if (_p.RB != null)
+            {
+                _p.RBs = new mainscript.RBStore(_p.RB);
+                mainscript.RemoveRB(_p.RB);
+                _p.RB = null;
             }
         }
     }

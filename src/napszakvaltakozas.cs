@@ -11,7 +11,10 @@ public class napszakvaltakozas : MonoBehaviour
     public float dayLength = 1800;
     public List<sandstormscript> sandStorms = new List<sandstormscript>();
 
-    void Awake() { s = this; }
+    void Awake()
+    {
+        s = this;
+    }
 
     /// <summary>Sets the day time (hours), e.g. from a save.</summary>
     public void SetStartTime(float _t)

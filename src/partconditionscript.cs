@@ -28,14 +28,25 @@ public class partconditionscript : MonoBehaviour
         Refresh(true);
     }
 
-    int Get(int t)
+    int Get(int _t)
     {
-        return t == 1 ? state2 : t == 2 ? state3 : state;
+        return _t == 1 ? state2 : _t == 2 ? state3 : state;
     }
 
-    void Set(int t, int v)
+    void Set(int _t, int _v)
     {
-        if (t == 1) state2 = v; else if (t == 2) state3 = v; else state = v;
+        if (_t == 1)
+        {
+            state2 = _v;
+        }
+        else if (_t == 2)
+        {
+            state3 = _v;
+        }
+        else
+        {
+            state = _v;
+        }
     }
 
     /// <summary>Applies the look: the paint colour, tinted toward wornColor by the rust step when red.</summary>
@@ -44,27 +55,34 @@ public class partconditionscript : MonoBehaviour
         Color c = red ? Color.Lerp(color, wornColor, state / 5f) : color;
         foreach (Renderer r in GetComponentsInChildren<Renderer>())
         {
-            if (r.GetComponentInParent<partconditionscript>() == this && r.material != null) r.material.color = c;
+            if (r.GetComponentInParent<partconditionscript>() == this && r.material != null)
+            {
+                r.material.color = c;
+            }
         }
     }
 
     /// <summary>True while the wear picked by cleaningType (0 rust, 1 dirt, 2 paint) is above 0.</summary>
-    public bool CanRepair(int cleaningType)
+    public bool CanRepair(int _cleaningType)
     {
-        return Get(Mathf.Clamp(cleaningType, 0, 2)) > 0;
+        return Get(Mathf.Clamp(_cleaningType, 0, 2)) > 0;
     }
 
     /// <summary>Adds amount to the repair progress; true only when a whole step was restored.</summary>
-    public bool Repair(int cleaningType, float amount)
+    public bool Repair(int _cleaningType, float _amount)
     {
-        int t = Mathf.Clamp(cleaningType, 0, 2);
+        int t = Mathf.Clamp(_cleaningType, 0, 2);
         if (Get(t) <= 0)
         {
             progress[t] = 0f;
             return false;
         }
-        progress[t] += amount;
-        if (progress[t] < 1f) return false;
+        progress[t] += _amount;
+        if (progress[t] < 1f)
+        {
+            return false;
+        }
+
         progress[t] -= 1f;
         Set(t, Get(t) - 1);
         Refresh(true);

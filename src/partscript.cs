@@ -20,10 +20,25 @@ public class partscript : MonoBehaviour
 
     void Find()
     {
-        if (p == null) p = GetComponent<pickupable>();
-        if (tosaveitem == null) tosaveitem = GetComponent<tosaveitemscript>();
-        if (maintipus == null) maintipus = new string[0];
-        if (tipus == null) tipus = new string[0];
+        if (p == null)
+        {
+            p = GetComponent<pickupable>();
+        }
+
+        if (tosaveitem == null)
+        {
+            tosaveitem = GetComponent<tosaveitemscript>();
+        }
+
+        if (maintipus == null)
+        {
+            maintipus = new string[0];
+        }
+
+        if (tipus == null)
+        {
+            tipus = new string[0];
+        }
     }
 
     /// <summary>Set up once the slot holds it: a part that came with its parent's prefab registers for saving.</summary>
@@ -37,5 +52,7 @@ public class partscript : MonoBehaviour
     }
 
     /// <summary>Mounted (true) or taken off (false); nothing here depends on it.</summary>
-    public void Crafted(bool installed) { }
+    public void Crafted(bool _installed)
+    {
+    }
 }

@@ -20,14 +20,41 @@ public class pickupable : MonoBehaviour
 
     void Awake()
     {
-        if (RB == null) RB = GetComponent<Rigidbody>();
-        if (cols == null || cols.Length == 0) cols = tosaveitemscript.Own<layerScript, pickupable>(this);
-        if (slots == null || slots.Length == 0) slots = tosaveitemscript.Own<partslotscript, pickupable>(this);
-        if (part == null) part = GetComponent<partscript>();
-        if (tosave == null) tosave = GetComponent<tosaveitemscript>();
-        if (attach == null) attach = GetComponent<attachablescript>();
+        if (RB == null)
+        {
+            RB = GetComponent<Rigidbody>();
+        }
+
+        if (cols == null || cols.Length == 0)
+        {
+            cols = tosaveitemscript.Own<layerScript, pickupable>(this);
+        }
+
+        if (slots == null || slots.Length == 0)
+        {
+            slots = tosaveitemscript.Own<partslotscript, pickupable>(this);
+        }
+
+        if (part == null)
+        {
+            part = GetComponent<partscript>();
+        }
+
+        if (tosave == null)
+        {
+            tosave = GetComponent<tosaveitemscript>();
+        }
+
+        if (attach == null)
+        {
+            attach = GetComponent<attachablescript>();
+        }
+
         colLayers = new int[cols.Length];
-        for (int i = 0; i < cols.Length; i++) colLayers[i] = cols[i].gameObject.layer;
+        for (int i = 0; i < cols.Length; i++)
+        {
+            colLayers[i] = cols[i].gameObject.layer;
+        }
     }
 
     public bool isweared()
@@ -44,19 +71,31 @@ public class pickupable : MonoBehaviour
             inIninventory = 0;
         }
         resetLayer();
-        if (_sync && tosave != null) tosave.mpequipped = false;
+        if (_sync && tosave != null)
+        {
+            tosave.mpequipped = false;
+        }
     }
 
     /// <summary>After falling off a slot; no slot here auto-mounts, so nothing to block.</summary>
-    public void SetDontMountTillPickup() { }
+    public void SetDontMountTillPickup()
+    {
+    }
 
     /// <summary>Puts the colliders back on the layers they had at start.</summary>
     public void resetLayer()
     {
-        if (colLayers == null) return;
+        if (colLayers == null)
+        {
+            return;
+        }
+
         for (int i = 0; i < cols.Length && i < colLayers.Length; i++)
         {
-            if (cols[i] != null) cols[i].gameObject.layer = colLayers[i];
+            if (cols[i] != null)
+            {
+                cols[i].gameObject.layer = colLayers[i];
+            }
         }
     }
 }

@@ -18,13 +18,13 @@ public class ragdollchildpos : MonoBehaviour
         childs = l.ToArray();
     }
 
-    static void AddChildren(Transform t, List<Transform> l)
+    static void AddChildren(Transform _t, List<Transform> _l)
     {
-        for (int i = 0; i < t.childCount; i++)
+        for (int i = 0; i < _t.childCount; i++)
         {
-            Transform c = t.GetChild(i);
-            l.Add(c);
-            AddChildren(c, l);
+            Transform c = _t.GetChild(i);
+            _l.Add(c);
+            AddChildren(c, _l);
         }
     }
 
@@ -42,18 +42,18 @@ public class ragdollchildpos : MonoBehaviour
     }
 
     /// <summary>Takes a saved pose (null leaves the current one).</summary>
-    public void LoadData(posRotd[] data)
+    public void LoadData(posRotd[] _data)
     {
-        if (data == null)
+        if (_data == null)
         {
             return;
         }
-        poss = new Vector3[data.Length];
-        rots = new Vector3[data.Length];
-        for (int i = 0; i < data.Length; i++)
+        poss = new Vector3[_data.Length];
+        rots = new Vector3[_data.Length];
+        for (int i = 0; i < _data.Length; i++)
         {
-            poss[i] = (Vector3)data[i].pos;
-            rots[i] = data[i].rot.Load();
+            poss[i] = (Vector3)_data[i].pos;
+            rots[i] = _data[i].rot.Load();
         }
     }
 

@@ -18,9 +18,9 @@ public class randomTypeSelector : MonoBehaviour
         return types != null && types.Count > 0 ? types.Count : transform.childCount;
     }
 
-    GameObject Type(int i)
+    GameObject Type(int _i)
     {
-        return types != null && types.Count > 0 ? types[i] : transform.GetChild(i).gameObject;
+        return types != null && types.Count > 0 ? types[_i] : transform.GetChild(_i).gameObject;
     }
 
     /// <summary>Picks a random variant once (not after a load) and applies it.</summary>
@@ -38,12 +38,19 @@ public class randomTypeSelector : MonoBehaviour
     public void Refresh()
     {
         int n = Count();
-        if (n == 0) return;
+        if (n == 0)
+        {
+            return;
+        }
+
         rtipus = Mathf.Clamp(rtipus, 0, n - 1);
         for (int i = 0; i < n; i++)
         {
             GameObject g = Type(i);
-            if (g != null) g.SetActive(i == rtipus);
+            if (g != null)
+            {
+                g.SetActive(i == rtipus);
+            }
         }
     }
 }

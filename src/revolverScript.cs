@@ -9,10 +9,10 @@ public class revolverScript : MonoBehaviour
     public GameObject[] bulletObjs;
 
     /// <summary>Turns the cylinder to chamber i (wrapped into range).</summary>
-    public void RotateTo(int i)
+    public void RotateTo(int _i)
     {
         int n = bullets.Length;
-        CylinderRotated = n > 0 ? ((i % n) + n) % n : 0;
+        CylinderRotated = n > 0 ? ((_i % n) + n) % n : 0;
         if (cylinder != null && n > 0)
         {
             cylinder.localRotation = Quaternion.Euler(0f, 0f, CylinderRotated * 360f / n);

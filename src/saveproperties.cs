@@ -12,9 +12,14 @@ public class saveproperties
     public float driven;
     public gamemodesettingsscript.mapClass map;
 
-    public void CopyFrom(saveproperties o)
+    public void CopyFrom(saveproperties _o)
     {
-        date = o.date; seed = o.seed; version = o.version; startCar = o.startCar;
-        currentCar = o.currentCar; driven = o.driven; map = o.map;
+        date = _o.date;
+        seed = _o.seed;
+        version = _o.version;
+        startCar = _o.startCar;
+        currentCar = _o.currentCar;
+        driven = _o.driven;
+        map = _o.map;
     }
 }

@@ -23,10 +23,21 @@ public class settingsscript : MonoBehaviour
         /// <summary>Eye separation in metres for stereo 3D.</summary>
         public float FIPD = 0.064f;
 
-        public float GetDrawDistance() => FDrawDistance;
+        public float GetDrawDistance()
+        {
+            return FDrawDistance;
+        }
+
         /// <summary>Draw distance as 0..1 between its minimum and maximum.</summary>
-        public float GetDrawDistanceLerp() => Mathf.InverseLerp(minDrawDistance, maxDrawDistance, FDrawDistance);
-        public bool GetDistantTerrain() => BDistantTerrain;
+        public float GetDrawDistanceLerp()
+        {
+            return Mathf.InverseLerp(minDrawDistance, maxDrawDistance, FDrawDistance);
+        }
+
+        public bool GetDistantTerrain()
+        {
+            return BDistantTerrain;
+        }
     }
 
     /// <summary>Settings-screen dropdowns read by OnChangedAnything (unset ones keep S's value).</summary>
@@ -35,12 +46,19 @@ public class settingsscript : MonoBehaviour
     public S3DCamsHandlerScript s3d;
     static readonly FullScreenMode[] windowModes = { FullScreenMode.FullScreenWindow, FullScreenMode.MaximizedWindow, FullScreenMode.ExclusiveFullScreen, FullScreenMode.Windowed };
 
-    void Awake() { s = this; }
+    void Awake()
+    {
+        s = this;
+    }
 
     /// <summary>The settings screen opens: its dropdowns fill their options and show the settings' values.</summary>
     void Start()
     {
-        foreach (var d in FindObjectsOfType<dropdownsetting>(true)) d.FStart();
+        foreach (var d in FindObjectsOfType<dropdownsetting>(true))
+        {
+            d.FStart();
+        }
+
         Show(DFullscreen, S.IFullscreen);
         Show(DStereo3D, S.IStereo3D);
         Show(DMainDisplay, S.IMainDisplay);
@@ -55,23 +73,54 @@ public class settingsscript : MonoBehaviour
         }
     }
 
+    /// <summary>The dropdown's value, or _value where there is no dropdown.</summary>
+    int Read(dropdownsetting _d, int _value)
+    {
+        if (_d != null)
+        {
+            return _d.dropdown.value;
+        }
+
+        return _value;
+    }
+
     /// <summary>Takes the dropdowns' values and applies the settings to the screen, the 3D cameras, the displays and the running game.</summary>
     public void OnChangedAnything()
     {
-        int V(dropdownsetting d, int v) => d != null ? d.dropdown.value : v;
         if (DResolution != null && DResolution.dropdown.value < Screen.resolutions.Length)
         {
             Resolution r = Screen.resolutions[DResolution.dropdown.value];
-            S.IResWidth = r.width; S.IResHeight = r.height; S.IRefreshRate = r.refreshRate;
+            S.IResWidth = r.width;
+            S.IResHeight = r.height;
+            S.IRefreshRate = r.refreshRate;
         }
-        S.IFullscreen = V(DFullscreen, S.IFullscreen); S.IStereo3D = V(DStereo3D, S.IStereo3D);
-        S.IMainDisplay = V(DMainDisplay, S.IMainDisplay); S.IHiddenCamDisplay = V(DHiddenCamDisplay, S.IHiddenCamDisplay);
+        S.IFullscreen = Read(DFullscreen, S.IFullscreen);
+        S.IStereo3D = Read(DStereo3D, S.IStereo3D);
+        S.IMainDisplay = Read(DMainDisplay, S.IMainDisplay);
+        S.IHiddenCamDisplay = Read(DHiddenCamDisplay, S.IHiddenCamDisplay);
         int w = S.IResWidth > 0 ? S.IResWidth : Screen.width, h = S.IResHeight > 0 ? S.IResHeight : Screen.height;
         FullScreenMode mode = windowModes[Mathf.Clamp(S.IFullscreen, 0, 3)];
-        if (forceChangeRes || w != Screen.width || h != Screen.height || mode != Screen.fullScreenMode) Screen.SetResolution(w, h, mode, S.IRefreshRate);
+        if (forceChangeRes || w != Screen.width || h != Screen.height || mode != Screen.fullScreenMode)
+        {
+            Screen.SetResolution(w, h, mode, S.IRefreshRate);
+        }
+
         forceChangeRes = false;
-        if (s3d != null) { s3d.tip = (S3DCamsHandlerScript.m3DType)S.IStereo3D; s3d.IPD = S.FIPD; s3d.Upd(); s3d.UpdCanv(false); }
-        if (displaySelectMain.s != null) displaySelectMain.s.UpdDisplays(S);
-        if (mainscript.s != null) mainscript.s.SettingsRefreshed();
+        if (s3d != null)
+        {
+            s3d.tip = (S3DCamsHandlerScript.m3DType)S.IStereo3D;
+            s3d.IPD = S.FIPD;
+            s3d.Upd();
+            s3d.UpdCanv(false);
+        }
+        if (displaySelectMain.s != null)
+        {
+            displaySelectMain.s.UpdDisplays(S);
+        }
+
+        if (mainscript.s != null)
+        {
+            mainscript.s.SettingsRefreshed();
+        }
     }
 }

@@ -13,10 +13,14 @@ public class soundMainScript : MonoBehaviour
         public int priority = 128;
 
         /// <summary>Plays one random clip at pos.</summary>
-        public void Play(Vector3 pos)
+        public void Play(Vector3 _pos)
         {
-            if (a == null || a.Length == 0) return;
-            mainscript.PlayClipAtPoint(a[UnityEngine.Random.Range(0, a.Length)], pos, volume, priority);
+            if (a == null || a.Length == 0)
+            {
+                return;
+            }
+
+            mainscript.PlayClipAtPoint(a[UnityEngine.Random.Range(0, a.Length)], _pos, volume, priority);
         }
     }
 }

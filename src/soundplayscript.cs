@@ -8,13 +8,25 @@ public class soundplayscript : MonoBehaviour
     public AudioClip[] biomeClips = new AudioClip[0];
 
     /// <summary>Starts the loop for that biome.</summary>
-    public void FStart(int biome)
+    public void FStart(int _biome)
     {
-        if (source == null) source = GetComponent<AudioSource>();
-        if (source == null) source = gameObject.AddComponent<AudioSource>();
-        AudioClip c = biome >= 0 && biome < biomeClips.Length ? biomeClips[biome] : null;
+        if (source == null)
+        {
+            source = GetComponent<AudioSource>();
+        }
+
+        if (source == null)
+        {
+            source = gameObject.AddComponent<AudioSource>();
+        }
+
+        AudioClip c = _biome >= 0 && _biome < biomeClips.Length ? biomeClips[_biome] : null;
         source.Stop();
-        if (c == null) return;
+        if (c == null)
+        {
+            return;
+        }
+
         source.clip = c;
         source.loop = true;
         source.Play();

@@ -8,18 +8,27 @@ public class survivalscript : MonoBehaviour
     public bool dead;
 
     /// <summary>Refreshes the screen blood overlay (there is none here).</summary>
-    public void UpdBlood() { }
+    public void UpdBlood()
+    {
+    }
 
     /// <summary>Lowers hp by amount. At 0 the player dies.</summary>
-    public void Damage(float amount, bool bleed)
+    public void Damage(float _amount, bool _bleed)
     {
-        if (dead) return;
-        hp -= amount;
+        if (dead)
+        {
+            return;
+        }
+
+        hp -= _amount;
         if (hp <= 0f)
         {
             hp = 0f;
             dead = true;
-            if (mainscript.s != null) mainscript.s.died = true;
+            if (mainscript.s != null)
+            {
+                mainscript.s.died = true;
+            }
         }
     }
 }

@@ -9,16 +9,50 @@ public class syncScript : MonoBehaviour
     public bool isHost = true;
     public SteamP2PMenuHandlerScript.startSpawnType spawnType;
 
-    void Awake() { s = this; }
+    void Awake()
+    {
+        s = this;
+    }
 
-    public static bool IsConnected() => s != null && s.connected;
-    public static bool IsHost() => s == null || s.isHost || !s.connected;
-    public static bool IsHostOrSingle() => !IsConnected() || IsHost();
-    public static SteamP2PMenuHandlerScript.startSpawnType GetSpawnType() => s != null ? s.spawnType : SteamP2PMenuHandlerScript.startSpawnType.atStart;
-    public static void Disconnect() { if (s != null) s.connected = false; }
+    public static bool IsConnected()
+    {
+        return s != null && s.connected;
+    }
+
+    public static bool IsHost()
+    {
+        return s == null || s.isHost || !s.connected;
+    }
+
+    public static bool IsHostOrSingle()
+    {
+        return !IsConnected() || IsHost();
+    }
+
+    public static SteamP2PMenuHandlerScript.startSpawnType GetSpawnType()
+    {
+        return s != null ? s.spawnType : SteamP2PMenuHandlerScript.startSpawnType.atStart;
+    }
+
+    public static void Disconnect()
+    {
+        if (s != null)
+        {
+            s.connected = false;
+        }
+    }
 
     /// <summary>Client requests; no peer exists here, so they are only logged.</summary>
-    public void SendAskItemData(uint id) { Debug.Log("sync: ask item " + id); }
-    public void SendAskPoiData(int poigenid, Vector3d posID) { Debug.Log("sync: ask poi " + poigenid + " " + posID); }
-    public void SendDmgPlayer(mpplayerscript p, float dmg) { Debug.Log("sync: damage player " + dmg); }
+    public void SendAskItemData(uint _id)
+    {
+        Debug.Log("sync: ask item " + _id);
+    }
+    public void SendAskPoiData(int _poigenid, Vector3d _posID)
+    {
+        Debug.Log("sync: ask poi " + _poigenid + " " + _posID);
+    }
+    public void SendDmgPlayer(mpplayerscript _p, float _dmg)
+    {
+        Debug.Log("sync: damage player " + _dmg);
+    }
 }

@@ -15,7 +15,11 @@ public class tankscript : MonoBehaviour
         public float GetAmount()
         {
             float a = 0f;
-            foreach (mainscript.fluid f in fluids) a += f.amount;
+            foreach (mainscript.fluid f in fluids)
+            {
+                a += f.amount;
+            }
+
             return a;
         }
     }
@@ -36,8 +40,15 @@ public class tankscript : MonoBehaviour
     /// <summary>Creates the fluid holder when missing.</summary>
     public void FStart()
     {
-        if (F == null) F = new fluidHolder();
-        if (F.fluids == null) F.fluids = new List<mainscript.fluid>();
+        if (F == null)
+        {
+            F = new fluidHolder();
+        }
+
+        if (F.fluids == null)
+        {
+            F.fluids = new List<mainscript.fluid>();
+        }
     }
 
     /// <summary>After the content changed: merges fluids of one type, drops empty ones, clamps to maxC and updates the mass.</summary>
@@ -48,31 +59,61 @@ public class tankscript : MonoBehaviour
         {
             mainscript.fluid f = F.fluids[i];
             int first = F.fluids.FindIndex(x => x.type.Equals(f.type));
-            if (f.amount <= 0f) F.fluids.RemoveAt(i);
-            else if (first < i) { F.fluids[first].amount += f.amount; F.fluids.RemoveAt(i); }
+            if (f.amount <= 0f)
+            {
+                F.fluids.RemoveAt(i);
+            }
+            else if (first < i)
+            {
+                F.fluids[first].amount += f.amount;
+                F.fluids.RemoveAt(i);
+            }
         }
         float total = F.GetAmount();
         if (F.maxC > 0f && total > F.maxC)
         {
             float k = F.maxC / total;
-            foreach (mainscript.fluid f in F.fluids) f.amount *= k;
+            foreach (mainscript.fluid f in F.fluids)
+            {
+                f.amount *= k;
+            }
         }
         massScript m = GetComponentInParent<massScript>();
-        if (m != null) m.Upd();
-        if (_sync) SyncMulti();
+        if (m != null)
+        {
+            m.Upd();
+        }
+
+        if (_sync)
+        {
+            SyncMulti();
+        }
     }
 
-    public void SetID(int _poigenid, Vector3d _posID, int _index) { posID = _posID; }
+    public void SetID(int _poigenid, Vector3d _posID, int _index)
+    {
+        posID = _posID;
+    }
 
     /// <summary>Sends the content to the other players (none in single player).</summary>
-    public void SyncMulti() { }
+    public void SyncMulti()
+    {
+    }
 
     /// <summary>A hit of damage; a tank that canExplode bursts when its health runs out and loses its content.</summary>
-    public void TryExplode(float damage, bool _sync)
+    public void TryExplode(float _damage, bool _sync)
     {
-        if (!canExplode || exploded) return;
-        health -= damage;
-        if (health > 0f) return;
+        if (!canExplode || exploded)
+        {
+            return;
+        }
+
+        health -= _damage;
+        if (health > 0f)
+        {
+            return;
+        }
+
         exploded = true;
         FStart();
         F.fluids.Clear();

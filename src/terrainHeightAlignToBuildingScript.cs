@@ -1,4 +1,6 @@
 using UnityEngine;
 
 /// <summary>Marker in building prefabs: localPosition is a terrain flatten point, localScale.x its radius.</summary>
-public class terrainHeightAlignToBuildingScript : MonoBehaviour { }
+public class terrainHeightAlignToBuildingScript : MonoBehaviour
+{
+}

@@ -14,30 +14,41 @@ public class thumbleweedMain : MonoBehaviour
     /// <summary>Per-frame tick (called by the map).</summary>
     public void Upd()
     {
-        if (prefab == null || mainscript.s.player == null) return;
+        if (prefab == null || mainscript.s.player == null)
+        {
+            return;
+        }
+
         Vector3 p = mainscript.s.player.transform.position, w = windDir.normalized;
         weeds.RemoveAll(t => t == null);
-        while (weeds.Count < count) weeds.Add(Instantiate(prefab, Spawn(p, w), Quaternion.identity).transform);
+        while (weeds.Count < count)
+        {
+            weeds.Add(Instantiate(prefab, Spawn(p, w), Quaternion.identity).transform);
+        }
+
         foreach (var t in weeds)
         {
             t.position = OnGround(t.position + w * speed * Time.deltaTime);
             t.Rotate(Vector3.Cross(Vector3.up, w), speed * 60 * Time.deltaTime, Space.World);
             Vector3 d = t.position - p;
             d.y = 0;
-            if (d.magnitude > radius) t.position = Spawn(p, w);
+            if (d.magnitude > radius)
+            {
+                t.position = Spawn(p, w);
+            }
         }
     }
 
-    Vector3 Spawn(Vector3 p, Vector3 w)
+    Vector3 Spawn(Vector3 _p, Vector3 _w)
     {
-        Vector3 side = Vector3.Cross(Vector3.up, w) * Random.Range(-radius, radius) * 0.7f;
-        return OnGround(p - w * radius * 0.9f + side);
+        Vector3 side = Vector3.Cross(Vector3.up, _w) * Random.Range(-radius, radius) * 0.7f;
+        return OnGround(_p - _w * radius * 0.9f + side);
     }
 
     /// <summary>q moved to 0.5 m above the ground there.</summary>
-    Vector3 OnGround(Vector3 q)
+    Vector3 OnGround(Vector3 _q)
     {
-        q.y = (float)(terrainGenSettings.GetFirstHeight(mainscript.GlobalFromUnityPos(q)) + mainscript.s.visszarakva.y) + 0.5f;
-        return q;
+        _q.y = (float)(terrainGenSettings.GetFirstHeight(mainscript.GlobalFromUnityPos(_q)) + mainscript.s.visszarakva.y) + 0.5f;
+        return _q;
     }
 }

@@ -49,17 +49,21 @@ public class tosaveitemscript : MonoBehaviour
     }
 
     /// <summary>Components in children whose nearest owner of type O is owner (child items keep their own).</summary>
-    public static T[] Own<T, O>(O owner) where T : Component where O : Component
+    public static T[] Own<T, O>(O _owner) where T : Component where O : Component
     {
         List<T> l = new List<T>();
-        foreach (T c in owner.GetComponentsInChildren<T>(true))
+        foreach (T c in _owner.GetComponentsInChildren<T>(true))
         {
             for (Transform t = c.transform; t != null; t = t.parent)
             {
                 O o = t.GetComponent<O>();
                 if (o != null)
                 {
-                    if (o == owner) l.Add(c);
+                    if (o == _owner)
+                    {
+                        l.Add(c);
+                    }
+
                     break;
                 }
             }
@@ -67,54 +71,90 @@ public class tosaveitemscript : MonoBehaviour
         return l.ToArray();
     }
 
-    static T[] Fill<T>(T[] a, tosaveitemscript s) where T : Component
+    static T[] Fill<T>(T[] _a, tosaveitemscript _s) where T : Component
     {
-        return (a == null || a.Length == 0) ? Own<T, tosaveitemscript>(s) : a;
+        return (_a == null || _a.Length == 0) ? Own<T, tosaveitemscript>(_s) : _a;
     }
 
-    static T One<T>(T c, tosaveitemscript s) where T : Component
+    static T One<T>(T _c, tosaveitemscript _s) where T : Component
     {
-        return c != null ? c : s.GetComponent<T>();
+        return _c != null ? _c : _s.GetComponent<T>();
     }
 
     /// <summary>Fills the references that are still null or empty, as the inspector would.</summary>
     public void FindComponents()
     {
-        if (useThisForDistance == null) useThisForDistance = transform;
-        P = One(P, this); part = One(part, this); ammo = One(ammo, this); weapon = One(weapon, this);
-        radio = One(radio, this); meter = One(meter, this); car = One(car, this); engine = One(engine, this);
-        attachable = One(attachable, this); attachgrip = One(attachgrip, this); nyul = One(nyul, this);
-        ragdollPos = One(ragdollPos, this); busdoorscript = One(busdoorscript, this);
-        slideOnCollider = One(slideOnCollider, this); rendszam = One(rendszam, this); ginlamp = One(ginlamp, this);
-        wear = One(wear, this); food = One(food, this); outfit = One(outfit, this);
-        painting = One(painting, this); npc = One(npc, this);
-        seats = Fill(seats, this); partconditions = Fill(partconditions, this); tanks = Fill(tanks, this);
-        partslotscripts = Fill(partslotscripts, this); usables = Fill(usables, this); randoms = Fill(randoms, this);
-        door_rots = Fill(door_rots, this); colors = Fill(colors, this); randomScales = Fill(randomScales, this);
-        if (physLocks == null || physLocks.Count == 0) physLocks = new List<mountStuff>(Own<mountStuff, tosaveitemscript>(this));
-        if (P != null && P.tosave == null) P.tosave = this;
+        if (useThisForDistance == null)
+        {
+            useThisForDistance = transform;
+        }
+
+        P = One(P, this);
+        part = One(part, this);
+        ammo = One(ammo, this);
+        weapon = One(weapon, this);
+        radio = One(radio, this);
+        meter = One(meter, this);
+        car = One(car, this);
+        engine = One(engine, this);
+        attachable = One(attachable, this);
+        attachgrip = One(attachgrip, this);
+        nyul = One(nyul, this);
+        ragdollPos = One(ragdollPos, this);
+        busdoorscript = One(busdoorscript, this);
+        slideOnCollider = One(slideOnCollider, this);
+        rendszam = One(rendszam, this);
+        ginlamp = One(ginlamp, this);
+        wear = One(wear, this);
+        food = One(food, this);
+        outfit = One(outfit, this);
+        painting = One(painting, this);
+        npc = One(npc, this);
+        seats = Fill(seats, this);
+        partconditions = Fill(partconditions, this);
+        tanks = Fill(tanks, this);
+        partslotscripts = Fill(partslotscripts, this);
+        usables = Fill(usables, this);
+        randoms = Fill(randoms, this);
+        door_rots = Fill(door_rots, this);
+        colors = Fill(colors, this);
+        randomScales = Fill(randomScales, this);
+        if (physLocks == null || physLocks.Count == 0)
+        {
+            physLocks = new List<mountStuff>(Own<mountStuff, tosaveitemscript>(this));
+        }
+
+        if (P != null && P.tosave == null)
+        {
+            P.tosave = this;
+        }
     }
 
     /// <summary>True while this object is registered under idInSave.</summary>
     public bool IsRegistered()
     {
-        return savedatascript.s != null && savedatascript.s.items != null && savedatascript.s.items.TryGetValue(idInSave, out tosaveitemscript t) && t == this;
+        tosaveitemscript t;
+        return savedatascript.s != null && savedatascript.s.items != null && savedatascript.s.items.TryGetValue(idInSave, out t) && t == this;
     }
 
     /// <summary>Registers the object with a new save id.</summary>
     public void FStart()
     {
-        if (IsRegistered()) return;
+        if (IsRegistered())
+        {
+            return;
+        }
+
         FindComponents();
         savedatascript.s.AddNew(this);
         Registered();
     }
 
     /// <summary>Registers the object under a known save id (from a save or the host).</summary>
-    public void FStart(uint key)
+    public void FStart(uint _key)
     {
         FindComponents();
-        savedatascript.s.AddNew(this, key);
+        savedatascript.s.AddNew(this, _key);
         Registered();
     }
 
@@ -122,12 +162,21 @@ public class tosaveitemscript : MonoBehaviour
     {
         for (int i = 0; i < seats.Length; i++)
         {
-            if (seats[i] == null || seats[i].setidpoi) continue;
-            seats[i].tosaveid = idInSave; seats[i].seatID = i; seats[i].setid = true;
+            if (seats[i] == null || seats[i].setidpoi)
+            {
+                continue;
+            }
+
+            seats[i].tosaveid = idInSave;
+            seats[i].seatID = i;
+            seats[i].setid = true;
         }
         for (int i = 0; i < partslotscripts.Length; i++)
         {
-            if (partslotscripts[i] != null && !partslotscripts[i].setidpoi) partslotscripts[i].SetID(idInSave, i);
+            if (partslotscripts[i] != null && !partslotscripts[i].setidpoi)
+            {
+                partslotscripts[i].SetID(idInSave, i);
+            }
         }
     }
 
@@ -135,7 +184,10 @@ public class tosaveitemscript : MonoBehaviour
     public void Refresh()
     {
         FindComponents();
-        if (physLocks != null) physLocks.RemoveAll(m => m == null);
+        if (physLocks != null)
+        {
+            physLocks.RemoveAll(m => m == null);
+        }
     }
 
     /// <summary>
@@ -146,15 +198,38 @@ public class tosaveitemscript : MonoBehaviour
     public void PreLoadStuff()
     {
         FindComponents();
-        foreach (tankscript t in tanks) if (t != null) t.FStart();
+        foreach (tankscript t in tanks)
+        {
+            if (t != null)
+            {
+                t.FStart();
+            }
+        }
+
         foreach (partslotscript s in partslotscripts)
         {
-            if (s == null) continue;
+            if (s == null)
+            {
+                continue;
+            }
+
             Transform st = s.T != null ? s.T : s.transform;
             partscript p = s.part != null ? s.part : st.GetComponentInChildren<partscript>();
-            if (p == null || p.tosaveitem == null && (p.tosaveitem = p.GetComponent<tosaveitemscript>()) == null) continue;
-            if (p.tosaveitem == this || p.tosaveitem.IsRegistered()) continue;
-            if (s.part == p) s.part = null;
+            if (p == null || p.tosaveitem == null && (p.tosaveitem = p.GetComponent<tosaveitemscript>()) == null)
+            {
+                continue;
+            }
+
+            if (p.tosaveitem == this || p.tosaveitem.IsRegistered())
+            {
+                continue;
+            }
+
+            if (s.part == p)
+            {
+                s.part = null;
+            }
+
             p.transform.SetParent(null);
             Destroy(p.tosaveitem.gameObject);
         }
@@ -166,11 +241,17 @@ public class tosaveitemscript : MonoBehaviour
         if (part != null && part.slot != null)
         {
             part.slot.SnapPart();
-            if (part.p != null) part.p.Crafted(true);
+            if (part.p != null)
+            {
+                part.p.Crafted(true);
+            }
         }
         foreach (partslotscript s in partslotscripts)
         {
-            if (s != null && s.part != null) s.SnapPart();
+            if (s != null && s.part != null)
+            {
+                s.SnapPart();
+            }
         }
     }
 
@@ -181,14 +262,18 @@ public class tosaveitemscript : MonoBehaviour
     }
 
     /// <summary>Shovel digging: lowers the buried depth by dig per second and frees the object at 0.</summary>
-    public void UpdBuried(float dig)
+    public void UpdBuried(float _dig)
     {
         if (!buried)
         {
             return;
         }
-        if (buriedDepth <= 0f) buriedDepth = 1f;
-        buriedDepth -= dig * Time.deltaTime;
+        if (buriedDepth <= 0f)
+        {
+            buriedDepth = 1f;
+        }
+
+        buriedDepth -= _dig * Time.deltaTime;
         if (buriedDepth <= 0f)
         {
             buried = false;

@@ -20,21 +20,31 @@ public class usablescript : MonoBehaviour
 
     void Init()
     {
-        if (hasStart) return;
+        if (hasStart)
+        {
+            return;
+        }
+
         hasStart = true;
         startPos = transform.localPosition;
         startEuler = transform.localEulerAngles;
     }
 
     /// <summary>Applies a loaded state.</summary>
-    public void Refresh(float slide, float xRot, float yRot, int turnState)
+    public void Refresh(float _slide, float _xRot, float _yRot, int _turnState)
     {
-        slideValue = slide;
-        this.xRot = xRot;
-        this.yRot = yRot;
-        currentTurnState = turnState;
-        if (turnable) UpdTurnState(false);
-        else Apply();
+        slideValue = _slide;
+        this.xRot = _xRot;
+        this.yRot = _yRot;
+        currentTurnState = _turnState;
+        if (turnable)
+        {
+            UpdTurnState(false);
+        }
+        else
+        {
+            Apply();
+        }
     }
 
     /// <summary>Turns to the current turn state.</summary>
@@ -46,7 +56,10 @@ public class usablescript : MonoBehaviour
             yRot = turnStateAngles[currentTurnState];
         }
         Apply();
-        if (_sync) SyncMulti(false);
+        if (_sync)
+        {
+            SyncMulti(false);
+        }
     }
 
     void Apply()
@@ -57,8 +70,12 @@ public class usablescript : MonoBehaviour
     }
 
     /// <summary>POI identity, needed only for multiplayer sync.</summary>
-    public void SetID(int _poigenid, Vector3d _posID, int _index) { }
+    public void SetID(int _poigenid, Vector3d _posID, int _index)
+    {
+    }
 
     /// <summary>Sends the state to the other players (none in single player).</summary>
-    public void SyncMulti(bool _all) { }
+    public void SyncMulti(bool _all)
+    {
+    }
 }

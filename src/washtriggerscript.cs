@@ -9,13 +9,13 @@ public class washtriggerscript : MonoBehaviour
     public GameObject dirtObject;
 
     /// <summary>Cleans by amount; true while it actually cleans.</summary>
-    public bool Wash(int _type, float amount, drotkefescript tool)
+    public bool Wash(int _type, float _amount, drotkefescript _tool)
     {
-        if ((type >= 0 && _type != type) || dirt <= 0f || amount <= 0f)
+        if ((type >= 0 && _type != type) || dirt <= 0f || _amount <= 0f)
         {
             return false;
         }
-        dirt = Mathf.Max(0f, dirt - amount);
+        dirt = Mathf.Max(0f, dirt - _amount);
         if (dirt <= 0f && dirtObject != null)
         {
             dirtObject.SetActive(false);

@@ -24,12 +24,12 @@ public class weaponscript : MonoBehaviour
     }
 
     /// <summary>Barrel break: sets FRValue to value and poses the barrel at shown (both 0..1).</summary>
-    public void Csoletores(float value, float shown)
+    public void Csoletores(float _value, float _shown)
     {
-        FRValue = Mathf.Clamp01(value);
+        FRValue = Mathf.Clamp01(_value);
         if (barrel != null)
         {
-            barrel.localRotation = Quaternion.Lerp(Quaternion.Euler(closedRot), Quaternion.Euler(openRot), Mathf.Clamp01(shown));
+            barrel.localRotation = Quaternion.Lerp(Quaternion.Euler(closedRot), Quaternion.Euler(openRot), Mathf.Clamp01(_shown));
         }
     }
 
