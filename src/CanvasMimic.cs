@@ -26,6 +26,12 @@ public class CanvasMimic : MonoBehaviour
         targetScaler = targetCanvas.GetComponent<CanvasScaler>();
         sourceScaler = sourceCanvas.GetComponent<CanvasScaler>();
     }
+    void LateUpdate()
+    {
+        if (targetCanvas == null || sourceCanvas == null) return;
+
+        Mimic();
+    }
     /// <summary>
     /// Swaps in a new target, refreshes cached components for both canvases, and copies
     /// immediately; a null target or source leaves the cached components unchanged and skips the

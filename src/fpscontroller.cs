@@ -164,7 +164,7 @@ public class fpscontroller : MonoBehaviour
         }
     }
 
-    /// <summary>On the nearest collider the head aims at within reach (not the player's own): mounts the held part in a slot that takes it, else flips a door, else takes a pickupable.</summary>
+    /// <summary>On the nearest collider the head aims at within reach (not the player's own): mounts the held part in a slot that takes it (a refused part stays in the hand), takes the part mounted in a slot, else flips a door, else takes a pickupable.</summary>
     void Use()
     {
         Collider c = null;
@@ -184,11 +184,18 @@ public class fpscontroller : MonoBehaviour
         partslotscript slot = c.GetComponentInParent<partslotscript>();
         door_rot rot = c.GetComponentInParent<door_rot>();
         door_move move = c.GetComponentInParent<door_move>();
-        if (pickedUp != null && pickedUp.part != null && slot != null && slot.CanCraft(pickedUp.part))
+        if (pickedUp != null && pickedUp.part != null && slot != null)
         {
-            partscript part = pickedUp.part;
-            Drop();
-            slot.Craft(part, true);
+            if (slot.CanCraft(pickedUp.part))
+            {
+                partscript part = pickedUp.part;
+                Drop();
+                slot.Craft(part, true);
+            }
+        }
+        else if (slot != null && slot.part != null)
+        {
+            Pickup(slot.part.p);
         }
         else if (rot != null)
         {

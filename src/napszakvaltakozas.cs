@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>Day/night cycle: the day time in hours and the active sandstorms.</summary>
+/// <summary>Day/night cycle: the day time in hours and the active sandstorms, which it hands their night blend (0 from 6 to 18 h, 1 from 20 to 4 h, eased between).</summary>
 public class napszakvaltakozas : MonoBehaviour
 {
     public static napszakvaltakozas s;
@@ -25,5 +25,11 @@ public class napszakvaltakozas : MonoBehaviour
     void Update()
     {
         t = Mathf.Repeat(t + Time.deltaTime * 24f / Mathf.Max(dayLength, 1), 24);
+        float night = Mathf.Clamp01((Mathf.Abs(t - 12f) - 6f) / 2f);
+        night = night * night * (3f - 2f * night);
+        foreach (sandstormscript storm in sandStorms)
+        {
+            storm.SetColorLerp(night);
+        }
     }
 }

@@ -45,10 +45,23 @@ public class thumbleweedMain : MonoBehaviour
         return OnGround(_p - _w * radius * 0.9f + side);
     }
 
-    /// <summary>q moved to 0.5 m above the ground there.</summary>
+    /// <summary>q moved to 0.5 m above the ground a ray down meets there (the raw noise height where it meets nothing).</summary>
     Vector3 OnGround(Vector3 _q)
     {
-        _q.y = (float)(terrainGenSettings.GetFirstHeight(mainscript.GlobalFromUnityPos(_q)) + mainscript.s.visszarakva.y) + 0.5f;
+        float y = (float)(terrainGenSettings.GetFirstHeight(mainscript.GlobalFromUnityPos(_q)) + mainscript.s.visszarakva.y);
+        float top = float.NegativeInfinity;
+        foreach (RaycastHit h in Physics.RaycastAll(new Vector3(_q.x, y + 1000f, _q.z), Vector3.down, 2000f, ~0, QueryTriggerInteraction.Ignore))
+        {
+            if (h.point.y > top && !weeds.Contains(h.collider.transform.root))
+            {
+                top = h.point.y;
+            }
+        }
+        if (top > float.NegativeInfinity)
+        {
+            y = top;
+        }
+        _q.y = y + 0.5f;
         return _q;
     }
 }

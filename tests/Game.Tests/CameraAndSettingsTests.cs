@@ -89,6 +89,10 @@ public class CameraAndSettingsTests
         Assert.Equal(RenderMode.WorldSpace, overlay.renderMode);
         Assert.Equal(3, overlay.sortingOrder);
         Assert.Equal(h.worldUI.position + h.worldUI.forward * 0.01f, overlay.transform.position);
+        mainscript.s.player.transform.Rotate(0, 45, 0);
+        EngineLoop.Frame();
+        Assert.True((h.worldUI.position + h.worldUI.forward * 0.01f - overlay.transform.position).magnitude < 0.001f);
+        Assert.Equal(menuhandler.s.canv.transform.rotation.ToString(), overlay.transform.rotation.ToString());
     }
 
     [Fact]

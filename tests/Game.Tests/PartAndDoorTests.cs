@@ -69,6 +69,7 @@ public class PartAndDoorTests
         var pl = Scene();
         var slot = Car(out var mass, out var car);
         slot.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        slot.transform.parent.gameObject.AddComponent<pickupable>(); // the slot's owner can be taken too, as a mounted engine
         var wrong = Part("Small", 10, "wheel", "r13");
         wrong.transform.position = new Vector3(0, 0, 1);
         EngineLoop.Frames(2);
@@ -94,6 +95,11 @@ public class PartAndDoorTests
         Assert.Equal(new Vector3(0, 0, 2), part.transform.position);
         Assert.Equal(1025f, mass.RB.mass, 3);
         Assert.False(part.p.cols[0].GetComponent<Collider>().enabled);
+        // With nothing in the hand, use at the slot takes its part, whose colliders are off.
+        Press(inputscript.IN.use);
+        Assert.Same(part.p, pl.pickedUp);
+        Assert.Null(slot.part);
+        Assert.Equal(1000f, mass.RB.mass, 3);
     }
 
     [Fact]

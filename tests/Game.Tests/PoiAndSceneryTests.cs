@@ -197,8 +197,9 @@ public class PoiAndSceneryTests
         Assert.NotEmpty(weeds.weeds);
         foreach (var t in weeds.weeds)
         {
-            Vector3d g = mainscript.GlobalFromUnityPos(t.position);
-            Assert.InRange(g.y - map.terrainGenSettings[0].Height(g), 0, 1);
+            // The ground a ray down meets: tiles with the road blending, and the start house's foundation.
+            Assert.True(Physics.Raycast(t.position + Vector3.up * 1000, Vector3.down, out RaycastHit h));
+            Assert.Equal(h.point.y + 0.5f, t.position.y, 2);
         }
     }
 

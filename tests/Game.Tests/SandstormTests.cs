@@ -79,6 +79,14 @@ public class SandstormTests
         // The storm's start refreshed the interior triggers; on its first frame the emitter is by the player.
         Assert.Contains(trig, mainscript.s.interiorCols);
         Assert.True((s.smallParticle.position - Player).magnitude < s.yoffset + 1, $"emitter at {s.smallParticle.position}");
+        s.nightColor = new Color(0.1f, 0.1f, 0.2f);
+        napszakvaltakozas.s.SetStartTime(12);
+        EngineLoop.Frame();
+        Assert.NotEqual(s.nightColor, s.bigParticleSystem.main.startColor.color);
+        napszakvaltakozas.s.SetStartTime(23);
+        EngineLoop.Frame();
+        Assert.Equal(s.nightColor.ToString(), s.bigParticleSystem.main.startColor.color.ToString());
+        Assert.Equal(s.nightColor.ToString(), s.smallParticleSystem.main.startColor.color.ToString());
         EngineLoop.Frames(120);
         Assert.True(s.distanceLerp > 0);
         Assert.True(outdoor.velocity.magnitude > 0.001f);
