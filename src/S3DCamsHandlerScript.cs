@@ -299,7 +299,6 @@ public class S3DCamsHandlerScript : MonoBehaviour
         mainscript.s.menu.canv.transform.rotation = worldUI.transform.rotation;
         mainscript.s.menu.TTankCap.fontSize = mainscript.s.menu.TankCapTextSize3D;
         mainscript.s.menu.TTankCapShadow.effectDistance = mainscript.s.menu.TankCapShadow3D;
-        mainscript.s.menu.mimic.Mimic();
     }
     public void CanvReset () {
         // The canvas is detached and returned to overlay mode before any 3D mode is applied again.
@@ -318,6 +317,5 @@ public class S3DCamsHandlerScript : MonoBehaviour
                 StartCoroutine (CanvTo3D ());
             }
         }
-        mainscript.s.menu.mimic.Mimic();
     }
 }
