@@ -156,18 +156,18 @@ public class pathFinding : MonoBehaviour
         }
         foreach (ncoord ncoord in list)
         {
-            double num = nodes[_c].startDist + Dist(ncoord, startNode);
+            double num = nodes[_c].startDist + Dist(ncoord, _c);
             double num2 = nodes[_c].startDist + Dist(ncoord, endNode);
-            if (num2 < nodes[ncoord].startDist)
+            if (num < nodes[ncoord].startDist)
             {
                 nodes[ncoord].startDist = num;
+                nodes[ncoord].prevNode = _c;
             }
             if (num2 < nodes[ncoord].endDist)
             {
                 nodes[ncoord].endDist = num2;
             }
             nodes[ncoord].show.GetComponentInChildren<Text>(true).text = "startDist: " + Math.Round(nodes[ncoord].startDist).ToString() + "\nendDist: " + Math.Round(nodes[ncoord].endDist).ToString();
-            nodes[ncoord].prevNode = _c;
         }
     }
 

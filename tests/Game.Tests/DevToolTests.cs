@@ -263,6 +263,14 @@ public class DevToolTests
             Assert.Equal($"startDist: 2\nendDist: {System.Math.Round(toEnd)}", n.show.GetComponentInChildren<Text>(true).text);
         }
         Assert.Equal(float.MaxValue, p.nodes[new pathFinding.ncoord(4, 4)].startDist);
+        // A node first reached the long way round takes the shorter start distance when a nearer
+        // neighbour is updated.
+        foreach (var (x, y) in new[] { (0, 2), (0, 4), (0, 6), (2, 4) })
+        {
+            p.UpdNode(new pathFinding.ncoord(x, y));
+        }
+        var aroundTheLongWay = p.nodes[new pathFinding.ncoord(2, 6)];
+        Assert.Equal((4.0, new pathFinding.ncoord(2, 4)), (aroundTheLongWay.startDist, aroundTheLongWay.prevNode));
         Assert.Empty(EngineLoop.errors);
     }
 
