@@ -139,7 +139,7 @@ public class pathscript : MonoBehaviour
         {
             _path = UnFuckStringBecauseItIsFuckedByDefault(_path);
             FileStream fileStream = new FileStream(_path, FileMode.Open);
-            object result = new BinaryFormatter().Deserialize(fileStream);
+            object result = new BinaryFormatter { Binder = new savebinder() }.Deserialize(fileStream);
             fileStream.Close();
 
             Debug.Log("Loaded File: " + _path);

@@ -156,6 +156,9 @@ public class SaveTests
     {
         Directory.CreateDirectory(Dir);
         File.WriteAllText(Dir + "TLDsaveData_broken.tlds", "not a save");
+        // A file that names a type from outside the save is not read either.
+        pathscript.SaveFile(Dir + "TLDsaveData_other.tlds", new System.Collections.ArrayList { "not a save" });
+        Assert.Null(pathscript.LoadFile(Dir + "TLDsaveData_other.tlds"));
         var map = sceneBuilder.Build(11, false);
         DataFromMenuScript.s.load = true;
         DataFromMenuScript.s.savefilename = Dir + "TLDsaveData_broken.tlds";
