@@ -795,16 +795,18 @@ public class newSaveScreenScript : MonoBehaviour
         this.savedName = pathscript.UnFuckStringBecauseItIsFuckedByDefault(_text);
 
         // The properties file is written before the game data, and the last-save record is updated
-        // only after both files are written. The thumbnail is written last.
+        // only when the game data file was written. The thumbnail is written last.
         savedatascript.s.RefreshProperties();
         pathscript.SaveFile<saveproperties>( this.path + pathscript.savePropertiesPreName + this.savedName + pathscript.savePropertiesFormat, savedatascript.s.properties );
         
         savedatascript.s.SaveToData();
         
-        pathscript.SaveFile<savedata>( this.path + pathscript.saveDataPreName + this.savedName + pathscript.saveDataFormat, savedatascript.s.data );
+        if (pathscript.SaveFile<savedata>( this.path + pathscript.saveDataPreName + this.savedName + pathscript.saveDataFormat, savedatascript.s.data ))
+        {
+            mainscript.SetLastSavePath(this.path + pathscript.saveDataPreName + this.savedName + pathscript.saveDataFormat, Application.version);
+            mainscript.SetLastSaveName(this.savedName);
+        }
 
-        mainscript.SetLastSavePath(this.path + pathscript.saveDataPreName + this.savedName + pathscript.saveDataFormat, Application.version);
-        mainscript.SetLastSaveName(this.savedName);
         savedatascript.s.PostSave();
 
         pathscript.SaveImage(this.path + pathscript.saveThumbnailPreName + this.savedName + pathscript.saveThumbnailFormat, _thumbnail);

@@ -91,6 +91,7 @@ public class pathscript : MonoBehaviour
             _sprite = Sprite.Create(texture2D, new Rect(0f, 0f, (float)texture2D.width, (float)texture2D.height), Vector2.one * 0.5f);
             return true;
         }
+        Destroy(texture2D);
         _sprite = null;
         return false;
     }
@@ -113,21 +114,23 @@ public class pathscript : MonoBehaviour
     // Token: 0x06000C38 RID: 3128
     // RVA: 0x00082B14
     // Offset: 0x00082B14
-    public static void SaveFile<T>(string _path, T obj) where T : class
+    public static bool SaveFile<T>(string _path, T obj) where T : class
     {
         try
         {
             _path = UnFuckStringBecauseItIsFuckedByDefault(_path);
-            FileStream fileStream = new FileStream(_path, FileMode.Create);
+            using FileStream fileStream = new FileStream(_path, FileMode.Create);
             new BinaryFormatter().Serialize(fileStream, obj);
             fileStream.Close();
 
             Debug.Log("Saved File: " + _path);
+            return true;
         }
         catch (Exception ex)
         {
             Debug.Log("Failed To Save File: " + _path + "\n" + ex.Message);
         }
+        return false;
     }
 
     // Token: 0x06000C39 RID: 3129
@@ -138,7 +141,7 @@ public class pathscript : MonoBehaviour
         try
         {
             _path = UnFuckStringBecauseItIsFuckedByDefault(_path);
-            FileStream fileStream = new FileStream(_path, FileMode.Open);
+            using FileStream fileStream = new FileStream(_path, FileMode.Open);
             object result = new BinaryFormatter { Binder = new savebinder() }.Deserialize(fileStream);
             fileStream.Close();
 
