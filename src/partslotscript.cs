@@ -226,10 +226,6 @@ public class partslotscript : MonoBehaviour
     // Offset: 0x000BC348
     public bool UnCraft(bool _fallOff, bool _sync)
     {
-        if (part != null)
-        {
-            part.Crafted(false);
-        }
         if (!_fallOff)
         {
             if (part.cover_CantCraftIfCovered != null)
@@ -246,6 +242,10 @@ public class partslotscript : MonoBehaviour
             {
                 part.p.SetDontMountTillPickup();
             }
+        }
+        if (part != null)
+        {
+            part.Crafted(false);
         }
         if (InstalledG != null)
         {
