@@ -292,7 +292,8 @@ public class tapeMeasureScript : MonoBehaviour
         Target.SetParent(null, true);
         UpdCurrentLength();
         UpdCalculatedSpeed();
-        currentSpeed=currentCalculatedSpeed;
+        // The per-frame length change as a per-second speed.
+        currentSpeed=currentCalculatedSpeed/Time.deltaTime;
         currentLength-=0.1f;
 
         if (currentLength<0)
