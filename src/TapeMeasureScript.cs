@@ -288,6 +288,11 @@ public class tapeMeasureScript : MonoBehaviour
 
         stick=false;
         canshoot=false;
+        // A snapped tape cannot fire again until it is reeled in under lekokadResetDist.
+        if (lekokad)
+        {
+            lekokadva=true;
+        }
         // Unparent keeps the world position so the tape end does not jump.
         Target.SetParent(null, true);
         UpdCurrentLength();
