@@ -26,6 +26,7 @@ public class objSlideOnColliderScript : MonoBehaviour
     public Transform lastHead;
     Vector3 Pos;
     Vector3 lastPos;
+    Transform lastTouchingT;
     float scrubbingTime;
 
     public bool hasSound;
@@ -113,8 +114,12 @@ public class objSlideOnColliderScript : MonoBehaviour
             if (touching && touchingT != null)
             {
                 // Speed is per-frame movement relative to the touched object, so it follows moving
-                // surfaces and depends on frame rate.
+                // surfaces and depends on frame rate; the first frame on a surface gives 0.
                 Pos = model == null ? transform.position - touchingT.position : model.position - touchingT.position;
+                if (touchingT != lastTouchingT)
+                {
+                    lastPos = Pos;
+                }
                 speed = (Pos - lastPos).magnitude;
                 lastPos = Pos;
 
@@ -259,6 +264,7 @@ public class objSlideOnColliderScript : MonoBehaviour
         scrubbing = false;
         equipped = false;
         touching = false;
+        lastTouchingT = touchingT;
         touchingT = null;
     }
 
