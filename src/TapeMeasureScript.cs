@@ -288,11 +288,17 @@ public class tapeMeasureScript : MonoBehaviour
 
         stick=false;
         canshoot=false;
+        // A snapped tape cannot fire again until it is reeled in under lekokadResetDist.
+        if (lekokad)
+        {
+            lekokadva=true;
+        }
         // Unparent keeps the world position so the tape end does not jump.
         Target.SetParent(null, true);
         UpdCurrentLength();
         UpdCalculatedSpeed();
-        currentSpeed=currentCalculatedSpeed;
+        // The per-frame length change as a per-second speed.
+        currentSpeed=currentCalculatedSpeed/Time.deltaTime;
         currentLength-=0.1f;
 
         if (currentLength<0)
