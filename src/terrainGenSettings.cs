@@ -331,9 +331,8 @@ public class terrainGenSettings : MonoBehaviour
                 float _mind = rc.terrainAlignMinDist;
                 float _maxd = rc.terrainAlignMaxDist;
 
-                // A point exactly on the bone (distance 0) is skipped and keeps the unblended
-                // height.
-                if (_dist != 0 && _dist != double.MaxValue)
+                // A point exactly on the bone (distance 0) takes the full road height.
+                if (_dist != double.MaxValue)
                 {
                     // The blend toward the road height eases along a half sine. The full road
                     // height applies at terrainAlignMinDist or closer, the noise height at

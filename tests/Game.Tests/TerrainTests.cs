@@ -197,6 +197,7 @@ public class TerrainTests
         road.roadElements.Add(e);
         var roads = new List<roadGenScript.roadClass> { road };
         Assert.Equal(30, t.Height(P(4, 3), roads), 6);
+        Assert.Equal(30, t.Height(P(0, 5), roads), 6);   // on the bone itself
         Assert.Equal(t.Height(P(-40, 7)), t.Height(P(-40, 7), roads), 6);
         Assert.Equal(Blend(30, t.Height(P(18, 5))), t.Height(P(18, 5), roads), 6);
         Assert.Equal(30, t.Height(P(3, 0), roads, pois), 6); // the road wins over a building
