@@ -456,6 +456,14 @@ public class objGenScript : MonoBehaviour
                         chunksToRemove.Add(item.Key);
                     }
                 }
+                else
+                {
+                    // Back in range before it was dropped: its objects are placed again.
+                    foreach (var item2 in item.Value.objs)
+                    {
+                        item2.Value.place = true;
+                    }
+                }
             }
             for (int i = 0; i < chunksToRemove.Count; i++)
             {

@@ -271,13 +271,20 @@ public class PoiAndSceneryTests
         var map = sceneBuilder.Build(1, true);
         EngineLoop.Frames(150);
         var cats = map.objGens[0].categories;
+        Vector3d home = mainscript.GlobalFromUnityPos(mainscript.s.player.transform.position);
+        // Away for a frame, back before the chunks are dropped: their scenery is placed again.
+        var before = SceneryOf(cats[0]).Keys.ToHashSet();
+        MoveTo(map, home + new Vector3d(3000, 0, 0));
+        EngineLoop.Frame();
+        MoveTo(map, home);
+        EngineLoop.Frames(30);
+        Assert.True(before.SetEquals(SceneryOf(cats[0]).Keys));
         // A rock, and a bush jittered across its chunk's border (filed under one chunk, found by its position in another).
         var rock = Placed(cats[0])[0];
         var bush = Placed(cats[1]).First(o => !mainscript.GetChunkPos(o.gposID, cats[1].chunkSize).Equals(o.chunkID));
         Object.Destroy(rock.obj);
         Object.Destroy(bush.obj);
         EngineLoop.Frames(5);
-        Vector3d home = mainscript.GlobalFromUnityPos(mainscript.s.player.transform.position);
         MoveTo(map, home + new Vector3d(3000, 0, 0));
         EngineLoop.Frames(60);
         MoveTo(map, home);
