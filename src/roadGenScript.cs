@@ -346,13 +346,16 @@ public class roadGenScript : MonoBehaviour
     }
     /// <summary>
     /// Drops an existing, non-empty road parent (and with it every spawned road object) and makes a
-    /// fresh one when there is none. Destroy is deferred to the end of the frame, so parent still
-    /// refers to the old object until then.
+    /// fresh one when there is none. Destroy is deferred to the end of the frame, so the old parent
+    /// is let go at once and road pieces spawned after this go under the new one.
     /// </summary>
     public void Restart()
     {
         if(parent != null && parent.childCount != 0)
-        Destroy(parent.gameObject);
+        {
+            Destroy(parent.gameObject);
+            parent = null;
+        }
         if (parent == null)
         {
             parent = (new GameObject()).transform;
@@ -367,6 +370,11 @@ public class roadGenScript : MonoBehaviour
     {
         chunksNeeded.Clear();
         chunksNeeded.Add(mainscript.GetChunkPos(_pos, chunkSize));
+        // With only a main road, just the column of chunks at x == 0 is kept.
+        if (!hasSideRoad && hasMainRoad && chunksNeeded[0].x != 0d)
+        {
+            chunksNeeded.Clear();
+        }
         UpdChunksToRemove();
     }
     public bool hasMainRoad;
@@ -956,8 +964,8 @@ public class roadGenScript : MonoBehaviour
                         flag = false;
                     if (flag)
                     {
-                        isMainRoad = hasMainRoad && (_c1.x == 0 && _c2.x == 0) && ((i == 0 && j == _d2.Count - 1) || (i == _d1.Count - 1 && j == 0));
-                        ConnectWithRoad(_c1, i, _c2, j, _roadSelfChunk, isMainRoad);
+                        // Inside the chunk the walk below picks the main road, so no link is marked here.
+                        ConnectWithRoad(_c1, i, _c2, j, _roadSelfChunk, false);
                     }
                 }
             }
