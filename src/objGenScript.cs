@@ -663,11 +663,12 @@ public class objGenScript : MonoBehaviour
         {
             categories[i].Init(this);
         }
-        // A parent that already has children is destroyed, and the transform stays non-null until
-        // end of frame, so the next check does not replace it straight away.
+        // A parent that already has children is destroyed. The transform stays non-null until end
+        // of frame, so it is let go here and the next check replaces it straight away.
         if (parent != null && parent.childCount != 0)
         {
             Destroy(parent.gameObject);
+            parent = null;
         }
         if (parent == null)
         {
