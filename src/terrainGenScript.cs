@@ -453,10 +453,10 @@ public class terrainGenScript : MonoBehaviour
 
         tileCount = tileBorderSize * tileBorderSize;
 
-        // Shifts the tile grid so tile (tileDist, tileDist) lands near the origin. With tileDist 2
-        // and tileSize 10, tileBorderSize is 5 and the offset is -30, so x runs -30..10 in steps
+        // Shifts the tile grid so tile (tileDist, tileDist) lands on the origin. With tileDist 2
+        // and tileSize 10, tileBorderSize is 5 and the offset is -20, so x runs -20..20 in steps
         // of 10.
-        coordsOffset = new Vector3(-1f, 0f, -1f) * ((tileBorderSize * tileSize) * 0.5f + tileSize * 0.5f);
+        coordsOffset = new Vector3(-1f, 0f, -1f) * ((tileBorderSize * tileSize) * 0.5f - tileSize * 0.5f);
 
         for (int z = 0; z < tileBorderSize; z++)
         {
