@@ -769,11 +769,11 @@ public class terrainGenScript : MonoBehaviour
             _mesh.u = u;
         }
 
-        // v, n and c are shared buffers that are overwritten per tile. Any smesh kept past the
-        // next GenerateTileMesh call sees the later data.
-        _mesh.v = v;
-        _mesh.n = n;
-        _mesh.c = c;
+        // v, n and c are shared buffers that are overwritten per tile, so the smesh takes copies:
+        // one queued in toGen keeps its own tile's data.
+        _mesh.v = (Vector3[])v.Clone();
+        _mesh.n = (Vector3[])n.Clone();
+        _mesh.c = (Color[])c.Clone();
 
         return _mesh;
     }

@@ -96,6 +96,21 @@ public class TerrainTests
     }
 
     [Fact]
+    public void TilesMadeOnTheWorkerThreadKeepTheirOwnHeights()
+    {
+        var map = sceneBuilder.Build(2, true);
+        map.useAsync2 = true;
+        var gen = map.terrainGen[0];
+        gen.roadAffectsThis = gen.poiAffectsThis = false;
+        EngineLoop.Frames(150);
+        Assert.Empty(EngineLoop.errors);
+        Assert.True(Tiles(gen).Count > 10);
+        foreach (var t in Tiles(gen))
+            foreach (var v in t.Value.mf.sharedMesh.vertices.Where((v, i) => i % 23 == 0))
+                Assert.Equal(gen.setting.Height(t.Key + new Vector3d(v.x, 0, v.z)), v.y, 2);
+    }
+
+    [Fact]
     public void ObjectsTakeTheMaterialOfTheirBiome()
     {
         var map = sceneBuilder.Build(1, true);
