@@ -72,8 +72,10 @@ public class terrainGenScript : MonoBehaviour
 
     private int control;
 
-    private bool running;
+    private volatile bool running;
     private bool control2;
+    // Held by the worker thread and by Upd while either touches the tile lists and buffers.
+    private object genLock = new object();
 
     private float lastDrawDistance;
 
@@ -140,33 +142,42 @@ public class terrainGenScript : MonoBehaviour
         // for removal, one per frame.
         if (!isActiveAndEnabled || (isDistantTerrain && !settingsscript.s.S.GetDistantTerrain()))
         {
-            coordsNeeded.Clear();
-            CheckRemove();
-            DoRemove();
+            lock (genLock)
+            {
+                coordsNeeded.Clear();
+                CheckRemove();
+                DoRemove();
+            }
             return;
         }
 
         if (lastDrawDistance != settingsscript.s.S.FDrawDistance)
         {
-            Restart();
+            lock (genLock)
+            {
+                Restart();
+            }
         }
 
         // In this mode placing one queued mesh and removing one tile take turns frame by frame.
         // The generation pass starts again only after the last one has finished.
         if (mapSetting.useAsync2)
         {
-            if (control2)
+            lock (genLock)
             {
-                if (toGen.Count > 0)
+                if (control2)
                 {
-                    Debug.Log(toGen[0].coord.y);
-                    PlaceMesh(toGen[0].coord, toGen[0].mesh);
-                    toGen.RemoveAt(0);
+                    if (toGen.Count > 0)
+                    {
+                        Debug.Log(toGen[0].coord.y);
+                        PlaceMesh(toGen[0].coord, toGen[0].mesh);
+                        toGen.RemoveAt(0);
+                    }
                 }
-            }
-            else
-            {
-                DoRemove();
+                else
+                {
+                    DoRemove();
+                }
             }
             control2 = !control2;
 
@@ -208,22 +219,30 @@ public class terrainGenScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on a worker thread and reads the same lists that Upd changes on the main thread. Only
-    /// mesh data is built here; GameObjects are made later in PlaceMesh on the main thread.
+    /// Runs on a worker thread and reads the same lists that Upd changes on the main thread, each
+    /// side holding genLock while it touches them (here one tile at a time, and the list may have
+    /// been emptied in between). Only mesh data is built here; GameObjects are made later in
+    /// PlaceMesh on the main thread.
     /// </summary>
     private void DoCheckAndGen()
     {
-        CheckPlace();
-        CheckRemove();
+        lock (genLock)
+        {
+            CheckPlace();
+            CheckRemove();
+        }
 
         for (int i = 0; i < coordsNeeded.Count; i++)
         {
-            if (!terrains.ContainsKey(coordsNeeded[i]) && !ToGenContains(coordsNeeded[i]))
+            lock (genLock)
             {
-                tileData _t = new tileData();
-                _t.coord = coordsNeeded[i];
-                _t.mesh = GenerateTileMesh(coordsNeeded[i]);
-                toGen.Add(_t);
+                if (i < coordsNeeded.Count && !terrains.ContainsKey(coordsNeeded[i]) && !ToGenContains(coordsNeeded[i]))
+                {
+                    tileData _t = new tileData();
+                    _t.coord = coordsNeeded[i];
+                    _t.mesh = GenerateTileMesh(coordsNeeded[i]);
+                    toGen.Add(_t);
+                }
             }
         }
         running = false;
