@@ -15,7 +15,7 @@ public class newNewRandomMapGenRegi : MonoBehaviour {
     public float gridSize;
     public int genDistance;
     public Thread TH1;
-    public bool mag2disable;
+    public volatile bool mag2disable;
     public float controlDist;
     public int genDist2;
     void InitNewThreads () {
@@ -91,7 +91,8 @@ public class newNewRandomMapGenRegi : MonoBehaviour {
     }
     public void MasikMag() {
         // The worker thread spins without sleeping until the component is destroyed, and shares
-        // the lists with Update with no locking. The mag2disable flag is the only handoff between them.
+        // the lists with Update with no locking. The volatile mag2disable flag is the handoff: the
+        // worker touches the lists only while it is false, Update only while it is true.
         while (TH1 != null) {
         
         if (!mag2disable) {
