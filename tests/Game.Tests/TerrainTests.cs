@@ -86,10 +86,28 @@ public class TerrainTests
         Assert.Empty(EngineLoop.errors);
         Assert.Equal(gen.minDrawDist.tileSize, gen.tileSize);
         Assert.Equal(gen.minDrawDist.drawDistance, gen.drawDistance);
+        // 300 m is three tiles: the farthest tiles on both sides are wanted.
+        Assert.Contains(new Vector3(gen.drawDistance, 0, 0), gen.sampleCoords);
+        Assert.Contains(new Vector3(0, 0, -gen.drawDistance), gen.sampleCoords);
         Assert.All(oldTiles, t => Assert.True(t == null));
         var now = Tiles(gen);
         Assert.NotEmpty(now);
         Assert.All(now, t => Assert.True(Flat(t.Key - PlayerPos()) <= gen.drawDistance + gen.tileSize && t.Key.x % gen.tileSize == 0));
+    }
+
+    [Fact]
+    public void TilesMadeOnTheWorkerThreadKeepTheirOwnHeights()
+    {
+        var map = sceneBuilder.Build(2, true);
+        map.useAsync2 = true;
+        var gen = map.terrainGen[0];
+        gen.roadAffectsThis = gen.poiAffectsThis = false;
+        EngineLoop.Frames(150);
+        Assert.Empty(EngineLoop.errors);
+        Assert.True(Tiles(gen).Count > 10);
+        foreach (var t in Tiles(gen))
+            foreach (var v in t.Value.mf.sharedMesh.vertices.Where((v, i) => i % 23 == 0))
+                Assert.Equal(gen.setting.Height(t.Key + new Vector3d(v.x, 0, v.z)), v.y, 2);
     }
 
     [Fact]
@@ -197,6 +215,7 @@ public class TerrainTests
         road.roadElements.Add(e);
         var roads = new List<roadGenScript.roadClass> { road };
         Assert.Equal(30, t.Height(P(4, 3), roads), 6);
+        Assert.Equal(30, t.Height(P(0, 5), roads), 6);   // on the bone itself
         Assert.Equal(t.Height(P(-40, 7)), t.Height(P(-40, 7), roads), 6);
         Assert.Equal(Blend(30, t.Height(P(18, 5))), t.Height(P(18, 5), roads), 6);
         Assert.Equal(30, t.Height(P(3, 0), roads, pois), 6); // the road wins over a building
