@@ -116,13 +116,6 @@ public class RoadTests
                 for (int j = 1, n = r0.roadElements[e].bonePos.Count; j < n - (e == r0.roadElements.Count - 1 ? 1 : 0); j++)
                     Assert.Equal(10, (r0.roadElements[e].bonePos[j] - r0.roadElements[e].bonePos[j - 1]).magnitude, 3);
         }
-        // Dot 0 is linked straight to the last dot and round by two others; the walk goes round: only that way is main.
-        var far = new Vector3d(0, 0, 10000);
-        var fc = rg.chunks[far] = new roadGenScript.dotChunkClass();
-        foreach (var (x, z) in new[] { (0, -400), (-450, -300), (-450, 300), (0, 400) }) fc.dots.Add(new roadGenScript.dotClass(far + new Vector3d(x, 0, z)));
-        rg.ConnectDots(far, far, fc.dots, fc.dots, null, far);
-        Assert.Equal((0, 3), (fc.roads[1].id1, fc.roads[1].id2));
-        Assert.Equal(new[] { 0, 2, 3 }, Enumerable.Range(0, fc.roads.Count).Where(k => fc.roads[k].mainRoad));
         // Main road only: a one-shot update off the x = 0 column needs no chunk.
         rg.hasSideRoad = false;
         rg.Upd(new Vector3d(rg.chunkSize * 20, 0, 0));

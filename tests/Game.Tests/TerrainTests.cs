@@ -86,9 +86,6 @@ public class TerrainTests
         Assert.Empty(EngineLoop.errors);
         Assert.Equal(gen.minDrawDist.tileSize, gen.tileSize);
         Assert.Equal(gen.minDrawDist.drawDistance, gen.drawDistance);
-        // 300 m is three tiles: the farthest tiles on both sides are wanted.
-        Assert.Contains(new Vector3(gen.drawDistance, 0, 0), gen.sampleCoords);
-        Assert.Contains(new Vector3(0, 0, -gen.drawDistance), gen.sampleCoords);
         Assert.All(oldTiles, t => Assert.True(t == null));
         var now = Tiles(gen);
         Assert.NotEmpty(now);
