@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The save screen's jobs (save, list, load, continue, delete) and the save rules, through the scene's save screen.</summary>
+/// <summary>What the save screen does (save, list, load, continue, delete) and the save rules, through the scene's save screen.</summary>
 public class SaveTests
 {
     static string Dir => pathscript.path() + "/" + pathscript.saveFolderName + "/";
