@@ -10,9 +10,9 @@ using System;
 public class roadGenScript : MonoBehaviour
 {
     public List<ropeScript> ropes = new List<ropeScript>();
+    float closestRopeDist;
     float ropeDist;
-    float ropeDist2;
-    ropeScript ropeRope;
+    ropeScript closestRope;
 
     public List<Vector3d> chunksNeeded = new List<Vector3d>();
     public List<Vector3d> chunksToRemove = new List<Vector3d>();
@@ -33,8 +33,8 @@ public class roadGenScript : MonoBehaviour
     /// </summary>
     public ropeScript ClosestRope(Vector3 _pos, float _maxDist)
     {
-        ropeRope = null;
-        ropeDist = _maxDist;
+        closestRope = null;
+        closestRopeDist = _maxDist;
         for (int i = 0; i < ropes.Count; i++)
         {
             if (ropes[i] == null)
@@ -44,14 +44,14 @@ public class roadGenScript : MonoBehaviour
                 i--;
                 continue;
             }
-            ropeDist2 = (_pos - ropes[i].transform.position).magnitude;
-            if (ropeDist2 < ropeDist)
+            ropeDist = (_pos - ropes[i].transform.position).magnitude;
+            if (ropeDist < closestRopeDist)
             {
-                ropeDist = ropeDist2;
-                ropeRope = ropes[i];
+                closestRopeDist = ropeDist;
+                closestRope = ropes[i];
             }
         }
-        return ropeRope;
+        return closestRope;
     }
 
     public mapSettingScript mapSetting;
