@@ -831,19 +831,18 @@ public class roadGenScript : MonoBehaviour
         // at the same x, and ConnectDots marks main roads by these first/last indices.
         if (hasMainRoad && _cPos.x == 0d)
         {
-            double minx, maxx;
-            double currentx;
+            double minz, maxz;
+            double currentz;
             int mini = -1;
             int maxi = -1;
-            minx = double.MaxValue;
-            // Despite the x-named variables, this compares z.
-            for (int _i = 0; _i < dcc0.dots.Count; _i++)
+            minz = double.MaxValue;
+            for (int k = 0; k < dcc0.dots.Count; k++)
             {
-                currentx = dcc0.dots[_i].pos.z;
-                if (currentx < minx)
+                currentz = dcc0.dots[k].pos.z;
+                if (currentz < minz)
                 {
-                    minx = currentx;
-                    mini = _i;
+                    minz = currentz;
+                    mini = k;
                 }
             }
             if (mini != -1)
@@ -855,14 +854,14 @@ public class roadGenScript : MonoBehaviour
                 dcc0.dots.RemoveAt(mini);
                 dcc0.dots.Insert(0, temp);
             }
-            maxx = double.MinValue;
-            for (int _i = 0; _i < dcc0.dots.Count; _i++)
+            maxz = double.MinValue;
+            for (int k = 0; k < dcc0.dots.Count; k++)
             {
-                currentx = dcc0.dots[_i].pos.z;
-                if (currentx > maxx)
+                currentz = dcc0.dots[k].pos.z;
+                if (currentz > maxz)
                 {
-                    maxx = currentx;
-                    maxi = _i;
+                    maxz = currentz;
+                    maxi = k;
                 }
             }
             if (maxi != -1)
