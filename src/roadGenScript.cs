@@ -939,7 +939,7 @@ public class roadGenScript : MonoBehaviour
     {
         Vector3d mid;
         double dist;
-        bool flag;
+        bool canConnect;
         bool isMainRoad;
         if (_c1.Equals(_c2))
         {
@@ -948,7 +948,7 @@ public class roadGenScript : MonoBehaviour
                 // j starts at i+1, so each unordered pair is tested once within the chunk.
                 for (int j = i + 1; j < _d2.Count; j++)
                 {
-                    flag = true;
+                    canConnect = true;
                     mid = (_d1[i].pos + _d2[j].pos) * 0.5;
                     dist = (_d1[i].pos - mid).magnitude;
                     for (int l = 0; l < _d1.Count; l++)
@@ -956,12 +956,12 @@ public class roadGenScript : MonoBehaviour
                         if (l != j && l != i)
                         {
                             if ((_d1[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
                     }
-                    if (flag && HasCommonNeighbor(_c1, _c2, i, j))
-                        flag = false;
-                    if (flag)
+                    if (canConnect && HasCommonNeighbor(_c1, _c2, i, j))
+                        canConnect = false;
+                    if (canConnect)
                     {
                         // Inside the chunk the walk below picks the main road, so no link is marked here.
                         ConnectWithRoad(_c1, i, _c2, j, _roadSelfChunk, false);
@@ -1061,7 +1061,7 @@ public class roadGenScript : MonoBehaviour
             {
                 for (int j = 0; j < _d2.Count; j++)
                 {
-                    flag = true;
+                    canConnect = true;
                     mid = (_d1[i].pos + _d2[j].pos) * 0.5;
                     dist = (_d1[i].pos - mid).magnitude;
                     for (int l = 0; l < _d1.Count; l++)
@@ -1069,7 +1069,7 @@ public class roadGenScript : MonoBehaviour
                         if (l != i)
                         {
                             if ((_d1[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
                     }
                     for (int l = 0; l < _d2.Count; l++)
@@ -1077,18 +1077,18 @@ public class roadGenScript : MonoBehaviour
                         if (l != j)
                         {
                             if ((_d2[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
                     }
                     if (plussz != null)
                         for (int l = 0; l < plussz.Count; l++)
                         {
                             if ((plussz[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
-                    if (flag && HasCommonNeighbor(_c1, _c2, i, j))
-                        flag = false;
-                    if (flag)
+                    if (canConnect && HasCommonNeighbor(_c1, _c2, i, j))
+                        canConnect = false;
+                    if (canConnect)
                     {
                         isMainRoad = hasMainRoad && (_c1.x == 0 && _c2.x == 0) && ((i == 0 && j == _d2.Count - 1) || (i == _d1.Count - 1 && j == 0));
                         ConnectWithRoad(_c1, i, _c2, j, _roadSelfChunk, isMainRoad);
