@@ -1320,8 +1320,8 @@ public class roadGenScript : MonoBehaviour
     }
     public static Vector3d NearestPointOnRoadBone(Vector3d _gpos, roadClass _nearRoad)
     {
-        Vector3d _tempperpendicular;
-        return NearestPointOnRoadBone(_gpos, _nearRoad, out _tempperpendicular);
+        Vector3d perpendicular;
+        return NearestPointOnRoadBone(_gpos, _nearRoad, out perpendicular);
     }
     /// <summary>
     /// Coarse pass on the middle bone of every odd element, then a fine pass over bones of that
@@ -1352,20 +1352,20 @@ public class roadGenScript : MonoBehaviour
             }
         }
         dist = double.MaxValue;
-        for(int _j = mini - 1; _j <= mini + 1; _j++)
+        for(int el = mini - 1; el <= mini + 1; el++)
         {
-            if (_j >= 0 && _j < _nearRoad.roadElements.Count)
+            if (el >= 0 && el < _nearRoad.roadElements.Count)
             {
-                for (int j = 0; j < _nearRoad.roadElements[_j].bonePos.Count; j++)
+                for (int j = 0; j < _nearRoad.roadElements[el].bonePos.Count; j++)
                 {
-                    temppos = _nearRoad.roadElements[_j].bonePos[j];
+                    temppos = _nearRoad.roadElements[el].bonePos[j];
                     temppos2 = temppos;
                     temppos2.y = _gpos.y;
                     temppos2 = temppos2 - _gpos;
                     tempdist = temppos2.magnitude;
                     if (tempdist < dist)
                     {
-                        mini = _j;
+                        mini = el;
                         minj = j;
                         dist = tempdist;
                         result = temppos;
@@ -1374,23 +1374,23 @@ public class roadGenScript : MonoBehaviour
             }
         }
 
-        Vector3d boi = result;
-        Vector3d joj = result;
+        Vector3d prevBone = result;
+        Vector3d nextBone = result;
         if (minj - 1 >= 0)
-            boi = _nearRoad.roadElements[mini].bonePos[minj - 1];
+            prevBone = _nearRoad.roadElements[mini].bonePos[minj - 1];
         else if (mini - 1 >= 0)
-            boi = _nearRoad.roadElements[mini - 1].bonePos[_nearRoad.roadElements[mini - 1].bonePos.Count - 1];
+            prevBone = _nearRoad.roadElements[mini - 1].bonePos[_nearRoad.roadElements[mini - 1].bonePos.Count - 1];
 
         if (mini >= 0)
         {
             if (minj + 1 < _nearRoad.roadElements[mini].bonePos.Count)
-                joj = _nearRoad.roadElements[mini].bonePos[minj + 1];
+                nextBone = _nearRoad.roadElements[mini].bonePos[minj + 1];
             else if (mini + 1 < _nearRoad.roadElements.Count)
-                joj = _nearRoad.roadElements[mini + 1].bonePos[1];
+                nextBone = _nearRoad.roadElements[mini + 1].bonePos[1];
         }
 
         Vector3d c = _gpos - result;
-        Vector3d b1 = boi - result;
+        Vector3d b1 = prevBone - result;
         c.y = 0;
         b1.y = 0;
         c = c.normalized;
@@ -1400,11 +1400,11 @@ public class roadGenScript : MonoBehaviour
         // used.
         if (Vector3d.Dot(c, b1) > 0)
         {
-            b = boi;
+            b = prevBone;
         }
         else
         {
-            b = joj;
+            b = nextBone;
         }
         Vector3d res1;
         Vector3d res2;
