@@ -432,9 +432,9 @@ public class roadGenScript : MonoBehaviour
         {
             // In moreFrame mode a partially cleared chunk stays at the head of chunksToRemove. Its
             // remaining objects are destroyed on later calls before the chunk is dropped.
-            foreach (var chunk in chunks[chunksToRemove[0]].roads)
+            foreach (var road in chunks[chunksToRemove[0]].roads)
             {
-                foreach (var item in chunk.roadElements)
+                foreach (var item in road.roadElements)
                 {
                     if (item.obj != null)
                     {
@@ -1220,23 +1220,23 @@ public class roadGenScript : MonoBehaviour
     /// </summary>
     public bool RoadsDoneAtPlace(Vector3d _gpos)
     {
-        Vector3d _chunk = mainscript.GetChunkPos(_gpos,0,0,chunkSize);
-        if (!ChunkDone(_chunk))
+        Vector3d chunk = mainscript.GetChunkPos(_gpos,0,0,chunkSize);
+        if (!ChunkDone(chunk))
             return false;
-        int sign1 = (int)Mathd.Sign(_gpos.x - _chunk.x);
-        int sign2 = (int)Mathd.Sign(_gpos.z - _chunk.z);
+        int sign1 = (int)Mathd.Sign(_gpos.x - chunk.x);
+        int sign2 = (int)Mathd.Sign(_gpos.z - chunk.z);
         if (sign1 == 0)
             sign1 = 1;
         if (sign2 == 0)
             sign2 = 1;
-        _chunk = mainscript.GetChunkPos(_gpos, sign1, 0, chunkSize);
-        if (!ChunkDone(_chunk))
+        chunk = mainscript.GetChunkPos(_gpos, sign1, 0, chunkSize);
+        if (!ChunkDone(chunk))
             return false;
-        _chunk = mainscript.GetChunkPos(_gpos, 0, sign2, chunkSize);
-        if (!ChunkDone(_chunk))
+        chunk = mainscript.GetChunkPos(_gpos, 0, sign2, chunkSize);
+        if (!ChunkDone(chunk))
             return false;
-        _chunk = mainscript.GetChunkPos(_gpos, sign1, sign2, chunkSize);
-        if (!ChunkDone(_chunk))
+        chunk = mainscript.GetChunkPos(_gpos, sign1, sign2, chunkSize);
+        if (!ChunkDone(chunk))
             return false;
         return true;
     }
