@@ -894,7 +894,7 @@ public class roadGenScript : MonoBehaviour
             {
                 if (dcc0.dots.Count != 0)
                     mean /= dcc0.dots.Count;
-                double minmax = Mathd.Min((double)temporaryMaxHeightDifference, (max - min));
+                double minmax = Mathd.Min(temporaryMaxHeightDifference, (max - min));
                 foreach (var item in dcc0.dots)
                     item.pos.y = Mathd.Lerp(mean - minmax * 0.5, mean + minmax * 0.5, Mathd.InverseLerp(min, max, item.pos.y));
             }
