@@ -91,25 +91,25 @@ public class roadscript : MonoBehaviour {
                roadNext = roadgen.chunks[chunk].roads[roadID].roadElements[element + 1].obj.GetComponent<roadscript>();
             }
          } else { //otherwise find next main road in current chunk OR first main road in next chunk
-            // If roadID is not in mainRoad, r2 ends at Count and the next-chunk branch is used.
-            int r2 = 0;
-            for (; r2 < roadgen.chunks[chunk].mainRoad.Count; r2++) {
-               if (roadgen.chunks[chunk].mainRoad[r2] == roadID) {
+            // If roadID is not in mainRoad, mainRoadIndex ends at Count and the next-chunk branch is used.
+            int mainRoadIndex = 0;
+            for (; mainRoadIndex < roadgen.chunks[chunk].mainRoad.Count; mainRoadIndex++) {
+               if (roadgen.chunks[chunk].mainRoad[mainRoadIndex] == roadID) {
                   break;
                }
             }
-            if (r2 + 1 < roadgen.chunks[chunk].mainRoad.Count) { //next single/main road exists in current chunk
+            if (mainRoadIndex + 1 < roadgen.chunks[chunk].mainRoad.Count) { //next single/main road exists in current chunk
                // Element 1 is taken rather than element 0, which is presumably shared with the
                // previous road's end.
-               if (roadgen.chunks[chunk].roads[roadgen.chunks[chunk].mainRoad[r2 + 1]].roadElements.Count > 1 && roadgen.chunks[chunk].roads[roadgen.chunks[chunk].mainRoad[r2 + 1]].roadElements[1].obj != null) {
-                  roadNext = roadgen.chunks[chunk].roads[roadgen.chunks[chunk].mainRoad[r2 + 1]].roadElements[1].obj.GetComponent<roadscript>();
+               if (roadgen.chunks[chunk].roads[roadgen.chunks[chunk].mainRoad[mainRoadIndex + 1]].roadElements.Count > 1 && roadgen.chunks[chunk].roads[roadgen.chunks[chunk].mainRoad[mainRoadIndex + 1]].roadElements[1].obj != null) {
+                  roadNext = roadgen.chunks[chunk].roads[roadgen.chunks[chunk].mainRoad[mainRoadIndex + 1]].roadElements[1].obj.GetComponent<roadscript>();
                }
             } else { //take the main road in the next chunk
                // This is the chunk one step along the third axis from this one.
-               Vector3d c = mainscript.GetChunkPos (chunk, 0, 1, roadgen.chunkSize);
-               if (roadgen.chunks.ContainsKey (c)) {
-                  if (roadgen.chunks[c].mainRoad.Count > 0 && roadgen.chunks[c].mainRoad[0] < roadgen.chunks[c].roads.Count && roadgen.chunks[c].roads[roadgen.chunks[c].mainRoad[0]].roadElements.Count > 1 && roadgen.chunks[c].roads[roadgen.chunks[c].mainRoad[0]].roadElements[1].obj != null) {
-                     roadNext = roadgen.chunks[c].roads[roadgen.chunks[c].mainRoad[0]].roadElements[1].obj.GetComponent<roadscript>();
+               Vector3d nextChunk = mainscript.GetChunkPos (chunk, 0, 1, roadgen.chunkSize);
+               if (roadgen.chunks.ContainsKey (nextChunk)) {
+                  if (roadgen.chunks[nextChunk].mainRoad.Count > 0 && roadgen.chunks[nextChunk].mainRoad[0] < roadgen.chunks[nextChunk].roads.Count && roadgen.chunks[nextChunk].roads[roadgen.chunks[nextChunk].mainRoad[0]].roadElements.Count > 1 && roadgen.chunks[nextChunk].roads[roadgen.chunks[nextChunk].mainRoad[0]].roadElements[1].obj != null) {
+                     roadNext = roadgen.chunks[nextChunk].roads[roadgen.chunks[nextChunk].mainRoad[0]].roadElements[1].obj.GetComponent<roadscript>();
                   }
                }
             }
