@@ -10,9 +10,9 @@ using System;
 public class roadGenScript : MonoBehaviour
 {
     public List<ropeScript> ropes = new List<ropeScript>();
+    float closestRopeDist;
     float ropeDist;
-    float ropeDist2;
-    ropeScript ropeRope;
+    ropeScript closestRope;
 
     public List<Vector3d> chunksNeeded = new List<Vector3d>();
     public List<Vector3d> chunksToRemove = new List<Vector3d>();
@@ -33,8 +33,8 @@ public class roadGenScript : MonoBehaviour
     /// </summary>
     public ropeScript ClosestRope(Vector3 _pos, float _maxDist)
     {
-        ropeRope = null;
-        ropeDist = _maxDist;
+        closestRope = null;
+        closestRopeDist = _maxDist;
         for (int i = 0; i < ropes.Count; i++)
         {
             if (ropes[i] == null)
@@ -44,14 +44,14 @@ public class roadGenScript : MonoBehaviour
                 i--;
                 continue;
             }
-            ropeDist2 = (_pos - ropes[i].transform.position).magnitude;
-            if (ropeDist2 < ropeDist)
+            ropeDist = (_pos - ropes[i].transform.position).magnitude;
+            if (ropeDist < closestRopeDist)
             {
-                ropeDist = ropeDist2;
-                ropeRope = ropes[i];
+                closestRopeDist = ropeDist;
+                closestRope = ropes[i];
             }
         }
-        return ropeRope;
+        return closestRope;
     }
 
     public mapSettingScript mapSetting;
@@ -432,9 +432,9 @@ public class roadGenScript : MonoBehaviour
         {
             // In moreFrame mode a partially cleared chunk stays at the head of chunksToRemove. Its
             // remaining objects are destroyed on later calls before the chunk is dropped.
-            foreach (var chunk in chunks[chunksToRemove[0]].roads)
+            foreach (var road in chunks[chunksToRemove[0]].roads)
             {
-                foreach (var item in chunk.roadElements)
+                foreach (var item in road.roadElements)
                 {
                     if (item.obj != null)
                     {
@@ -831,19 +831,18 @@ public class roadGenScript : MonoBehaviour
         // at the same x, and ConnectDots marks main roads by these first/last indices.
         if (hasMainRoad && _cPos.x == 0d)
         {
-            double minx, maxx;
-            double currentx;
+            double minz, maxz;
+            double currentz;
             int mini = -1;
             int maxi = -1;
-            minx = double.MaxValue;
-            // Despite the x-named variables, this compares z.
-            for (int _i = 0; _i < dcc0.dots.Count; _i++)
+            minz = double.MaxValue;
+            for (int k = 0; k < dcc0.dots.Count; k++)
             {
-                currentx = dcc0.dots[_i].pos.z;
-                if (currentx < minx)
+                currentz = dcc0.dots[k].pos.z;
+                if (currentz < minz)
                 {
-                    minx = currentx;
-                    mini = _i;
+                    minz = currentz;
+                    mini = k;
                 }
             }
             if (mini != -1)
@@ -855,14 +854,14 @@ public class roadGenScript : MonoBehaviour
                 dcc0.dots.RemoveAt(mini);
                 dcc0.dots.Insert(0, temp);
             }
-            maxx = double.MinValue;
-            for (int _i = 0; _i < dcc0.dots.Count; _i++)
+            maxz = double.MinValue;
+            for (int k = 0; k < dcc0.dots.Count; k++)
             {
-                currentx = dcc0.dots[_i].pos.z;
-                if (currentx > maxx)
+                currentz = dcc0.dots[k].pos.z;
+                if (currentz > maxz)
                 {
-                    maxx = currentx;
-                    maxi = _i;
+                    maxz = currentz;
+                    maxi = k;
                 }
             }
             if (maxi != -1)
@@ -895,7 +894,7 @@ public class roadGenScript : MonoBehaviour
             {
                 if (dcc0.dots.Count != 0)
                     mean /= dcc0.dots.Count;
-                double minmax = Mathd.Min((double)temporaryMaxHeightDifference, (max - min));
+                double minmax = Mathd.Min(temporaryMaxHeightDifference, (max - min));
                 foreach (var item in dcc0.dots)
                     item.pos.y = Mathd.Lerp(mean - minmax * 0.5, mean + minmax * 0.5, Mathd.InverseLerp(min, max, item.pos.y));
             }
@@ -940,7 +939,7 @@ public class roadGenScript : MonoBehaviour
     {
         Vector3d mid;
         double dist;
-        bool flag;
+        bool canConnect;
         bool isMainRoad;
         if (_c1.Equals(_c2))
         {
@@ -949,7 +948,7 @@ public class roadGenScript : MonoBehaviour
                 // j starts at i+1, so each unordered pair is tested once within the chunk.
                 for (int j = i + 1; j < _d2.Count; j++)
                 {
-                    flag = true;
+                    canConnect = true;
                     mid = (_d1[i].pos + _d2[j].pos) * 0.5;
                     dist = (_d1[i].pos - mid).magnitude;
                     for (int l = 0; l < _d1.Count; l++)
@@ -957,12 +956,12 @@ public class roadGenScript : MonoBehaviour
                         if (l != j && l != i)
                         {
                             if ((_d1[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
                     }
-                    if (flag && HasCommonNeighbor(_c1, _c2, i, j))
-                        flag = false;
-                    if (flag)
+                    if (canConnect && HasCommonNeighbor(_c1, _c2, i, j))
+                        canConnect = false;
+                    if (canConnect)
                     {
                         // Inside the chunk the walk below picks the main road, so no link is marked here.
                         ConnectWithRoad(_c1, i, _c2, j, _roadSelfChunk, false);
@@ -1062,7 +1061,7 @@ public class roadGenScript : MonoBehaviour
             {
                 for (int j = 0; j < _d2.Count; j++)
                 {
-                    flag = true;
+                    canConnect = true;
                     mid = (_d1[i].pos + _d2[j].pos) * 0.5;
                     dist = (_d1[i].pos - mid).magnitude;
                     for (int l = 0; l < _d1.Count; l++)
@@ -1070,7 +1069,7 @@ public class roadGenScript : MonoBehaviour
                         if (l != i)
                         {
                             if ((_d1[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
                     }
                     for (int l = 0; l < _d2.Count; l++)
@@ -1078,18 +1077,18 @@ public class roadGenScript : MonoBehaviour
                         if (l != j)
                         {
                             if ((_d2[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
                     }
                     if (plussz != null)
                         for (int l = 0; l < plussz.Count; l++)
                         {
                             if ((plussz[l].pos - mid).magnitude < dist)
-                                flag = false;
+                                canConnect = false;
                         }
-                    if (flag && HasCommonNeighbor(_c1, _c2, i, j))
-                        flag = false;
-                    if (flag)
+                    if (canConnect && HasCommonNeighbor(_c1, _c2, i, j))
+                        canConnect = false;
+                    if (canConnect)
                     {
                         isMainRoad = hasMainRoad && (_c1.x == 0 && _c2.x == 0) && ((i == 0 && j == _d2.Count - 1) || (i == _d1.Count - 1 && j == 0));
                         ConnectWithRoad(_c1, i, _c2, j, _roadSelfChunk, isMainRoad);
@@ -1221,23 +1220,23 @@ public class roadGenScript : MonoBehaviour
     /// </summary>
     public bool RoadsDoneAtPlace(Vector3d _gpos)
     {
-        Vector3d _chunk = mainscript.GetChunkPos(_gpos,0,0,chunkSize);
-        if (!ChunkDone(_chunk))
+        Vector3d chunk = mainscript.GetChunkPos(_gpos,0,0,chunkSize);
+        if (!ChunkDone(chunk))
             return false;
-        int sign1 = (int)Mathd.Sign(_gpos.x - _chunk.x);
-        int sign2 = (int)Mathd.Sign(_gpos.z - _chunk.z);
+        int sign1 = (int)Mathd.Sign(_gpos.x - chunk.x);
+        int sign2 = (int)Mathd.Sign(_gpos.z - chunk.z);
         if (sign1 == 0)
             sign1 = 1;
         if (sign2 == 0)
             sign2 = 1;
-        _chunk = mainscript.GetChunkPos(_gpos, sign1, 0, chunkSize);
-        if (!ChunkDone(_chunk))
+        chunk = mainscript.GetChunkPos(_gpos, sign1, 0, chunkSize);
+        if (!ChunkDone(chunk))
             return false;
-        _chunk = mainscript.GetChunkPos(_gpos, 0, sign2, chunkSize);
-        if (!ChunkDone(_chunk))
+        chunk = mainscript.GetChunkPos(_gpos, 0, sign2, chunkSize);
+        if (!ChunkDone(chunk))
             return false;
-        _chunk = mainscript.GetChunkPos(_gpos, sign1, sign2, chunkSize);
-        if (!ChunkDone(_chunk))
+        chunk = mainscript.GetChunkPos(_gpos, sign1, sign2, chunkSize);
+        if (!ChunkDone(chunk))
             return false;
         return true;
     }
@@ -1321,8 +1320,8 @@ public class roadGenScript : MonoBehaviour
     }
     public static Vector3d NearestPointOnRoadBone(Vector3d _gpos, roadClass _nearRoad)
     {
-        Vector3d _tempperpendicular;
-        return NearestPointOnRoadBone(_gpos, _nearRoad, out _tempperpendicular);
+        Vector3d perpendicular;
+        return NearestPointOnRoadBone(_gpos, _nearRoad, out perpendicular);
     }
     /// <summary>
     /// Coarse pass on the middle bone of every odd element, then a fine pass over bones of that
@@ -1353,20 +1352,20 @@ public class roadGenScript : MonoBehaviour
             }
         }
         dist = double.MaxValue;
-        for(int _j = mini - 1; _j <= mini + 1; _j++)
+        for(int el = mini - 1; el <= mini + 1; el++)
         {
-            if (_j >= 0 && _j < _nearRoad.roadElements.Count)
+            if (el >= 0 && el < _nearRoad.roadElements.Count)
             {
-                for (int j = 0; j < _nearRoad.roadElements[_j].bonePos.Count; j++)
+                for (int j = 0; j < _nearRoad.roadElements[el].bonePos.Count; j++)
                 {
-                    temppos = _nearRoad.roadElements[_j].bonePos[j];
+                    temppos = _nearRoad.roadElements[el].bonePos[j];
                     temppos2 = temppos;
                     temppos2.y = _gpos.y;
                     temppos2 = temppos2 - _gpos;
                     tempdist = temppos2.magnitude;
                     if (tempdist < dist)
                     {
-                        mini = _j;
+                        mini = el;
                         minj = j;
                         dist = tempdist;
                         result = temppos;
@@ -1375,23 +1374,23 @@ public class roadGenScript : MonoBehaviour
             }
         }
 
-        Vector3d boi = result;
-        Vector3d joj = result;
+        Vector3d prevBone = result;
+        Vector3d nextBone = result;
         if (minj - 1 >= 0)
-            boi = _nearRoad.roadElements[mini].bonePos[minj - 1];
+            prevBone = _nearRoad.roadElements[mini].bonePos[minj - 1];
         else if (mini - 1 >= 0)
-            boi = _nearRoad.roadElements[mini - 1].bonePos[_nearRoad.roadElements[mini - 1].bonePos.Count - 1];
+            prevBone = _nearRoad.roadElements[mini - 1].bonePos[_nearRoad.roadElements[mini - 1].bonePos.Count - 1];
 
         if (mini >= 0)
         {
             if (minj + 1 < _nearRoad.roadElements[mini].bonePos.Count)
-                joj = _nearRoad.roadElements[mini].bonePos[minj + 1];
+                nextBone = _nearRoad.roadElements[mini].bonePos[minj + 1];
             else if (mini + 1 < _nearRoad.roadElements.Count)
-                joj = _nearRoad.roadElements[mini + 1].bonePos[1];
+                nextBone = _nearRoad.roadElements[mini + 1].bonePos[1];
         }
 
         Vector3d c = _gpos - result;
-        Vector3d b1 = boi - result;
+        Vector3d b1 = prevBone - result;
         c.y = 0;
         b1.y = 0;
         c = c.normalized;
@@ -1401,11 +1400,11 @@ public class roadGenScript : MonoBehaviour
         // used.
         if (Vector3d.Dot(c, b1) > 0)
         {
-            b = boi;
+            b = prevBone;
         }
         else
         {
-            b = joj;
+            b = nextBone;
         }
         Vector3d res1;
         Vector3d res2;
