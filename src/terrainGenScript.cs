@@ -70,10 +70,10 @@ public class terrainGenScript : MonoBehaviour
     private Vector3 coordsOffset;
     private Vector3d currentp;
 
-    private int control;
+    private int frameCountdown;
 
     private volatile bool running;
-    private bool control2;
+    private bool placeTurn;
     // Held by the worker thread and by Upd while either touches the tile lists and buffers.
     private object genLock = new object();
 
@@ -165,7 +165,7 @@ public class terrainGenScript : MonoBehaviour
         {
             lock (genLock)
             {
-                if (control2)
+                if (placeTurn)
                 {
                     if (toGen.Count > 0)
                     {
@@ -179,7 +179,7 @@ public class terrainGenScript : MonoBehaviour
                     DoRemove();
                 }
             }
-            control2 = !control2;
+            placeTurn = !placeTurn;
 
             if (!running)
             {
@@ -191,7 +191,7 @@ public class terrainGenScript : MonoBehaviour
         {
             // In this mode place and remove alternate each frame. Every 9 frames the needed set
             // and the removal set are rebuilt.
-            if (control % 2 == 0)
+            if (frameCountdown % 2 == 0)
             {
                 DoPlace();
             }
@@ -200,10 +200,10 @@ public class terrainGenScript : MonoBehaviour
                 DoRemove();
             }
 
-            control--;
-            if (control < 0)
+            frameCountdown--;
+            if (frameCountdown < 0)
             {
-                control = 8;
+                frameCountdown = 8;
                 CheckPlace();
                 CheckRemove();
             }
@@ -642,7 +642,7 @@ public class terrainGenScript : MonoBehaviour
 
         if (poiList != null)
         {
-            bool b = false;
+            bool holeCut = false;
 
             List<int> tris = t.ToList();
 
@@ -657,8 +657,8 @@ public class terrainGenScript : MonoBehaviour
                         if (poiList[i2].terrainHoleQuads[i3].InsideTile(_gpos, tileSize * 0.5 + vertexDist*2.0))
                         {
                             List<int> borderVerts = new List<int>();
-                            double d = double.MaxValue;
-                            double ub;
+                            double closestDist = double.MaxValue;
+                            double dist;
                             Vector3d dst;
                             Vector3d quadCenter = mainscript.Center(poiList[i2].terrainHoleQuads[i3].corners);
                             int closestVert = -1;
@@ -669,11 +669,11 @@ public class terrainGenScript : MonoBehaviour
 
                                 dst = currentGPos - quadCenter;
                                 dst.y = 0;
-                                ub = dst.magnitude;
+                                dist = dst.magnitude;
 
-                                if (ub < d)
+                                if (dist < closestDist)
                                 {
-                                    d = ub;
+                                    closestDist = dist;
                                     closestVert = i;
                                 }
 
@@ -693,7 +693,7 @@ public class terrainGenScript : MonoBehaviour
                                     borderVerts.Add(closestVert);
                                 }
 
-                                b = true;
+                                holeCut = true;
 
                                 // Also pulls in the ring of vertices connected to the inside ones,
                                 // so the hole edge is snapped onto the quad outline and not left
@@ -745,14 +745,14 @@ public class terrainGenScript : MonoBehaviour
                                 for (int i = 0; i < v.Length; i++)
                                 {
                                     currentGPos = _gpos + v[i];
-                                    Vector3d b2 = mainscript.ClosestNoY(currentGPos, poiList[i2].terrainHoleQuads[i3].corners);
+                                    Vector3d closestOnQuad = mainscript.ClosestNoY(currentGPos, poiList[i2].terrainHoleQuads[i3].corners);
 
-                                    dst = currentGPos - b2;
+                                    dst = currentGPos - closestOnQuad;
                                     dst.y = 0;
 
                                     if (dst.magnitude <= vertexDist*2.0)
                                     {
-                                        v[i] = (Vector3)(b2 - _gpos);
+                                        v[i] = (Vector3)(closestOnQuad - _gpos);
                                     }
                                 }                            
                             }
@@ -763,7 +763,7 @@ public class terrainGenScript : MonoBehaviour
 
             // Snapped vertices no longer sit on the regular grid, so UVs are rebuilt from the
             // actual vertex positions.
-            if (b)
+            if (holeCut)
             {
                 // Must be a new array: u is the shared grid UV array and is reused for tiles
                 // without holes.
