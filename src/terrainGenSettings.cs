@@ -319,12 +319,12 @@ public class terrainGenSettings : MonoBehaviour
 
         if (_roadlist != null && _roadlist.Count > 0)
         {
-            Vector3d c;
-            roadGenScript.roadClass rc = roadGenScript.NearestPointOnRoadBone(_gpos, _roadlist, out c);
+            Vector3d roadPoint;
+            roadGenScript.roadClass rc = roadGenScript.NearestPointOnRoadBone(_gpos, _roadlist, out roadPoint);
 
             if (rc != null)
             {
-                Vector3d _gpos2 = c;
+                Vector3d _gpos2 = roadPoint;
                 _gpos2.y = _gpos.y;
                 double _dist = (_gpos2 - _gpos).magnitude;
 
@@ -338,7 +338,7 @@ public class terrainGenSettings : MonoBehaviour
                     // height applies at terrainAlignMinDist or closer, the noise height at
                     // terrainAlignMaxDist or farther. At the midpoint the weight is 0.5.
                     double _lerp = Mathd.InverseLerp(-1, 1, Mathd.Sin(Mathd.Lerp(-90d, 90d, Mathd.InverseLerp(_maxd, _mind, _dist)) * 0.01745329));
-                    _value = Mathd.Lerp(_value, c.y, _lerp);
+                    _value = Mathd.Lerp(_value, roadPoint.y, _lerp);
                 }
             }
         }
