@@ -64,15 +64,15 @@ public class newNewRandomMapGenRegi : MonoBehaviour {
     public void MoveTerrain(Vector3 pV) {
         // The tile with the largest squared distance to the player is the one moved.
         float maxdist = 0;
-        Transform f =null;
+        Transform farthest =null;
         for (int i = 0; i < Terrains.Count; i++) {
             float cdist =Dist(Terrains[i].position,mainscript.s.player.transform.position);
             if ( Dist(Terrains[i].position,mainscript.s.player.transform.position) >  maxdist) {
                 maxdist = cdist;
-                f = Terrains[i];
+                farthest = Terrains[i];
             } 
         }
-        f.position = transform.TransformPoint(pV);
+        farthest.position = transform.TransformPoint(pV);
     }
 
     public bool VanOlyan(Vector3 pV) {
