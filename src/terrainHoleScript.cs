@@ -20,16 +20,16 @@ public class terrainHoleScript : MonoBehaviour
         {
             return null;
         }
-        Vector3[] vec = new Vector3[4];
+        Vector3[] corners = new Vector3[4];
         // Mesh.vertices returns a copy, so converting it leaves the shared mesh untouched.
-        vec = MF.sharedMesh.vertices;
+        corners = MF.sharedMesh.vertices;
 
-        for (int i = 0; i < vec.Length; i++)
+        for (int i = 0; i < corners.Length; i++)
         {
             // Converts each local corner to world space using this object's position, rotation and
             // scale.
-            vec[i] = transform.TransformPoint(vec[i]);
+            corners[i] = transform.TransformPoint(corners[i]);
         }
-        return vec;
+        return corners;
     }
 }
