@@ -389,7 +389,7 @@ public class mapSettingScript : MonoBehaviour
     /// </summary>
     public static List<roadGenScript.roadClass> RoadsNear(Vector3d _gpos)
     {
-        List<roadGenScript.roadClass> rr = new List<roadGenScript.roadClass>();
+        List<roadGenScript.roadClass> roads = new List<roadGenScript.roadClass>();
         if (menuhandler.s.currentMainMap.roadGens != null)
         {
             for (int i = 0; i < menuhandler.s.currentMainMap.roadGens.Count; i++)
@@ -399,16 +399,16 @@ public class mapSettingScript : MonoBehaviour
                 {
                     if (r.Count > 0)
                     {
-                        rr.AddRange(r);
+                        roads.AddRange(r);
                     }
                 }
             }
         }
-        return rr;
+        return roads;
     }
     public static List<poiGenScript.poiClass> POIsNear(Vector3d _gpos, float _tileSize)
     {
-        List<poiGenScript.poiClass> rr = new List<poiGenScript.poiClass>();
+        List<poiGenScript.poiClass> pois = new List<poiGenScript.poiClass>();
         if (menuhandler.s.currentMainMap.poiGens != null)
         {
             for (int i = 0; i < menuhandler.s.currentMainMap.poiGens.Count; i++)
@@ -416,10 +416,10 @@ public class mapSettingScript : MonoBehaviour
                 var r = menuhandler.s.currentMainMap.poiGens[i].PoisNear(_gpos, _tileSize);
                 if (r != null)
                 {
-                    rr.AddRange(r);
+                    pois.AddRange(r);
                 }
             }
         }
-        return rr;
+        return pois;
     }
 }
