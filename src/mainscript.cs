@@ -136,52 +136,52 @@ public class mainscript : MonoBehaviour
             menu = menuhandler.s;
         }
 
-        var d = DataFromMenuScript.s;
-        var sd = savedatascript.s;
-        sd.FStart();
-        bool load = d.load && !string.IsNullOrEmpty(d.savefilename);
+        var menuData = DataFromMenuScript.s;
+        var saves = savedatascript.s;
+        saves.FStart();
+        bool load = menuData.load && !string.IsNullOrEmpty(menuData.savefilename);
         if (load)
         {
-            if (sd.saveScreen != null)
+            if (saves.saveScreen != null)
             {
-                sd.saveScreen.ReadSave(d.savefilename);
+                saves.saveScreen.ReadSave(menuData.savefilename);
             }
             else
             {
-                sd.data = pathscript.LoadFile(d.savefilename) as savedata;
-                if (sd.data != null)
+                saves.data = pathscript.LoadFile(menuData.savefilename) as savedata;
+                if (saves.data != null)
                 {
-                    sd.FixLoadStuff();
+                    saves.FixLoadStuff();
                 }
             }
-            load = sd.data != null;
-            d.newgame = !load;
+            load = saves.data != null;
+            menuData.newgame = !load;
             if (!load)
             {
-                sd.data = new savedata();
+                saves.data = new savedata();
             }
             else
             {
-                d.seed = sd.data.properties.seed;
+                menuData.seed = saves.data.properties.seed;
             }
-            d.load = false;
+            menuData.load = false;
         }
         var map = menuhandler.s.currentMainMap;
         if (map != null)
         {
-            if (load && sd.data.properties.map != null)
+            if (load && saves.data.properties.map != null)
             {
-                map.mapClass = sd.data.properties.map;
+                map.mapClass = saves.data.properties.map;
             }
 
             if (!map.started)
             {
-                map.FStart(d.seed, d.newgame);
+                map.FStart(menuData.seed, menuData.newgame);
             }
         }
         if (load)
         {
-            sd.SetDataFromSave();
+            saves.SetDataFromSave();
         }
     }
 
@@ -282,7 +282,7 @@ public class mainscript : MonoBehaviour
 
     public static Vector3d GlobalFromUnityPos(Vector3 _u)
     {
-        return (Vector3d)_u - s.visszarakva;
+        return _u - s.visszarakva;
     }
 
     /// <summary>Centre of the size x size chunk holding pos (y = 0).</summary>
@@ -354,17 +354,17 @@ public class mainscript : MonoBehaviour
     {
         var o = Outline(_corners);
         Vector3d best = _p;
-        double bd = double.MaxValue;
+        double bestSqrDist = double.MaxValue;
         for (int i = 0; i < o.Length; i++)
         {
             Vector3d a = o[i], e = o[(i + 1) % o.Length] - a;
             double l = e.x * e.x + e.z * e.z;
             double t = l > 0 ? Math.Clamp(((_p.x - a.x) * e.x + (_p.z - a.z) * e.z) / l, 0, 1) : 0;
             Vector3d q = a + e * t;
-            double d = (q.x - _p.x) * (q.x - _p.x) + (q.z - _p.z) * (q.z - _p.z);
-            if (d < bd)
+            double sqrDist = (q.x - _p.x) * (q.x - _p.x) + (q.z - _p.z) * (q.z - _p.z);
+            if (sqrDist < bestSqrDist)
             {
-                bd = d;
+                bestSqrDist = sqrDist;
                 best = q;
             }
         }
