@@ -23,9 +23,9 @@ public class imageMapLoadScript : MonoBehaviour
         var paths = new List<string> { _path };
         if (map != null)
         {
-            foreach (string f in pathscript.imageMapFormats)
+            foreach (string format in pathscript.imageMapFormats)
             {
-                paths.Add(Path.Combine(pathscript.mapPath(), map.map.mapName + _imageName + f));
+                paths.Add(Path.Combine(pathscript.mapPath(), map.map.mapName + _imageName + format));
             }
         }
 
@@ -43,10 +43,10 @@ public class imageMapLoadScript : MonoBehaviour
     }
 
     /// <summary>Bilinear sample at a global position (image centre = global origin).</summary>
-    Color Sample(Texture2D _t, Vector3d _g)
+    Color Sample(Texture2D _t, Vector3d _gpos)
     {
         return _t.GetPixelBilinear(
-        Mathf.Clamp01((float)(_g.x / metresPerPixel / _t.width + 0.5)), Mathf.Clamp01((float)(_g.z / metresPerPixel / _t.height + 0.5)));
+        Mathf.Clamp01((float)(_gpos.x / metresPerPixel / _t.width + 0.5)), Mathf.Clamp01((float)(_gpos.z / metresPerPixel / _t.height + 0.5)));
     }
 
     /// <summary>Terrain height at a global position (grey value times heightScale).</summary>

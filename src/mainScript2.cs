@@ -28,9 +28,9 @@ public class mainScript2 : MonoBehaviour
         }
 
         Transform head = mainscript.s.player.Cam.transform;
-        Vector3 f = Vector3.ProjectOnPlane(head.forward, Vector3.up).normalized;
+        Vector3 forward = Vector3.ProjectOnPlane(head.forward, Vector3.up).normalized;
         m.canv.renderMode = RenderMode.WorldSpace;
-        m.canv.transform.position = head.position + f * vrCanvDistance;
-        m.canv.transform.rotation = Quaternion.LookRotation(f);
+        m.canv.transform.position = head.position + forward * vrCanvDistance;
+        m.canv.transform.rotation = Quaternion.LookRotation(forward);
     }
 }
