@@ -87,55 +87,55 @@ public class pathFinding : MonoBehaviour
         foreach (KeyValuePair<ncoord, node> keyValuePair in nodes)
         {
             keyValuePair.Value.tip = nodeType.none;
-            keyValuePair.Value.endDist = 3.4028234663852886E+38;
-            keyValuePair.Value.startDist = 3.4028234663852886E+38;
+            keyValuePair.Value.endDist = float.MaxValue;
+            keyValuePair.Value.startDist = float.MaxValue;
         }
         nodes[startNode].tip = nodeType.start;
-        nodes[startNode].endDist = 3.4028234663852886E+38;
+        nodes[startNode].endDist = float.MaxValue;
         nodes[startNode].startDist = 0.0;
         nodes[endNode].tip = nodeType.end;
         nodes[endNode].endDist = 0.0;
-        nodes[endNode].startDist = 3.4028234663852886E+38;
+        nodes[endNode].startDist = float.MaxValue;
         UpdNode(startNode);
     }
 
     public void UpdNode(ncoord _c)
     {
-        List<ncoord> list = new List<ncoord>();
+        List<ncoord> neighbours = new List<ncoord>();
         ncoord key = new ncoord(_c.x - nodeSize, _c.y);
         if (nodes.ContainsKey(key))
         {
-            list.Add(key);
+            neighbours.Add(key);
         }
         key = new ncoord(_c.x + nodeSize, _c.y);
         if (nodes.ContainsKey(key))
         {
-            list.Add(key);
+            neighbours.Add(key);
         }
         key = new ncoord(_c.x, _c.y - nodeSize);
         if (nodes.ContainsKey(key))
         {
-            list.Add(key);
+            neighbours.Add(key);
         }
         key = new ncoord(_c.x, _c.y + nodeSize);
         if (nodes.ContainsKey(key))
         {
-            list.Add(key);
+            neighbours.Add(key);
         }
-        foreach (ncoord ncoord in list)
+        foreach (ncoord neighbour in neighbours)
         {
-            double num = nodes[_c].startDist + Dist(ncoord, _c);
-            double num2 = nodes[_c].startDist + Dist(ncoord, endNode);
-            if (num < nodes[ncoord].startDist)
+            double newStartDist = nodes[_c].startDist + Dist(neighbour, _c);
+            double newEndDist = nodes[_c].startDist + Dist(neighbour, endNode);
+            if (newStartDist < nodes[neighbour].startDist)
             {
-                nodes[ncoord].startDist = num;
-                nodes[ncoord].prevNode = _c;
+                nodes[neighbour].startDist = newStartDist;
+                nodes[neighbour].prevNode = _c;
             }
-            if (num2 < nodes[ncoord].endDist)
+            if (newEndDist < nodes[neighbour].endDist)
             {
-                nodes[ncoord].endDist = num2;
+                nodes[neighbour].endDist = newEndDist;
             }
-            nodes[ncoord].show.GetComponentInChildren<Text>(true).text = "startDist: " + Math.Round(nodes[ncoord].startDist).ToString() + "\nendDist: " + Math.Round(nodes[ncoord].endDist).ToString();
+            nodes[neighbour].show.GetComponentInChildren<Text>(true).text = "startDist: " + Math.Round(nodes[neighbour].startDist).ToString() + "\nendDist: " + Math.Round(nodes[neighbour].endDist).ToString();
         }
     }
 
