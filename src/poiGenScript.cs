@@ -29,7 +29,7 @@ public class poiGenScript : MonoBehaviour {
     public Dictionary<Vector3d, chunkClass> chunks = new Dictionary<Vector3d, chunkClass>();
     public List<Vector3d> ppos = new List<Vector3d>();
     public List<Vector3d> chunksNeeded = new List<Vector3d>();
-    private double lit = 0.1;
+    private double inset = 0.1;
     public List<Vector3d> poiToPlace = new List<Vector3d>();
     public List<Vector3d> tempChunk = new List<Vector3d>();
     private Vector3d currentPos, currentChunk;
@@ -250,7 +250,7 @@ public class poiGenScript : MonoBehaviour {
                 int _type = r.Next(2, itemdatabase.s.pois.Length);
                 // Buildings with a terrain-align child keep their own height because the terrain
                 // is flattened to them. All others are dropped onto the generated terrain height.
-                if (itemdatabase.s.Building((int)_type).GetComponentInChildren<terrainHeightAlignToBuildingScript>(true) == null) {
+                if (itemdatabase.s.Building(_type).GetComponentInChildren<terrainHeightAlignToBuildingScript>(true) == null) {
                     _chosenPoint.y = terrainGen.Height(_chosenPoint);
                 }
                 AddPoi(_chosenPoint, _chosenRot, _type);
@@ -278,7 +278,7 @@ public class poiGenScript : MonoBehaviour {
                 _roadPoint = roadGenScript.NearestPointOnRoadBone(Vector3d.Lerp(_closeRoad.start, _closeRoad.end, 0.5f), _closeRoad, out _roadDir);
                 _newPos = _roadPoint + Vector3d.Project(_gpos - _roadPoint, _roadDir).normalized;
             } else {
-                double TacanLen = 10;
+                double _endMargin = 10;
                 _roadDir = _closeRoad.end - _closeRoad.start;
                 _roadDir.y = 0;
                 Vector3d _middlePoint = (_closeRoad.start + _closeRoad.end) * 0.5f;
@@ -287,7 +287,7 @@ public class poiGenScript : MonoBehaviour {
                 _middlePoint = _gpos + Vector3d.Project(_middlePoint - _gpos, _roadDir);
                 // The offset along the road is clamped to half the road length minus 10, so the
                 // site stays at least 10 from either road end.
-                _newPos = _middlePoint + Vector3d.ClampMagnitude(_gpos - _middlePoint, _roadDist * 0.5f - TacanLen);
+                _newPos = _middlePoint + Vector3d.ClampMagnitude(_gpos - _middlePoint, _roadDist * 0.5f - _endMargin);
                 _roadPoint = roadGenScript.NearestPointOnRoadBone(_newPos, _closeRoad);
             }
             // The side direction is flattened by copying the candidate's y onto the road point,
@@ -324,8 +324,8 @@ public class poiGenScript : MonoBehaviour {
                 // Grid points span the chunk inset by the margin on each side, plus a small fixed
                 // inset so they stay strictly inside the chunk. The x coordinate follows the inner
                 // loop index y; the swap is harmless because the grid is square.
-                _chosenPoint.x = _chunk.x + Mathd.Lerp(-_chunkSz * (1 - margin) + lit, _chunkSz * (1 - margin) - lit, Mathd.InverseLerp(0, scale - 1, y));
-                _chosenPoint.z = _chunk.z + Mathd.Lerp(-_chunkSz * (1 - margin) + lit, _chunkSz * (1 - margin) - lit, Mathd.InverseLerp(0, scale - 1, x));
+                _chosenPoint.x = _chunk.x + Mathd.Lerp(-_chunkSz * (1 - margin) + inset, _chunkSz * (1 - margin) - inset, Mathd.InverseLerp(0, scale - 1, y));
+                _chosenPoint.z = _chunk.z + Mathd.Lerp(-_chunkSz * (1 - margin) + inset, _chunkSz * (1 - margin) - inset, Mathd.InverseLerp(0, scale - 1, x));
                 // The generator is seeded from the point itself, so the same chunk always yields
                 // the same sites, with the same chance roll and jitter, on every visit.
                 System.Random r = new System.Random(_chosenPoint.GetHashCode());
@@ -443,7 +443,7 @@ public class poiGenScript : MonoBehaviour {
     public static terrainAlignValueClass TerrainAlignsValue(Vector3d _gpos, List<poiClass> _pois) {
         double _dist = double.MaxValue;
         double _d;
-        double _h = 0, _heliu = 0;
+        double _h = 0, _bestLerp = 0;
         double _l;
         foreach (var _p in _pois) {
             foreach (var _align in _p.terrainAligns) {
@@ -455,15 +455,15 @@ public class poiGenScript : MonoBehaviour {
                 _l = Mathd.InverseLerp(-1, 1, Mathd.Sin(Mathd.Lerp(-90, 90, Mathd.InverseLerp(_align.maxRadius, _align.minRadius, _d)) * Mathf.Deg2Rad));
                 // The strongest weight wins. On a tie the nearer align point wins, and a zero
                 // weight never wins, so with no influence the height is 0 and the lerp is 0.
-                if (_l > _heliu || (_l != 0 && _l == _heliu && _d < _dist)) {
-                    _heliu = _l;
+                if (_l > _bestLerp || (_l != 0 && _l == _bestLerp && _d < _dist)) {
+                    _bestLerp = _l;
                     _dist = _d;
                     _h = _align.gpos.y;
                     _ = _align.minRadius;
                 }
             }
         }
-        return new terrainAlignValueClass(_h, _heliu);
+        return new terrainAlignValueClass(_h, _bestLerp);
     }
 
     [System.Serializable]
