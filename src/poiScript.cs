@@ -123,7 +123,7 @@ public class poiScript : MonoBehaviour {
 
     public void FixedSpawn() {
         if (fixedSpawn != null) {
-            GameObject g = (GameObject)Instantiate(fixedSpawn, transform.position, transform.rotation, transform);
+            GameObject g = Instantiate(fixedSpawn, transform.position, transform.rotation, transform);
             if (g != null) {
                 fixedSpawnScript fs = g.GetComponentInChildren<fixedSpawnScript>();
                 if (fs != null) {
