@@ -21,8 +21,8 @@ public class mazescript : MonoBehaviour
     private GameObject sg;
     private int d;
     private List<int> result;
-    private int s;
-    private int ls;
+    private int nextCell;
+    private int currentCell;
 
     void Start()
     {
@@ -91,7 +91,7 @@ public class mazescript : MonoBehaviour
         stack.Add(0);
         visited[0] = true;
         visitedcount = 1;
-        ls = 0;
+        currentCell = 0;
         // Each step either carves into a random unvisited neighbour of the top of the stack or
         // backtracks; ends when every cell was visited.
         while (visitedcount < count)
@@ -99,19 +99,19 @@ public class mazescript : MonoBehaviour
             GetNeighbors(stack[stack.Count - 1], out result);
             if (result.Count > 0)
             {
-                s = result[Random.Range(0, result.Count)];
-                visited[s] = true;
+                nextCell = result[Random.Range(0, result.Count)];
+                visited[nextCell] = true;
                 visitedcount++;
-                stack.Add(s);
-                CalculateConnections(ls, s);
-                ls = s;
+                stack.Add(nextCell);
+                CalculateConnections(currentCell, nextCell);
+                currentCell = nextCell;
             }
             else
             {
                 stack.RemoveAt(stack.Count - 1);
-                // After popping, ls must track the new top so the next carve opens the wall from
-                // the right cell.
-                ls = stack[stack.Count - 1];
+                // After popping, currentCell must track the new top so the next carve opens the wall
+                // from the right cell.
+                currentCell = stack[stack.Count - 1];
             }
         }
         AddWalls();
