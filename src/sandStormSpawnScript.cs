@@ -39,14 +39,14 @@ public class sandStormSpawnScript : MonoBehaviour
         }
     }
 
-    float r = 0;
+    float angle = 0;
     Vector3 pos = new Vector3();
     public void Spawn()
     {
-        r = UnityEngine.Random.Range(0f, Mathf.PI * 2);
+        angle = UnityEngine.Random.Range(0f, Mathf.PI * 2);
         // Point on a flat circle around the player; height is ignored since storms set their own y
         // while moving.
-        pos = mainscript.s.player.transform.position + (Vector3.right * Mathf.Cos(r) * radius) + (Vector3.forward * Mathf.Sin(r) * radius);
+        pos = mainscript.s.player.transform.position + (Vector3.right * Mathf.Cos(angle) * radius) + (Vector3.forward * Mathf.Sin(angle) * radius);
         SpawnAt(pos);
     }
 
