@@ -436,32 +436,32 @@ public class objGenScript : MonoBehaviour
             }
 
             chunksToRemove.Clear();
-            foreach (var item in generatedChunks)
+            foreach (var chunk in generatedChunks)
             {
                 // A chunk out of range is flagged for removal but dropped only once every live
                 // object is destroyed, so placement can remove them gradually.
-                if (!chunksNeeded.Contains(item.Key))
+                if (!chunksNeeded.Contains(chunk.Key))
                 {
                     count = 0;
-                    foreach (var item2 in item.Value.objs)
+                    foreach (var obj in chunk.Value.objs)
                     {
-                        item2.Value.place = false;
-                        if (item2.Value.obj != null)
+                        obj.Value.place = false;
+                        if (obj.Value.obj != null)
                         {
                             count++;
                         }
                     }
                     if (count == 0)
                     {
-                        chunksToRemove.Add(item.Key);
+                        chunksToRemove.Add(chunk.Key);
                     }
                 }
                 else
                 {
                     // Back in range before it was dropped: its objects are placed again.
-                    foreach (var item2 in item.Value.objs)
+                    foreach (var obj in chunk.Value.objs)
                     {
-                        item2.Value.place = true;
+                        obj.Value.place = true;
                     }
                 }
             }
