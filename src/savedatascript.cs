@@ -380,20 +380,20 @@ public class savedatascript : MonoBehaviour {
     /// </summary>
     public static Dictionary<uint, save_prefab> RearrangeID(Dictionary<uint, save_prefab> _save, uint offsett)
     {
-        Dictionary<uint, save_prefab> nd = new Dictionary<uint, save_prefab>();
+        Dictionary<uint, save_prefab> renumbered = new Dictionary<uint, save_prefab>();
         Dictionary<uint, uint> changedFromTo = new Dictionary<uint, uint>();
-        uint x = offsett;
+        uint newID = offsett;
         foreach (KeyValuePair<uint, save_prefab> kvp in _save)
         {
-            // Throws OverflowException only in a checked context. Otherwise x can wrap past
+            // Throws OverflowException only in a checked context. Otherwise newID can wrap past
             // uint.MaxValue and give a key that is already used.
-            changedFromTo.Add(kvp.Key, x);
-            nd.Add(x, kvp.Value);
-            x++;
+            changedFromTo.Add(kvp.Key, newID);
+            renumbered.Add(newID, kvp.Value);
+            newID++;
         }
         // The second pass runs once every old id has its new value, so references to records later
         // in the order are rewritten too. A reference to an id outside _save is left as it is.
-        foreach (KeyValuePair<uint, save_prefab> kvp in nd)
+        foreach (KeyValuePair<uint, save_prefab> kvp in renumbered)
         {
             if (kvp.Value.attachable != null && kvp.Value.attachable.attached && changedFromTo.ContainsKey(kvp.Value.attachable.attachedID))
             {
@@ -423,7 +423,7 @@ public class savedatascript : MonoBehaviour {
                 }
             }
         }
-        return nd;
+        return renumbered;
     }
     public GameObject SpawnItem(save_prefab _value){
         // Saved positions are global and are turned back into scene space for the current origin.
@@ -886,8 +886,8 @@ public class savedatascript : MonoBehaviour {
 		data.properties.date = System.DateTime.Now.ToString ("yyyy.MM.dd. HH:mm");
 		data.properties.seed = DataFromMenuScript.s.seed;
 		data.properties.version = Application.version;
-		data.properties.startCar = (int)mainscript.s.StartCar;
-		data.properties.currentCar = (int)mainscript.s.currentCar;
+		data.properties.startCar = mainscript.s.StartCar;
+		data.properties.currentCar = mainscript.s.currentCar;
 		data.properties.driven = properties.driven;
 		data.properties.map = menuhandler.s.currentMainMap.mapClass;
 		properties.CopyFrom (data.properties);
