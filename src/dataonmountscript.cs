@@ -13,33 +13,33 @@ public class dataonmountscript : MonoBehaviour
 	/// <summary>
 	/// Replaces any existing value for the key instead of throwing on a duplicate.
 	/// </summary>
-	public void SetFloat(string s, float f)
+	public void SetFloat(string _key, float _value)
 	{
 		if (floats == null)
 		{
 			floats = new Dictionary<string, float>();
 		}
-		if (floats.ContainsKey(s))
+		if (floats.ContainsKey(_key))
 		{
-			floats.Remove(s);
+			floats.Remove(_key);
 		}
-		floats.Add(s, f);
+		floats.Add(_key, _value);
 	}
 
 	/// <summary>
 	/// Returns 0 for a missing key or an empty store, so a stored zero and an absent key read the
 	/// same.
 	/// </summary>
-	public float GetFloat(string s)
+	public float GetFloat(string _key)
 	{
 		if (floats == null)
 		{
 			return 0f;
 		}
-		if (floats.ContainsKey(s))
+		if (floats.ContainsKey(_key))
 		{
 			float value = 0f;
-			floats.TryGetValue(s, out value);
+			floats.TryGetValue(_key, out value);
 			return value;
 		}
 		return 0f;
