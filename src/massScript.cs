@@ -47,9 +47,9 @@ public class massScript : MonoBehaviour
     {
         float m = 0f;
         var ms = GetComponentsInChildren<massScript>();
-        foreach(var a in ms)
+        foreach(var child in ms)
         {
-            m += a.OwnPlusMass();
+            m += child.OwnPlusMass();
         }
         return (m);
     }
