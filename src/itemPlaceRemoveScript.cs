@@ -12,7 +12,7 @@ public class itemPlaceRemoveScript : MonoBehaviour
     /// <summary>Most items placed or stored per frame in the running game.</summary>
     public int perFrame = 20;
     readonly List<Vector3d> centres = new List<Vector3d>();
-    readonly List<uint> temp = new List<uint>();
+    readonly List<uint> due = new List<uint>();
 
     void Awake()
     {
@@ -64,7 +64,7 @@ public class itemPlaceRemoveScript : MonoBehaviour
             return;
         }
         // Place: stored items of chunks that reach within itemSpawnDist.
-        temp.Clear();
+        due.Clear();
         double cs = savedatascript.itemChunkSize;
         foreach (var kv in sd.itemChunks)
         {
@@ -87,11 +87,11 @@ public class itemPlaceRemoveScript : MonoBehaviour
             {
                 if (sd.data.items.TryGetValue(id, out save_prefab rec) && MinDist(rec.transform.pos) < itemSpawnDist)
                 {
-                    temp.Add(id);
+                    due.Add(id);
                 }
             }
         }
-        foreach (uint id in temp)
+        foreach (uint id in due)
         {
             if (_budget <= 0)
             {
@@ -105,7 +105,7 @@ public class itemPlaceRemoveScript : MonoBehaviour
             }
         }
         // Store: live items far from every centre, unless carried by the player or mounted (left to the owner).
-        temp.Clear();
+        due.Clear();
         foreach (var kv in sd.items)
         {
             var t = kv.Value;
@@ -125,10 +125,10 @@ public class itemPlaceRemoveScript : MonoBehaviour
             }
             if (MinDist(mainscript.GlobalFromUnityPos(t.useThisForDistance.position)) > itemRemoveDist)
             {
-                temp.Add(kv.Key);
+                due.Add(kv.Key);
             }
         }
-        foreach (uint id in temp)
+        foreach (uint id in due)
         {
             if (_budget <= 0)
             {
