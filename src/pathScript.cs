@@ -72,7 +72,7 @@ public class pathscript : MonoBehaviour
         Texture2D texture2D;
         if (LoadImage(_path, out texture2D))
         {
-            _sprite = Sprite.Create(texture2D, new Rect(0f, 0f, (float)texture2D.width, (float)texture2D.height), Vector2.one * 0.5f);
+            _sprite = Sprite.Create(texture2D, new Rect(0f, 0f, texture2D.width, texture2D.height), Vector2.one * 0.5f);
             return true;
         }
         Destroy(texture2D);
