@@ -102,7 +102,7 @@ public class newSaveScreenScript : MonoBehaviour
 
     public saveproperties           tempProperties;
     public savepropertiesdisplay    tempPropertiesDisplay;
-    private string tempString;
+    private string tempStringSaveData;
     private string savedName;
     private string tempStringThumb;
     private string tempStringProperties;
@@ -380,11 +380,11 @@ public class newSaveScreenScript : MonoBehaviour
         this.PressedLoadNo();
         this.PressedLoadLastNo();
         
-        string x = pathscript.UnFuckStringBecauseItIsFuckedByDefault( pathscript.saveDataPreName + TextSaveNameInput.text );
+        string fileName = pathscript.UnFuckStringBecauseItIsFuckedByDefault( pathscript.saveDataPreName + TextSaveNameInput.text );
 
-        this.tempString = this.path + x + pathscript.saveDataFormat;
+        this.tempStringSaveData = this.path + fileName + pathscript.saveDataFormat;
 
-        if ( File.Exists(this.tempString) )
+        if ( File.Exists(this.tempStringSaveData) )
         {
             this.ButtonSave.SetActive(false);
             this.ButtonSaveYesNo.SetActive(true);
