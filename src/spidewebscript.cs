@@ -845,24 +845,24 @@ using System.Collections.Generic;
     /// An unselected painting is stored as index -1. SetTosave still marks the painting as selected
     /// with that index.
     /// </summary>
-    public save_painting(paintingScript _asd)
+    public save_painting(paintingScript _script)
     {
-        if (_asd.selected)
+        if (_script.selected)
         {
-            index = _asd.index;
+            index = _script.index;
             return;
         }
         index = -1;
     }
-    public save_painting(save_painting _asd)
+    public save_painting(save_painting _from)
     {
-        index = _asd.index;
+        index = _from.index;
     }
-    public void SetTosave(ref paintingScript _asd)
+    public void SetTosave(ref paintingScript _script)
     {
-        _asd.index = index;
-        _asd.selected = true;
-        _asd.Refresh();
+        _script.index = index;
+        _script.selected = true;
+        _script.Refresh();
     }
 }
 [System.Serializable]public class save_newai
@@ -873,26 +873,26 @@ using System.Collections.Generic;
     public float health;
     public float shootHealth;
     public float explosionHealth;
-    public save_newai(newAiScript _asd)
+    public save_newai(newAiScript _script)
     {
-        died = _asd.died;
-        health = _asd.breakable.health;
-        shootHealth = _asd.breakable.shootHealth;
-        explosionHealth = _asd.breakable.explosionHealth;
-        sleeping = _asd.sleeping;
-        first = _asd.first;
+        died = _script.died;
+        health = _script.breakable.health;
+        shootHealth = _script.breakable.shootHealth;
+        explosionHealth = _script.breakable.explosionHealth;
+        sleeping = _script.sleeping;
+        first = _script.first;
     }
-    public void SetTosave(ref newAiScript _asd)
+    public void SetTosave(ref newAiScript _script)
     {
-        _asd.breakable.health = health;
-        _asd.breakable.shootHealth = shootHealth;
-        _asd.breakable.explosionHealth = explosionHealth;
-        _asd.sleeping = sleeping;
-        _asd.first = first;
+        _script.breakable.health = health;
+        _script.breakable.shootHealth = shootHealth;
+        _script.breakable.explosionHealth = explosionHealth;
+        _script.sleeping = sleeping;
+        _script.first = first;
         // Die runs after health is restored, so the dead enemy keeps its saved health values.
         if (died)
         {
-            _asd.Die(false);
+            _script.Die(false);
         }
     }
 }
