@@ -354,9 +354,9 @@ using System.Collections.Generic;
         // SaveData fills poss and rots, which are then read in pairs. rots must be at least as
         // long as poss.
         _script.SaveData();
-        int num = _script.poss.Length;
-        childs = new posRotd[num];
-        for (int i = 0; i < num; i++)
+        int count = _script.poss.Length;
+        childs = new posRotd[count];
+        for (int i = 0; i < count; i++)
         {
             childs[i] = new posRotd(_script.poss[i], _script.rots[i]);
         }
@@ -1154,10 +1154,10 @@ public class scaleDestroyScript : MonoBehaviour
         // this object, or other users of the same mesh would lose it.
         if (destroyModel)
         {
-            MeshFilter componentInChildren = GetComponentInChildren<MeshFilter>();
-            if (componentInChildren != null && componentInChildren.sharedMesh != null)
+            MeshFilter meshFilter = GetComponentInChildren<MeshFilter>();
+            if (meshFilter != null && meshFilter.sharedMesh != null)
             {
-                Object.Destroy(componentInChildren.sharedMesh);
+                Object.Destroy(meshFilter.sharedMesh);
             }
         }
     }
