@@ -3,12 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x020001B6 RID: 438
 public class partslotscript : MonoBehaviour
 {
-    // Token: 0x060011E9 RID: 4585
-    // RVA: 0x000BBD04
-    // Offset: 0x000BBD04
     public IEnumerator SmoothCraft()
     {
         float startTime = Time.time;
@@ -21,9 +17,6 @@ public class partslotscript : MonoBehaviour
         SnapPart();
     }
 
-    // Token: 0x060011EA RID: 4586
-    // RVA: 0x000BBE58
-    // Offset: 0x000BBE58
     public void SnapPart()
     {
         if (part != null)
@@ -33,8 +26,6 @@ public class partslotscript : MonoBehaviour
         }
     }
 
-    // Token: 0x060011EB RID: 4587
-    // RVA: 0x000BBF20 Offset: 0x000BBF20 VA: 0x000BBF20
     public void FStart2()
     {
         if (T == null)
@@ -65,30 +56,22 @@ public class partslotscript : MonoBehaviour
         }
     }
 
-    // Token: 0x060011EC RID: 4588
-    // RVA: 0x000BBF38 Offset: 0x000BBF38 VA: 0x000BBF38
     private void Start()
     {
         FStart();
     }
 
-    // Token: 0x060011ED RID: 4589
-    // RVA: 0x000BBF40 Offset: 0x000BBF40 VA: 0x000BBF40
     public void FStart()
     {
         StartCoroutine(DoSpawnStart());
     }
 
-    // Token: 0x060011EE RID: 4590
-    // RVA: 0x000BBF90
-    // Offset: 0x000BBF90
     private IEnumerator DoSpawnStart()
     {
         yield return null;
         SpawnPart();
     }
 
-    // Token: 0x060011F0 RID: 4592 Offset: 0x000BBFF8 VA: 0x000BBFF8
     public void SetID(int _poigenid, Vector3d _poiid, int _index)
     {
         poigenid = _poigenid;
@@ -98,7 +81,6 @@ public class partslotscript : MonoBehaviour
         setid = true;
     }
 
-    // Token: 0x060011F1 RID: 4593 Offset: 0x000BC024 VA: 0x000BC024
     public void SetID(uint _tosaveid, int _index)
     {
         tosaveid = _tosaveid;
@@ -106,9 +88,6 @@ public class partslotscript : MonoBehaviour
         setid = true;
     }
 
-    // Token: 0x060011F2 RID: 4594
-    // RVA: 0x000BC04C
-    // Offset: 0x000BC04C
     public void Craft(partscript p, bool _sync)
     {
         if (InstalledG != null)
@@ -215,15 +194,11 @@ public class partslotscript : MonoBehaviour
         SnapPart();
     }
 
-    // Token: 0x060011F3 RID: 4595 Offset: 0x000BC32C VA: 0x000BC32C
     public bool UnCraft(bool _sync)
     {
         return UnCraft(false, _sync);
     }
 
-    // Token: 0x060011F4 RID: 4596
-    // RVA: 0x000BC348
-    // Offset: 0x000BC348
     public bool UnCraft(bool _fallOff, bool _sync)
     {
         if (!_fallOff)
@@ -333,9 +308,6 @@ public class partslotscript : MonoBehaviour
         return true;
     }
 
-    // Token: 0x060011F5 RID: 4597
-    // RVA: 0x000BC70C
-    // Offset: 0x000BC70C
     public IEnumerator SmoothUnCraft(partscript _part)
     {
         float startTime = Time.time;
@@ -368,7 +340,6 @@ public class partslotscript : MonoBehaviour
         }
     }
 
-    // Token: 0x060011F6 RID: 4598 Offset: 0x000BC858 VA: 0x000BC858
     public void SnapPartOff(partscript _part)
     {
         if (_part != null)
@@ -394,9 +365,6 @@ public class partslotscript : MonoBehaviour
         }
     }
 
-    // Token: 0x060011F7 RID: 4599
-    // RVA: 0x000BC974
-    // Offset: 0x000BC974
     public void GetUnCraftPos(partscript _part, out Vector3 _pos, out Quaternion _rot)
     {
         if (DT != null)
@@ -419,9 +387,6 @@ public class partslotscript : MonoBehaviour
         }
     }
 
-    // Token: 0x060011F8 RID: 4600
-    // RVA: 0x000BCA28
-    // Offset: 0x000BCA28
     public bool CanCraft(partscript PP)
     {
         if (part != null)
@@ -471,9 +436,6 @@ public class partslotscript : MonoBehaviour
         return false;
     }
 
-    // Token: 0x060011F9 RID: 4601
-    // RVA: 0x000BCC04
-    // Offset: 0x000BCC04
     public void SpawnPart()
     {
         if (randomTypeToStart != null)
@@ -504,91 +466,62 @@ public class partslotscript : MonoBehaviour
         FStart2();
     }
 
-    // Token: 0x04000AC0 RID: 2752
     public List<usablescript> usables;
 
-    // Token: 0x04000AC1 RID: 2753
     public bool fixDt;
 
-    // Token: 0x04000AC2 RID: 2754
     public Vector3 VfixDt;
 
-    // Token: 0x04000AC3 RID: 2755
     public bool fixDtR;
 
-    // Token: 0x04000AC4 RID: 2756
     public Vector3 VfixDtR;
 
-    // Token: 0x04000AC5 RID: 2757
     public int id;
 
-    // Token: 0x04000AC6 RID: 2758
     public tosaveitemscript tosaveitem;
 
-    // Token: 0x04000AC7 RID: 2759
     public pickupable pick;
 
-    // Token: 0x04000AC8 RID: 2760
     public bool cantCraft;
 
-    // Token: 0x04000AC9 RID: 2761
     public bool cantUnCraft;
 
-    // Token: 0x04000ACA RID: 2762
     public GameObject InstalledG;
 
-    // Token: 0x04000ACB RID: 2763
     public bool inverse;
 
-    // Token: 0x04000ACC RID: 2764
     public partscript part;
 
-    // Token: 0x04000ACD RID: 2765
     public Transform T;
 
-    // Token: 0x04000ACE RID: 2766
     public Transform DT;
 
-    // Token: 0x04000ACF RID: 2767
     public List<mainscript.partstuff> S;
 
-    // Token: 0x04000AD0 RID: 2768
     public bool disableCollidersOnCraft;
 
-    // Token: 0x04000AD1 RID: 2769
     public string[] maintipus;
 
-    // Token: 0x04000AD2 RID: 2770
     public string[] tipus;
 
-    // Token: 0x04000AD3 RID: 2771
     public bool debug;
 
-    // Token: 0x04000AD4 RID: 2772
     public partscript tempStartPart;
 
-    // Token: 0x04000AD5 RID: 2773
     public int poigenid;
 
-    // Token: 0x04000AD6 RID: 2774
     public Vector3d poiid;
 
-    // Token: 0x04000AD7 RID: 2775
     public bool setid;
 
-    // Token: 0x04000AD8 RID: 2776
     public bool setidpoi;
 
-    // Token: 0x04000AD9 RID: 2777
     public uint tosaveid;
 
-    // Token: 0x04000ADA RID: 2778
     private massScript mass;
 
-    // Token: 0x04000ADB RID: 2779
     private IEnumerator lastUncraft;
 
-    // Token: 0x04000ADC RID: 2780
     private IEnumerator lastCraft;
     public randomTypeSelector randomTypeToStart;
     public bool enableSpawnProperPart;
