@@ -140,32 +140,32 @@ public class partslotscript : MonoBehaviour
                 tosaveitem.car.UpdWheelLockSize();
             }
         }
-        bool flag = false;
+        bool parentSlotDisablesColliders = false;
         if (pick != null)
         {
             if (pick.part != null)
             {
                 if (pick.part.slot != null)
                 {
-                    flag = pick.part.slot.disableCollidersOnCraft;
+                    parentSlotDisablesColliders = pick.part.slot.disableCollidersOnCraft;
                 }
             }
         }
-        if (disableCollidersOnCraft || flag)
+        if (disableCollidersOnCraft || parentSlotDisablesColliders)
         {
-            foreach (layerScript layerScript in p.p.cols)
+            foreach (layerScript col in p.p.cols)
             {
-                layerScript.GetComponent<Collider>().enabled = false;
+                col.GetComponent<Collider>().enabled = false;
             }
-            foreach (partslotscript partslotscript in p.p.slots)
+            foreach (partslotscript subSlot in p.p.slots)
             {
-                if (partslotscript != null)
+                if (subSlot != null)
                 {
-                    if (partslotscript.part != null)
+                    if (subSlot.part != null)
                     {
-                        foreach (layerScript layerScript2 in partslotscript.part.p.cols)
+                        foreach (layerScript subCol in subSlot.part.p.cols)
                         {
-                            layerScript2.GetComponent<Collider>().enabled = false;
+                            subCol.GetComponent<Collider>().enabled = false;
                         }
                     }
                 }
@@ -226,32 +226,32 @@ public class partslotscript : MonoBehaviour
         {
             InstalledG.SetActive(inverse);
         }
-        bool flag = false;
+        bool parentSlotDisablesColliders = false;
         if (pick != null)
         {
             if (pick.part != null)
             {
                 if (pick.part.slot != null)
                 {
-                    flag = pick.part.slot.disableCollidersOnCraft;
+                    parentSlotDisablesColliders = pick.part.slot.disableCollidersOnCraft;
                 }
             }
         }
-        if (disableCollidersOnCraft || flag)
+        if (disableCollidersOnCraft || parentSlotDisablesColliders)
         {
-            foreach (layerScript layerScript in part.p.cols)
+            foreach (layerScript col in part.p.cols)
             {
-                layerScript.GetComponent<Collider>().enabled = true;
+                col.GetComponent<Collider>().enabled = true;
             }
-            foreach (partslotscript partslotscript in part.p.slots)
+            foreach (partslotscript subSlot in part.p.slots)
             {
-                if (partslotscript != null)
+                if (subSlot != null)
                 {
-                    if (partslotscript.part != null)
+                    if (subSlot.part != null)
                     {
-                        foreach (layerScript layerScript2 in partslotscript.part.p.cols)
+                        foreach (layerScript subCol in subSlot.part.p.cols)
                         {
-                            layerScript2.GetComponent<Collider>().enabled = true;
+                            subCol.GetComponent<Collider>().enabled = true;
                         }
                     }
                 }
@@ -387,43 +387,43 @@ public class partslotscript : MonoBehaviour
         }
     }
 
-    public bool CanCraft(partscript PP)
+    public bool CanCraft(partscript _part)
     {
         if (part != null)
         {
             return false;
         }
-        bool flag = false;
-        if (maintipus.Length < 1 || PP.maintipus.Length < 1)
+        bool mainTypeFits = false;
+        if (maintipus.Length < 1 || _part.maintipus.Length < 1)
         {
-            flag = true;
+            mainTypeFits = true;
         }
         else
         {
             foreach (string slotMainType in maintipus)
             {
-                foreach (string partMainType in PP.maintipus)
+                foreach (string partMainType in _part.maintipus)
                 {
                     if (slotMainType == partMainType)
                     {
-                        flag = true;
+                        mainTypeFits = true;
                     }
                 }
             }
         }
-        if (flag)
+        if (mainTypeFits)
         {
             foreach (string slotType in tipus)
             {
-                foreach (string partType in PP.tipus)
+                foreach (string partType in _part.tipus)
                 {
                     if (slotType == partType)
                     {
-                        if (PP.cover_CantCraftIfCovered == null)
+                        if (_part.cover_CantCraftIfCovered == null)
                         {
                             return true;
                         }
-                        if (PP.cover_CantCraftIfCovered.part == null)
+                        if (_part.cover_CantCraftIfCovered.part == null)
                         {
                             return true;
                         }
@@ -455,10 +455,10 @@ public class partslotscript : MonoBehaviour
                 {
                     var spawned = UnityEngine.Object.Instantiate<GameObject>(itemdatabase.s.Item(properPart.GetComponent<tosaveitemscript>().id));
                     part = spawned.GetComponent<partscript>();
-                    tosaveitemscript component = part.GetComponent<tosaveitemscript>();
-                    if (component != null)
+                    tosaveitemscript spawnedTosave = part.GetComponent<tosaveitemscript>();
+                    if (spawnedTosave != null)
                     {
-                        component.FStart();
+                        spawnedTosave.FStart();
                     }
                 }
             }
