@@ -70,9 +70,9 @@ public class meleeweaponscript : MonoBehaviour
                         // physics and effects below.
                         if (c.gameObject.layer != 9)
                         {
-                            Vector3 p = c.ClosestPointOnBounds(T.position);
+                            Vector3 hitPoint = c.ClosestPointOnBounds(T.position);
                             r = c.GetComponentInParent<Rigidbody>();
-                            tosaveitemscript i = c.GetComponentInParent<tosaveitemscript>();
+                            tosaveitemscript item = c.GetComponentInParent<tosaveitemscript>();
                             // Push is the average of the swing direction times force and the raw
                             // frame movement, scaled by deltaTime, so a faster swing pushes
                             // harder.
@@ -80,14 +80,14 @@ public class meleeweaponscript : MonoBehaviour
                             FcurrentForce = currentForce.magnitude;
                             if (r != null)
                             {
-                                if ((i != null && !i.IsRecentlyUnburied()) || i == null)
+                                if ((item != null && !item.IsRecentlyUnburied()) || item == null)
                                 {
-                                    tosaveitemscript j = r.GetComponent<tosaveitemscript>();
+                                    tosaveitemscript rbItem = r.GetComponent<tosaveitemscript>();
                                     // When the Rigidbody belongs to another save item, that item
                                     // becomes the damage target and no force is applied.
-                                    if (j != null && j != i)
+                                    if (rbItem != null && rbItem != item)
                                     {
-                                        i = j;
+                                        item = rbItem;
                                     }
                                     else
                                     {
@@ -100,7 +100,7 @@ public class meleeweaponscript : MonoBehaviour
                             sparknum = (int)Random.Range((allparticle * FcurrentForce), (allparticle * FcurrentForce) * Random.Range(0.9f, 1.1f));
                             if (c.gameObject.layer == 17)
                             {
-                                mainscript.s.Particle(mainscript.particle.sand, p, T.position - p, (int)(sparknum * sand));
+                                mainscript.s.Particle(mainscript.particle.sand, hitPoint, T.position - hitPoint, (int)(sparknum * sand));
                                 hitType = mainscript.soundHitType.sand;
                             }
                             else if (c.gameObject.layer == 23)
@@ -109,52 +109,52 @@ public class meleeweaponscript : MonoBehaviour
                             }
                             else if (c.gameObject.CompareTag("Flesh"))
                             {
-                                mainscript.s.Particle(mainscript.particle.blood, p, T.position - p, (int)(sparknum * blood));
+                                mainscript.s.Particle(mainscript.particle.blood, hitPoint, T.position - hitPoint, (int)(sparknum * blood));
                                 hitType = mainscript.soundHitType.blood;
                             }
                             else if (c.gameObject.CompareTag("Plant"))
                             {
-                                mainscript.s.Particle(mainscript.particle.plant, p, T.position - p, (int)(sparknum * plant));
+                                mainscript.s.Particle(mainscript.particle.plant, hitPoint, T.position - hitPoint, (int)(sparknum * plant));
                                 hitType = mainscript.soundHitType.plant;
                             }
                             else if (c.gameObject.CompareTag("Wood"))
                             {
-                                mainscript.s.Particle(mainscript.particle.wood, p, T.position - p, (int)(sparknum * wood));
+                                mainscript.s.Particle(mainscript.particle.wood, hitPoint, T.position - hitPoint, (int)(sparknum * wood));
                                 hitType = mainscript.soundHitType.wood;
                             }
                             else
                             {
-                                mainscript.s.Particle(mainscript.particle.spark, p, T.position - p, (int)(sparknum * spark));
+                                mainscript.s.Particle(mainscript.particle.spark, hitPoint, T.position - hitPoint, (int)(sparknum * spark));
                                 hitType = mainscript.soundHitType.metal;
                             }
                             // A shovel on a buried or just unburied item digs it instead of
                             // damaging it.
-                            if (shovelSpeed != 0f && i != null && (i.buried || i.IsRecentlyUnburied()))
+                            if (shovelSpeed != 0f && item != null && (item.buried || item.IsRecentlyUnburied()))
                             {
-                                i.UpdBuried(shovelSpeed);
+                                item.UpdBuried(shovelSpeed);
                             }
-                            else if (i != null)
+                            else if (item != null)
                             {
-                                breakablescript breakable = i.GetComponent<breakablescript>();
+                                breakablescript breakable = item.GetComponent<breakablescript>();
                                 if (breakable != null)
                                 {
                                     // With decreaseAfterAttack, damage applies per second while
                                     // overlapping; otherwise the full damage applies every frame.
                                     breakable.TryBreak(breakable.decreaseAfterAttack ? damage * Time.deltaTime : damage);
                                 }
-                                tankscript tank = i.GetComponent<tankscript>();
+                                tankscript tank = item.GetComponent<tankscript>();
                                 if (tank != null)
                                 {
                                     tank.TryExplode(damageTank, false);
                                 }
-                                explosivescript exp = i.GetComponent<explosivescript>();
+                                explosivescript exp = item.GetComponent<explosivescript>();
                                 if (exp != null)
                                 {
                                     exp.TryExplode(damageTank);
                                 }
                                 if (hurtFood)
                                 {
-                                    ediblescript edible = i.GetComponent<ediblescript>();
+                                    ediblescript edible = item.GetComponent<ediblescript>();
                                     if (edible != null)
                                     {
                                         edible.Shot(true);
@@ -192,7 +192,7 @@ public class meleeweaponscript : MonoBehaviour
                             if (!sounded)
                             {
                                 hasToSound = true;
-                                V = p;
+                                soundPos = hitPoint;
                             }
                         }
                     }
@@ -224,7 +224,7 @@ public class meleeweaponscript : MonoBehaviour
                         sounded = true;
                         int n = Random.Range(0, mainscript.s.meleeHitSounds[(int)hitType].a.Length);
                         nextSoundTime = Time.time + mainscript.s.meleeHitSounds[(int)hitType].a[n].length;
-                        mainscript.PlayClipAtPoint(mainscript.s.meleeHitSounds[(int)hitType].a[n], V, mainscript.hitVolume[(int)hitType], mainscript.AudioPriorities[7]);
+                        mainscript.PlayClipAtPoint(mainscript.s.meleeHitSounds[(int)hitType].a[n], soundPos, mainscript.hitVolume[(int)hitType], mainscript.AudioPriorities[7]);
                         hasToSound = false;
                     }
                 }
@@ -241,6 +241,6 @@ public class meleeweaponscript : MonoBehaviour
     public int sparknum;
     public bool hasToSound, sounded;
     private float nextSoundTime, attackedTime;
-    private Vector3 V;
+    private Vector3 soundPos;
     private mainscript.soundHitType hitType;
 }
