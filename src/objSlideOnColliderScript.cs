@@ -24,7 +24,7 @@ public class objSlideOnColliderScript : MonoBehaviour
     public Transform touchingT;
     public Transform lastGhead;
     public Transform lastHead;
-    Vector3 Pos;
+    Vector3 relPos;
     Vector3 lastPos;
     Transform lastTouchingT;
     float scrubbingTime;
@@ -115,13 +115,13 @@ public class objSlideOnColliderScript : MonoBehaviour
             {
                 // Speed is per-frame movement relative to the touched object, so it follows moving
                 // surfaces and depends on frame rate; the first frame on a surface gives 0.
-                Pos = model == null ? transform.position - touchingT.position : model.position - touchingT.position;
+                relPos = model == null ? transform.position - touchingT.position : model.position - touchingT.position;
                 if (touchingT != lastTouchingT)
                 {
-                    lastPos = Pos;
+                    lastPos = relPos;
                 }
-                speed = (Pos - lastPos).magnitude;
-                lastPos = Pos;
+                speed = (relPos - lastPos).magnitude;
+                lastPos = relPos;
 
                 // Maps speed into 0..1; below minSpeed force is 0, above maxSpeed it is 1.
                 force = Mathf.InverseLerp(minSpeed, maxSpeed, speed);
