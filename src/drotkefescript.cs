@@ -52,7 +52,7 @@ public class drotkefescript : MonoBehaviour
 	public void Equipped(Transform ghead, Transform head, Transform gyro)
 	{
 		slide.Equipped();
-		if (Physics.Raycast(ghead.position, ghead.forward, out hit, slide.distance, (int)slide.LM))
+		if (Physics.Raycast(ghead.position, ghead.forward, out hit, slide.distance, slide.LM))
 		{
 			condition = hit.collider.GetComponentInParent<partconditionscript>();
 		}
@@ -90,7 +90,7 @@ public class drotkefescript : MonoBehaviour
 	{
 		slide.doingWork = false;
 		slide.Use(ghead, head, gyro);
-		if (Physics.Raycast(ghead.position, ghead.forward, out hit, slide.distance, (int)slide.LM))
+		if (Physics.Raycast(ghead.position, ghead.forward, out hit, slide.distance, slide.LM))
 		{
 			// A worn-out tool, one with its condition that is disabled, skips washing but can
 			// still fall through to repair.
