@@ -91,9 +91,9 @@ public class tavcsoscript : MonoBehaviour
         }
 
     }
-    public void Focusing(float pf)
+    public void Focusing(float _delta)
     {
-        focusDistance+=pf*focusDistanceSens;
+        focusDistance+=_delta*focusDistanceSens;
 
     }
 }
