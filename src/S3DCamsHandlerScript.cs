@@ -51,27 +51,27 @@ public class S3DCamsHandlerScript : MonoBehaviour
 
             // Audio sources are stripped from the clones so the source camera's sound is not
             // played three times.
-            AudioSource count = (cL[cL.Count-1].GetComponent<AudioSource>());
-            if (count)
+            AudioSource audioSource = (cL[cL.Count-1].GetComponent<AudioSource>());
+            if (audioSource)
             {
-                Destroy(count);
+                Destroy(audioSource);
             }
-            count= (cR[cR.Count-1].GetComponent<AudioSource>());
-            if (count)
+            audioSource= (cR[cR.Count-1].GetComponent<AudioSource>());
+            if (audioSource)
             {
-                Destroy(count);
+                Destroy(audioSource);
             }
 
-            makeinvisible ct = cD[i].GetComponent<makeinvisible>();
-            if (ct != null)
+            makeinvisible sourceInvisible = cD[i].GetComponent<makeinvisible>();
+            if (sourceInvisible != null)
             {
                 // The clones report to the source camera's makeinvisible script.
-                makeinvisible count2 = cL[cL.Count-1].GetComponent<makeinvisible>();
-                if (count2 != null)
-                    count2.parentScript.Add(ct);
-                count2 = cR[cR.Count-1].GetComponent<makeinvisible>();
-                if (count2 != null)
-                    count2.parentScript.Add(ct);
+                makeinvisible eyeInvisible = cL[cL.Count-1].GetComponent<makeinvisible>();
+                if (eyeInvisible != null)
+                    eyeInvisible.parentScript.Add(sourceInvisible);
+                eyeInvisible = cR[cR.Count-1].GetComponent<makeinvisible>();
+                if (eyeInvisible != null)
+                    eyeInvisible.parentScript.Add(sourceInvisible);
             }
             setsubshaderplayercamscript st = cD[i].GetComponent<setsubshaderplayercamscript>();
             if (st != null)
