@@ -6,19 +6,19 @@ public class dontrenderoneobject : MonoBehaviour
 {
 	public Renderer r;
 
-	private bool asd;
+	private bool wasEnabled;
 
 	/// <summary>
 	/// Hides the renderer only for this camera and puts back its earlier enabled state afterwards.
 	/// </summary>
 	private void OnPreCull()
 	{
-		asd = r.enabled;
+		wasEnabled = r.enabled;
 		r.enabled = false;
 	}
 
 	private void OnPostRender()
 	{
-		r.enabled = asd;
+		r.enabled = wasEnabled;
 	}
 }
