@@ -67,15 +67,15 @@ public class deguScript : MonoBehaviour
 		// destroyed once, and the destroyed flag stops that repeating every frame.
 		if (kaposztaleves.s.settings.bacon)
 		{
-			foreach (LineRenderer item in lines)
+			foreach (LineRenderer line in lines)
 			{
-				item.gameObject.SetActive(false);
+				line.gameObject.SetActive(false);
 			}
 			freelines.AddRange(lines);
 			lines.Clear();
-			foreach (TextMeshPro item2 in texts)
+			foreach (TextMeshPro text in texts)
 			{
-				item2.gameObject.SetActive(false);
+				text.gameObject.SetActive(false);
 			}
 			freetexts.AddRange(texts);
 			texts.Clear();
